@@ -1,0 +1,217 @@
+using Aspose.Email.Storage.Mbox;
+using Aspose.Email.Storage.Pst;
+using System;
+using System.IO;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.Collections;
+using Support;
+
+namespace QuadeRio
+{
+    public partial class frmMainControl : Form
+    {
+        public string strMessageBoxCaption;
+        public bool blDemo = false;
+
+        private bool cancelRequested = false;
+        private string shortFileName = string.Empty;
+        public string strSourceDirectory = string.Empty;
+        private TextBox outputPathBox;
+        private SaveFileDialog outputSaveDialog;
+
+        public ArrayList srcMboxFiles;
+
+        /// <summary>
+        /// Builds one Unicode PST from every entry in srcMboxFiles, then reports the output path
+        /// and opens its folder. It must run after srcMboxFiles and strSourceDirectory are filled.
+        /// </summary>
+        private void ConvertMailboxesToPst()
+        {
+            try
+            {
+                PersonalStorage store;
+                store = PersonalStorage.Create(outputPathBox.Text.Trim(), FileFormatVersion.Unicode);
+                store.Store.ChangeDisplayName(outputSaveDialog.FileName);
+
+                // Used to cut the source directory and its separator off each file path. Example:
+                // "C:\Mail" (7 chars) and "C:\Mail\Work\inbox" give "Work\inbox".
+                int num = strSourceDirectory.Length;
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    // Each file has its own try, so a failing file is skipped and the loop goes
+                    // on.
+                    try
+                    {
+                        bool bMBoxFile = false;
+
+                        // Any result other than 1 leaves bMBoxFile false, so the entry is read as
+                        // a maildir folder. A result of -1 only restores the cursor.
+                        int nType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if(nType == -1)
+                        {
+                            this.Cursor = Cursors.Default;
+                        }
+                        else if (nType == 1)
+                            bMBoxFile = true;
+
+                        // Checked before any folder is made for this file, so a cancelled run adds
+                        // no empty folder for it. The store is still closed and the result is
+                        // still reported.
+                        if (cancelRequested)
+                        {
+                            break;
+                        }
+
+                        FolderInfo root;
+
+                        string subFolderName = string.Empty;
+                        int nn = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (nn != -1)
+                        {
+                            subFolderName = strSourceDirectory.ToString().Substring(nn + 1);
+                            if (subFolderName.Length > 4)
+                            {
+                                string thisChar = subFolderName.Substring(subFolderName.Length - 4, 4);
+                                if (thisChar == ".mbox")
+                                    subFolderName = subFolderName.Replace(".mbox", "");
+                            }
+                            // If this fails, the file's folders go directly under the IPM subtree
+                            // instead of a folder named after the source directory.
+                            try { root = store.CreatePredefinedFolder(subFolderName, StandardIpmFolder.IpmSubtree); }
+                            catch
+                            {
+                                //If Sub folder already created, Let get Reference	
+                                root = store.GetPredefinedFolder(StandardIpmFolder.IpmSubtree);
+                            }
+                        }
+                        else
+                        {
+                            try { root = store.CreatePredefinedFolder("Mailbox", StandardIpmFolder.IpmSubtree); }
+                            catch { root = store.GetPredefinedFolder(StandardIpmFolder.IpmSubtree); }
+                        }
+
+                        string strMboxFileName = string.Empty;
+                        strMboxFileName = srcMboxFiles[i].ToString().Substring(num + 1);
+                        if (strMboxFileName.Length > 4)
+                        {
+                            string thisChar = strMboxFileName.Substring(strMboxFileName.Length - 4, 4);
+                            if (thisChar == ".mbox")
+                                strMboxFileName = strMboxFileName.Replace(".mbox", "");
+                        }
+
+                        // If the source directory has no backslash, the file path's own backslash
+                        // decides whether the folder walk runs.
+                        nn = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (nn == -1)
+                            nn = srcMboxFiles[i].ToString().LastIndexOf('\\');
+
+                        if (nn != -1)
+                        {
+                            int nEnd = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                            if (nEnd != -1)
+                            {
+                                string strTemp = srcMboxFiles[i].ToString().Substring(nEnd + 1);
+
+                                string strForm = strTemp;
+                                // Long names keep their last 40 characters plus "...". Example: a
+                                // 50-character name becomes "..." followed by its final 40.
+                                if (strForm.Length > 40)
+                                {
+                                    strForm = strForm.Remove(0, strForm.Length - 40);
+                                    strForm = "..." + strForm;
+                                }
+
+                                shortFileName = strForm;
+                            }
+
+                            strMboxFileName = strMboxFileName.Replace(StringResources.GetString(254), StringResources.GetString(220));
+                            // Each backslash segment of the relative path becomes a subfolder. An
+                            // existing one is reused, so files in the same directory share
+                            // folders. The last segment becomes a folder only for mbox files.
+                            while (nn != -1)
+                            {
+                                nn = strMboxFileName.IndexOf('\\');
+                                if (nn != -1)
+                                {
+                                    string strText = strMboxFileName.Substring(0, nn);
+                                    FolderInfo info = root.GetSubFolder(strText);
+                                    if (info == null)
+                                        root = root.AddSubFolder(strText);
+                                    else
+                                        root = info;
+
+                                    strMboxFileName = strMboxFileName.Remove(0, nn + 1);
+                                }
+                                else
+                                {
+                                    if (bMBoxFile == true)
+                                    {
+                                        root = root.AddSubFolder(strMboxFileName);
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+
+                        if (bMBoxFile)
+                        {
+                            FileStream mailboxStream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader storageReader = new MboxrdStorageReader(mailboxStream, false);
+
+                            ReadFolderStructure(0, storageReader, root, "", srcMboxFiles[i].ToString(), "");
+
+                            storageReader.Dispose();
+                        }
+                        else
+                        {
+                            ReadMaildirFolderStructure(i, 0, root, "", srcMboxFiles[i].ToString(), "");
+                        }
+                    }
+                    catch { }
+                }
+
+                // The store is closed before the result is reported and its folder is opened.
+                store.Dispose();
+
+                string strMsg;
+                if (cancelRequested)
+                    strMsg = "Conversion has been interrupted!\r\nData is saved at ";
+                else
+                    strMsg = "Conversion is done.\r\nData is saved at ";
+
+                strMsg += " " + outputPathBox.Text.Trim();
+
+                string strFilePath = string.Empty;
+                // Keeps the directory part of the output path, including the trailing backslash.
+                // Example: "C:\Out\mail.pst" gives "C:\Out\".
+                int nEndPos = outputPathBox.Text.LastIndexOf('\\');
+                if (nEndPos != -1)
+                {
+                    strFilePath = outputPathBox.Text.Substring(0);
+                    strFilePath = strFilePath.Remove(nEndPos + 1);
+                }
+
+                this.Cursor = Cursors.Default;
+                DialogResult result;
+                result = TopMostMessageBox.Show(strMsg, strMessageBoxCaption);
+
+                if (blDemo)
+                {
+                    strMsg = "Buy MBOX To PST Converter to import all Mailboxes! \r\nSee it at http://www.converter-vendor.example/mbox-to-pst-converter/";
+                    DialogResult resultEx;
+                    resultEx = TopMostMessageBox.Show(strMsg, strMessageBoxCaption);
+                }
+
+                if (System.IO.Directory.Exists(strFilePath))
+                    Process.Start("explorer.exe", "\"" + strFilePath + "\"");
+            }
+            catch (Exception exp)
+            {
+                DialogResult result;
+                result = System.Windows.Forms.MessageBox.Show(exp.Message);
+                this.Cursor = Cursors.Default;
+            }
+        }
+    }
+}

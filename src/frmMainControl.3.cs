@@ -1,0 +1,1225 @@
+using System;
+using System.Text;
+using System.Data;
+using System.Windows.Forms;
+using System.IO;
+using Microsoft.Win32;
+using System.Runtime.InteropServices;
+
+//Aspose Email Library
+using Aspose.Email;
+using Aspose.Email.Storage.Pst;
+using Aspose.Email.Storage.Mbox;
+using Aspose.Email.Mapi;
+using Aspose.Email.Printing;
+using Aspose.Email.Clients.Exchange;
+
+//Application Library
+using NReco.PdfGenerator;
+using iTextSharp.text.pdf;
+using iTextSharp.text;
+using System.Drawing.Imaging;
+using SautinSoft.UseOffice;
+using Support;
+
+
+namespace QuadeRio
+{
+    public partial class frmMainControl : Form
+    {
+        public void ReadFolderStructure(int iSavingType, MboxrdStorageReader objMStorageReader, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
+        {
+            try
+            {
+                ExchangeFolderInfo fdStorageInfo = new ExchangeFolderInfo();
+                MailMessage objMailMessage = objMStorageReader.ReadNextMessage();
+                if (iSavingType == (int)_format.MBOX)
+                {
+                    #region convert
+                    if (mboxWriter == null)
+                    {
+                        string strTargetPatst = string.Empty;
+                        string strMboxPath = DateTime.Now.ToString(StringResources.GetString(174));
+                        strTargetPatst = "Export_" + strMboxPath + ".mbox";
+                        string strTargetFile = folderPath + "\\" + strTargetPatst;
+                        mboxWriter = new MboxrdStorageWriter(strTargetFile, false);
+                    }
+                    #endregion
+                }
+                else if (iSavingType == (int)_format.EXCHANGE)
+                {
+                    #region EXCHANGE
+
+                    fdStorageInfo = targetFolder;
+                    #endregion
+                }
+                int messagecounter = 0;
+                while (objMailMessage != null)
+                {
+                    try
+                    {
+                        if (cancelRequested == true)
+                            break;
+                        if (blDemo == true && messagecounter >= 25)
+                            break;
+
+                        messagecounter = messagecounter + 1;
+                        changeCaption(messagecounter);
+                        MapiMessage objMapiMessage = MapiMessage.FromMailMessage(objMailMessage);
+                        Aspose.Email.Mapi.MailConversionOptions options = new MailConversionOptions();
+                        options.ConvertAsTnef = false;
+                        MailMessage objMailMessageTemp = objMapiMessage.ToMailMessage(options);
+
+                        if (iSavingType == (int)_format.PST)
+                        {
+                            #region PST
+
+                            folderInfo_Write.AddMessage(objMapiMessage);
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.MSG)
+                        {
+                            #region MSG
+
+                            string strFromMail = string.Empty;
+                            string strTargetFile = string.Empty;
+                            strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                            strTargetFile = folderPath + "\\" + strFromMail + ".msg";
+                            if (System.IO.File.Exists(strTargetFile)==true)
+                            {
+                                strTargetFile = string.Empty;
+                                strTargetFile = folderPath + "\\" + strFromMail + "_" + messagecounter + ".msg"; 
+                            }
+                            try
+                            {
+                                using (FileStream fileStream = File.Create(strTargetFile))
+                                {
+                                    File.Create(strTargetFile).Close();
+                                }
+                            }
+                            catch { }
+                            if (File.Exists(strTargetFile))
+                                File.Delete(strTargetFile);
+                            else
+                                strTargetFile = folderPath + "\\" + messagecounter + ".msg";
+                            
+                            MsgSaveOptions msgSaveOptions = new MsgSaveOptions(MailMessageSaveType.OutlookMessageFormatUnicode);
+                            msgSaveOptions.PreserveOriginalDates = true;
+                            objMailMessageTemp.Save(strTargetFile, msgSaveOptions);
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.MHTML)
+                        {
+                            #region MHTML
+
+                            if (exportMode == 7)
+                            {
+                                string strTargetPath = string.Empty;
+                                string strFromMail = string.Empty;
+                                strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                strTargetPath = folderPath + "\\" + strFromMail + ".mht";
+                                if (System.IO.File.Exists(strTargetPath) == true)
+                                {
+                                    strTargetPath = string.Empty;
+                                    strTargetPath = folderPath + "\\" + strFromMail + "_" + messagecounter + ".mht"; 
+                                }
+                                try
+                                {
+                                    using (FileStream fileStream = File.Create(strTargetPath))
+                                    {
+                                        File.Create(strTargetPath).Close();
+                                    }
+                                }
+                                catch { }
+                                if (File.Exists(strTargetPath))
+                                    File.Delete(strTargetPath);
+                                else
+                                    strTargetPath = folderPath + "\\" + messagecounter + ".mht";
+
+                                objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultMhtml);
+                            }
+                            else
+                            {
+                                string strMsgTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".msg";
+                                if (System.IO.File.Exists(strMsgTargetPath))
+                                    System.IO.File.Delete(strMsgTargetPath);
+                                try
+                                {
+                                    objMailMessageTemp.BodyEncoding = System.Text.Encoding.UTF8;
+                                }
+                                catch
+                                {
+                                }
+                                objMailMessageTemp.Save(strMsgTargetPath, SaveOptions.DefaultMsgUnicode);
+                                
+                               
+                                try
+                                {
+                                    string strTargetPath = string.Empty;
+                                    string strTargetName = string.Empty;
+                                    string strFromMail = string.Empty;
+                                    strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                    strTargetName = folderPath + "\\" + strFromMail + ".htm";
+                                    if (System.IO.File.Exists(strTargetName) == true)
+                                    {
+                                        strTargetName = string.Empty;
+                                        strTargetName = folderPath + "\\" + strFromMail + "_" + messagecounter + ".htm"; 
+                                    }
+                                    try
+                                    {
+                                        using (FileStream fileStream = File.Create(strTargetName))
+                                        {
+                                            File.Create(strTargetName).Close();
+                                        }
+                                    }
+                                    catch { }
+                                    if (File.Exists(strTargetName))
+                                        File.Delete(strTargetName);
+                                    else
+                                        strTargetName = folderPath + "\\" + messagecounter + ".htm";
+
+                                    strTargetPath = strTargetName;
+                                    objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultHtml);
+
+                                    if (System.IO.File.Exists(strMsgTargetPath))
+                                        System.IO.File.Delete(strMsgTargetPath);
+                                    byte[] bytes = System.IO.File.ReadAllBytes(strTargetPath);
+
+                                    MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
+
+                                    string strAtt = string.Empty;
+                                    foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
+                                    {
+                                        string fileName = string.Empty;
+                                        if (attachment.LongFileName != null)
+                                            fileName = attachment.LongFileName.ToString();
+                                        else if (attachment.DisplayName != null)
+                                            fileName = attachment.DisplayName.ToString();
+                                        else if (attachment.FileName != null)
+                                            fileName = attachment.FileName.ToString();
+                                        if (fileName.Length > 0)
+                                        {
+                                            strAtt = strAtt + fileName;
+                                            strAtt = strAtt + " | ";
+                                        }
+                                    }
+
+                                    string strAtts = string.Empty;
+                                    string strFnd = string.Empty;
+                                    try
+                                    {
+                                        strFnd = "Original Message";
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    strAtts = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+
+                                    try
+                                    {
+                                        if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                            strAtts = strAtts + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
+                                        else
+                                            if (objMailMessageTemp.Date.ToString().Length > 0)
+                                                strAtts = strAtts + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMailMessageTemp.Date.ToString() + "<br/></b>";
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    try
+                                    {
+                                        string strFrm = objMailMessageTemp.From.ToString();
+                                        strFrm = strFrm.Replace("<", "&lt;");
+                                        strFrm = strFrm.Replace(">", "&gt;");
+                                        if (objMailMessageTemp.From.ToString().Length > 0)
+                                            strAtts = strAtts + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    try
+                                    {
+                                        string strTo = objMailMessageTemp.To.ToString();
+                                        strTo = strTo.Replace("<", "&lt;");
+                                        strTo = strTo.Replace(">", "&gt;");
+                                        if (objMailMessageTemp.To.ToString().Length > 0)
+                                            strAtts = strAtts + "<b>" + "To" + ": " + strTo + "<br/></b>";
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    try
+                                    {
+                                        if (objMailMessageTemp.CC.Count > 0)
+                                            strAtts = strAtts + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    try
+                                    {
+                                        if (objMailMessageTemp.Bcc.Count > 0)
+                                            strAtts = strAtts + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                    }
+                                    catch
+                                    {
+                                    }
+                                    try
+                                    {
+                                        if (objMailMessageTemp.Subject.ToString().Length > 0)
+                                            strAtts = strAtts + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                    }
+                                    catch
+                                    {
+                                    }
+
+                                    if (strAtt.Length > 0)
+                                        strAtts = strAtts + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+
+                                    strAtts = strAtts + "</font></div></div>";
+                                    strAtts = strAtts + System.Text.Encoding.UTF8.GetString(bytes);
+                                    strAtts = strAtts + "</FONT></SPAN></DIV><br>";
+                                    
+
+                                    System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strAtts));
+                                }
+                                catch
+                                {
+                                }
+                            }
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.EML)
+                        {
+                            #region EML
+
+                            string strFromMail = string.Empty;
+                            string strTargetPath = string.Empty;
+                            strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                            strTargetPath = folderPath + "\\" +  strFromMail + ".eml";
+                            if (System.IO.File.Exists(strTargetPath) == true)
+                            {
+                                strTargetPath = string.Empty;
+                                strTargetPath = folderPath + "\\" + strFromMail + "_" + messagecounter + ".eml"; 
+                            }
+                            try
+                            {
+                                using (FileStream fileStream = File.Create(strTargetPath))
+                                {
+                                    File.Create(strTargetPath).Close();
+                                }
+                            }
+                            catch { }
+                            if (File.Exists(strTargetPath))
+                                File.Delete(strTargetPath);
+                            else
+                                strTargetPath = folderPath + "\\" + messagecounter + ".eml";
+
+                            if (exportMode == 3)
+                                strTargetPath = strTargetPath + StringResources.GetString(1329);
+                            objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultEml);
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.MBOX)
+                        {
+                            #region MBOX
+
+                            mboxWriter.WriteMessage(objMailMessageTemp);
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.PDF)
+                        {
+                            #region PDF
+
+                            string strMsgTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".msg";
+                            if (System.IO.File.Exists(strMsgTargetPath))
+                                System.IO.File.Delete(strMsgTargetPath);
+
+                            try
+                            {
+                                objMailMessageTemp.BodyEncoding = System.Text.Encoding.UTF8;
+                            }
+                            catch
+                            {
+                            }
+                            objMailMessageTemp.Save(strMsgTargetPath, SaveOptions.DefaultMsgUnicode);
+
+
+                            try
+                            {
+                                string strTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".htm";
+                                objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultHtml);
+
+                                if (System.IO.File.Exists(strMsgTargetPath))
+                                    System.IO.File.Delete(strMsgTargetPath);
+                                byte[] bytes = System.IO.File.ReadAllBytes(strTargetPath);
+
+                                MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
+
+                                string strAtt = string.Empty;
+                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
+                                {
+                                    string fileName = string.Empty;
+                                    if (attachment.LongFileName != null)
+                                        fileName = attachment.LongFileName.ToString();
+                                    else if (attachment.DisplayName != null)
+                                        fileName = attachment.DisplayName.ToString();
+                                    else if (attachment.FileName != null)
+                                        fileName = attachment.FileName.ToString();
+                                    if (fileName.Length > 0)
+                                    {
+                                        strAtt = strAtt + fileName;
+                                        strAtt = strAtt + " | ";
+                                    }
+                                }
+
+
+                                string strContent = string.Empty;
+                                string strFnd = string.Empty;
+                                try
+                                {
+                                    strFnd = "Original Message";
+                                }
+                                catch
+                                {
+                                }
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+
+                                try
+                                {
+                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
+                                    else
+                                        if (objMailMessageTemp.Date.ToString().Length > 0)
+                                            strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMailMessageTemp.Date.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    string strFrm = objMailMessageTemp.From.ToString();
+                                    strFrm = strFrm.Replace("<", "&lt;");
+                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    if (objMailMessageTemp.From.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    string strTo = objMailMessageTemp.To.ToString();
+                                    strTo = strTo.Replace("<", "&lt;");
+                                    strTo = strTo.Replace(">", "&gt;");
+                                    if (objMailMessageTemp.To.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "To" + ": " + strTo + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.CC.Count > 0)
+                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Bcc.Count > 0)
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+
+                                if (strAtt.Length > 0)
+                                    strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+
+
+                                strContent = strContent + "</font></div></div>";
+                                strContent = strContent + System.Text.Encoding.UTF8.GetString(bytes);
+                                strContent = strContent + "</FONT></SPAN></DIV><br>";
+
+                                System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
+
+
+                                string strPdfFileName = string.Empty;
+                                strPdfFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                string strPdfPath = string.Empty;
+                                strPdfPath = folderPath + "\\" + strPdfFileName + ".pdf";
+                                if (System.IO.File.Exists(strPdfPath) == true)
+                                {
+                                    strPdfPath = string.Empty;
+                                    strPdfPath = folderPath + "\\" + strPdfFileName + "_" + messagecounter + ".pdf"; 
+                                }
+                                try
+                                {
+                                    using (FileStream fileStream = File.Create(strPdfPath))
+                                    {
+                                        File.Create(strPdfPath).Close();
+                                    }
+                                }
+                                catch { }
+                                if (File.Exists(strPdfPath))
+                                    File.Delete(strPdfPath);
+                                else
+                                    strPdfPath = folderPath + "\\" + messagecounter + ".pdf";
+
+
+                                string strCrateFile = strPdfPath;
+                                if (mMessage.Attachments.Count > 0)
+                                    strCrateFile = folderPath + "\\" + StringResources.GetString(1341) + ".pdf";
+
+                                HtmlToPdfConverter objHtmlToPdfConverter = new HtmlToPdfConverter();
+                                try
+                                {
+                                    objHtmlToPdfConverter.GeneratePdfFromFile(strTargetPath, null, strCrateFile);
+                                }
+                                catch
+                                {
+                                }
+
+
+                                if (!System.IO.File.Exists(strCrateFile))
+                                {
+                                    string strTempPath_1 = Path.GetTempPath();
+                                    string strTempPath_2 = Path.GetTempPath();
+
+                                    strTempPath_2 = strTempPath_2 + StringResources.GetString(1341) + ".pdf";
+                                    strTempPath_1 = strTempPath_1 + StringResources.GetString(1341) + ".htm";
+
+                                    if (System.IO.File.Exists(strTargetPath))
+                                        System.IO.File.Copy(strTargetPath, strTempPath_1, true);
+
+                                    objHtmlToPdfConverter.GeneratePdfFromFile(strTempPath_1, null, strTempPath_2);
+                                    if (System.IO.File.Exists(strTempPath_2))
+                                        System.IO.File.Copy(strTempPath_2, strCrateFile, true);
+
+                                    System.IO.File.Delete(strTempPath_1);
+                                    System.IO.File.Delete(strTempPath_2);
+                                }
+
+
+
+                                string strCrateFileEmbed = folderPath + "\\" + StringResources.GetString(1350) + ".pdf";
+
+                                PdfReader reader = new PdfReader(strCrateFile);
+                                FileStream fs = new FileStream(strCrateFileEmbed, FileMode.Create);
+                                PdfStamper stamper = new PdfStamper(reader, fs);
+                                PdfWriter writer = stamper.Writer;
+                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
+                                {
+                                    string fileName = string.Empty;
+                                    if (attachment.LongFileName != null)
+                                        fileName = attachment.LongFileName.ToString();
+                                    else if (attachment.DisplayName != null)
+                                        fileName = attachment.DisplayName.ToString();
+                                    else if (attachment.FileName != null)
+                                        fileName = attachment.FileName.ToString();
+                                    try
+                                    {
+                                        if (fileName != null)
+                                        {
+                                            fileName = Path.GetFileName(fileName);
+                                            attachment.Save(folderPath + '\\' + fileName);
+
+                                            string strTempPath_Attachmnet = folderPath + '\\' + fileName;
+
+                                            PdfFileSpecification specification = PdfFileSpecification.FileEmbedded(writer, strTempPath_Attachmnet, strTempPath_Attachmnet, null);
+                                            writer.AddFileAttachment(strTempPath_Attachmnet, specification);
+
+                                            if (System.IO.File.Exists(strTempPath_Attachmnet))
+                                                System.IO.File.Delete(strTempPath_Attachmnet);
+                                        }
+                                    }
+                                    catch
+                                    { }
+                                }
+                                stamper.Close();
+
+
+                                if (System.IO.File.Exists(strCrateFileEmbed))
+                                {
+                                    if (mMessage.Attachments.Count > 0)
+                                    {
+                                        if (System.IO.File.Exists(strCrateFile))
+                                            System.IO.File.Delete(strCrateFile);
+
+                                        System.IO.File.Copy(strCrateFileEmbed, strPdfPath);
+                                        System.IO.File.Delete(strCrateFileEmbed);
+                                    }
+                                    else
+                                    {
+                                        if (System.IO.File.Exists(strCrateFileEmbed))
+                                            System.IO.File.Delete(strCrateFileEmbed);
+                                    }
+
+                                }
+                                if (System.IO.File.Exists(strTargetPath))
+                                    System.IO.File.Delete(strTargetPath);
+
+
+
+                                DateTime oDateTime = objMapiMessage.DeliveryTime;
+                                File.SetLastWriteTime(strPdfPath, oDateTime);
+                            }
+                            catch
+                            {
+                            }
+
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.TXT)
+                        {
+                            #region TXT
+
+                            string strMsgTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".msg";
+                            if (System.IO.File.Exists(strMsgTargetPath))
+                                System.IO.File.Delete(strMsgTargetPath);
+
+                            try
+                            {
+                                objMailMessageTemp.BodyEncoding = System.Text.Encoding.UTF8;
+                            }
+                            catch
+                            {
+                            }
+                            objMailMessageTemp.Save(strMsgTargetPath, SaveOptions.DefaultMsgUnicode);
+
+
+                            try
+                            {
+
+                                string strTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".htm";
+                                objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultHtml);
+
+                                if (System.IO.File.Exists(strMsgTargetPath))
+                                    System.IO.File.Delete(strMsgTargetPath);
+                                byte[] bytes = System.IO.File.ReadAllBytes(strTargetPath);
+
+                                MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
+
+                                string strAtt = string.Empty;
+                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
+                                {
+                                    string fileName = string.Empty;
+                                    if (attachment.LongFileName != null)
+                                        fileName = attachment.LongFileName.ToString();
+                                    else if (attachment.DisplayName != null)
+                                        fileName = attachment.DisplayName.ToString();
+                                    else if (attachment.FileName != null)
+                                        fileName = attachment.FileName.ToString();
+                                    string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
+                                    if (!Directory.Exists(strAttachmentFolder))
+                                    {
+                                        DirectoryInfo di = Directory.CreateDirectory(strAttachmentFolder);
+                                    }
+                                    fileName = Path.GetFileName(fileName);
+                                    string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
+                                    if (System.IO.File.Exists(strEmailAttachmentPath) == true)
+                                    {
+                                        string strFileName = messagecounter.ToString() + "_" + fileName;
+                                        fileName = strFileName;
+                                        strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
+                                    }
+                                    attachment.Save(strEmailAttachmentPath);
+
+                                    if (fileName.Length > 0)
+                                    {
+                                        strAtt = strAtt + fileName;
+                                        strAtt = strAtt + " | ";
+                                    }
+                                }
+
+
+                                string strContent = string.Empty;
+                                string strFnd = string.Empty;
+                                try
+                                {
+                                    strFnd = "Original Message";
+                                }
+                                catch
+                                {
+                                }
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+
+                                try
+                                {
+                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
+                                    else
+                                        if (objMailMessageTemp.Date.ToString().Length > 0)
+                                            strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMailMessageTemp.Date.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    string strFrm = objMailMessageTemp.From.ToString();
+                                    strFrm = strFrm.Replace("<", "&lt;");
+                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    if (objMailMessageTemp.From.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    string strTo = objMailMessageTemp.To.ToString();
+                                    strTo = strTo.Replace("<", "&lt;");
+                                    strTo = strTo.Replace(">", "&gt;");
+                                    if (objMailMessageTemp.To.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "To" + ": " + strTo + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.CC.Count > 0)
+                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Bcc.Count > 0)
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+
+                                try
+                                {
+                                    if (strAtt.Length > 0)
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+
+                                strContent = strContent + "</font></div></div>";
+                                strContent = strContent + System.Text.Encoding.UTF8.GetString(bytes);
+                                strContent = strContent + "</FONT></SPAN></DIV><br>";
+
+                               
+
+                                objMailMessageTemp.HtmlBody = strContent;
+                                System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
+
+
+                                string strPdFileName = string.Empty;
+                                strPdFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+
+
+                                string strPdfPath = string.Empty;
+                                strPdfPath = folderPath + "\\" + strPdFileName + StringResources.GetString(1384);
+                                if (System.IO.File.Exists(strPdfPath) == true)
+                                {
+                                    strPdfPath = string.Empty;
+                                    strPdfPath = folderPath + "\\" + strPdFileName + "_" + messagecounter + StringResources.GetString(1384); 
+                                }
+                                try
+                                {
+                                    using (FileStream fileStream = File.Create(strPdfPath))
+                                    {
+                                        File.Create(strPdfPath).Close();
+                                    }
+                                }
+                                catch { }
+                                if (File.Exists(strPdfPath))
+                                    File.Delete(strPdfPath);
+                                else
+                                    strPdfPath = folderPath + "\\" + messagecounter + StringResources.GetString(1384);
+                                MailPrinter objPrinter = new MailPrinter();
+                                objPrinter.FormattingFlags = MessageFormattingFlags.None;
+                                objPrinter.Print(objMailMessageTemp, strPdfPath, default(PrintFormat));
+
+                                if (System.IO.File.Exists(strTargetPath))
+                                    System.IO.File.Delete(strTargetPath);
+                            }
+                            catch
+                            {
+                            }
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.DOC)
+                        {
+                            #region DOC
+
+                            string strMsgTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".msg";
+                            if (System.IO.File.Exists(strMsgTargetPath))
+                                System.IO.File.Delete(strMsgTargetPath);
+
+                            try
+                            {
+                                objMailMessageTemp.BodyEncoding = System.Text.Encoding.UTF8;
+                            }
+                            catch
+                            {
+                            }
+                            objMailMessageTemp.Save(strMsgTargetPath, SaveOptions.DefaultMsgUnicode);
+
+
+                            try
+                            {
+
+                                string strTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".htm";
+                                objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultHtml);
+
+                                if (System.IO.File.Exists(strMsgTargetPath))
+                                    System.IO.File.Delete(strMsgTargetPath);
+                                byte[] bytes = System.IO.File.ReadAllBytes(strTargetPath);
+
+                                MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
+
+                                string strAtt = string.Empty;
+                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
+                                {
+                                    string fileName = string.Empty;
+                                    if (attachment.LongFileName != null)
+                                        fileName = attachment.LongFileName.ToString();
+                                    else if (attachment.DisplayName != null)
+                                        fileName = attachment.DisplayName.ToString();
+                                    else if (attachment.FileName != null)
+                                        fileName = attachment.FileName.ToString();
+                                    string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
+                                    if (!Directory.Exists(strAttachmentFolder))
+                                        Directory.CreateDirectory(strAttachmentFolder);
+
+                                    fileName = Path.GetFileName(fileName);
+                                    string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
+                                    if (System.IO.File.Exists(strEmailAttachmentPath) == true)
+                                    {
+                                        string strFileName = messagecounter.ToString() + "_" + fileName;
+                                        fileName = strFileName;
+                                        strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
+                                    }
+                                    attachment.Save(strEmailAttachmentPath);
+
+
+                                    if (fileName.Length > 0)
+                                    {
+                                        strAtt = strAtt + fileName;
+                                        strAtt = strAtt + " | ";
+                                    }
+                                }
+
+
+                                string strContent = string.Empty;
+                                string strFnd = string.Empty;
+                                try
+                                {
+                                    strFnd = "Original Message";
+                                }
+                                catch
+                                {
+                                }
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+
+                                try
+                                {
+                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
+                                    else
+                                        if (objMailMessageTemp.Date.ToString().Length > 0)
+                                            strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMailMessageTemp.Date.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    string strFrm = objMailMessageTemp.From.ToString();
+                                    strFrm = strFrm.Replace("<", "&lt;");
+                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    if (objMailMessageTemp.From.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    string strTo = objMailMessageTemp.To.ToString();
+                                    strTo = strTo.Replace("<", "&lt;");
+                                    strTo = strTo.Replace(">", "&gt;");
+                                    if (objMailMessageTemp.To.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "To" + ": " + strTo + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.CC.Count > 0)
+                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Bcc.Count > 0)
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+
+                                try
+                                {
+                                    if (strAtt.Length > 0)
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+
+                                strContent = strContent + "</font></div></div>";
+                                strContent = strContent + System.Text.Encoding.UTF8.GetString(bytes);
+                                strContent = strContent + "</FONT></SPAN></DIV><br>";
+
+                                
+
+                                objMailMessageTemp.HtmlBody = strContent;
+                                System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
+
+
+                                string strDocFileName = string.Empty;
+                                strDocFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                string strDocPath = string.Empty;
+                                strDocPath = folderPath + "\\" + strDocFileName + ".doc";
+                                if (System.IO.File.Exists(strDocPath) == true)
+                                {
+                                    strDocPath = string.Empty;
+                                    strDocPath = folderPath + "\\" + strDocFileName + "_" + messagecounter + ".doc"; 
+                                }
+                                try
+                                {
+                                    using (FileStream fileStream = File.Create(strDocPath))
+                                    {
+                                        File.Create(strDocPath).Close();
+                                    }
+                                }
+                                catch { }
+                                if (File.Exists(strDocPath))
+                                    File.Delete(strDocPath);
+                                else
+                                    strDocPath = folderPath + "\\" + messagecounter + ".doc";
+
+                                int t = officeConverter.ConvertFile(strTargetPath, strDocPath, eDirection.HTML_to_DOC);
+                                
+                                if (System.IO.File.Exists(strTargetPath))
+                                    System.IO.File.Delete(strTargetPath);
+                            }
+                            catch
+                            {
+                            }
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.DOCX)
+                        {
+                            #region DOCX
+
+                            string strMsgTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".msg";
+                            if (System.IO.File.Exists(strMsgTargetPath))
+                                System.IO.File.Delete(strMsgTargetPath);
+
+                            try
+                            {
+                                objMailMessageTemp.BodyEncoding = System.Text.Encoding.UTF8;
+                            }
+                            catch
+                            {
+                            }
+                            objMailMessageTemp.Save(strMsgTargetPath, SaveOptions.DefaultMsgUnicode);
+
+
+                            try
+                            {
+
+                                string strTargetPath = folderPath + StringResources.GetString(895) + messagecounter + ".htm";
+                                objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultHtml);
+
+                                if (System.IO.File.Exists(strMsgTargetPath))
+                                    System.IO.File.Delete(strMsgTargetPath);
+                                byte[] bytes = System.IO.File.ReadAllBytes(strTargetPath);
+
+                                MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
+
+                                string strAtt = string.Empty;
+                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
+                                {
+                                    string fileName = string.Empty;
+                                    if (attachment.LongFileName != null)
+                                        fileName = attachment.LongFileName.ToString();
+                                    else if (attachment.DisplayName != null)
+                                        fileName = attachment.DisplayName.ToString();
+                                    else if (attachment.FileName != null)
+                                        fileName = attachment.FileName.ToString();
+                                    string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
+                                    if (!Directory.Exists(strAttachmentFolder))
+                                    {
+                                        DirectoryInfo di = Directory.CreateDirectory(strAttachmentFolder);
+                                    }
+
+                                    fileName = Path.GetFileName(fileName);
+                                    string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
+                                    if (System.IO.File.Exists(strEmailAttachmentPath) == true)
+                                    {
+                                        string strFileName = messagecounter.ToString() + "_" + fileName;
+                                        fileName = strFileName;
+                                        strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
+                                    }
+                                    attachment.Save(strEmailAttachmentPath);
+
+
+                                    if (fileName.Length > 0)
+                                    {
+                                        strAtt = strAtt + fileName;
+                                        strAtt = strAtt + " | ";
+                                    }
+                                }
+
+
+                                string strContent = string.Empty;
+                                string strFnd = string.Empty;
+                                try
+                                {
+                                    strFnd = "Original Message";
+                                }
+                                catch
+                                {
+                                }
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+
+                                try
+                                {
+                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
+                                    else
+                                        if (objMailMessageTemp.Date.ToString().Length > 0)
+                                            strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMailMessageTemp.Date.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    string strFrm = objMailMessageTemp.From.ToString();
+                                    strFrm = strFrm.Replace("<", "&lt;");
+                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    if (objMailMessageTemp.From.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.To.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "To" + ": " + objMailMessageTemp.To.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.CC.Count > 0)
+                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Bcc.Count > 0)
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+                                try
+                                {
+                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+
+                                try
+                                {
+                                    if (strAtt.Length > 0)
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                }
+                                catch
+                                {
+                                }
+
+
+                                strContent = strContent + "</font></div></div>";
+                                strContent = strContent + System.Text.Encoding.UTF8.GetString(bytes);
+                                strContent = strContent + "</FONT></SPAN></DIV><br>";
+
+                                
+
+                                objMailMessageTemp.HtmlBody = strContent;
+                                System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
+
+
+                                string strDocxFileName = string.Empty;
+                                strDocxFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                string strDocxPath = string.Empty;
+                                strDocxPath = folderPath + "\\" + strDocxFileName + ".docx";
+                                if (System.IO.File.Exists(strDocxPath) == true)
+                                {
+                                    strDocxPath = string.Empty;
+                                    strDocxPath = folderPath + "\\" + strDocxFileName + "_" + messagecounter + ".docx"; 
+                                }
+                                try
+                                {
+                                    using (FileStream fileStream = File.Create(strDocxPath))
+                                    {
+                                        File.Create(strDocxPath).Close();
+                                    }
+                                }
+                                catch { }
+                                if (File.Exists(strDocxPath))
+                                    File.Delete(strDocxPath);
+                                else
+                                    strDocxPath = folderPath + "\\" + messagecounter + ".docx";
+
+                                officeConverter.ConvertFile(strTargetPath, strDocxPath, eDirection.HTML_to_DOCX);
+                                
+                                if (System.IO.File.Exists(strTargetPath))
+                                    System.IO.File.Delete(strTargetPath);
+                            }
+                            catch
+                            {
+                            }
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.NSF)
+                        {
+                            #region NSF
+
+                            string strFromMail = string.Empty;
+                            string strTargetPath = string.Empty;
+                            strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                            strTargetPath = folderPath + "\\" + strFromMail + ".eml";
+                            if (System.IO.File.Exists(strTargetPath) == true)
+                            {
+                                strTargetPath = string.Empty;
+                                strTargetPath = folderPath + "\\" + strFromMail + "_" + messagecounter + ".eml";
+                            }
+                            try
+                            {
+                                using (FileStream fileStream = File.Create(strTargetPath))
+                                {
+                                    File.Create(strTargetPath).Close();
+                                }
+                            }
+                            catch { }
+                            if (File.Exists(strTargetPath))
+                                File.Delete(strTargetPath);
+                            else
+                                strTargetPath = folderPath + "\\" + messagecounter + ".eml";
+
+                            objMailMessageTemp.Save(strTargetPath, SaveOptions.DefaultEml);
+
+                            if (System.IO.File.Exists(strTargetPath))
+                            {
+                                try
+                                {
+                                    DateTime oMessageDate = objMailMessageTemp.Date;
+                                    folderNames.Add(strTargetPath);
+                                    messageDates.Add(oMessageDate);
+                                }
+                                catch
+                                {
+                                }
+                            }
+
+                            #endregion
+                        }
+                        else if (iSavingType == (int)_format.EXCHANGE)
+                        {
+                            #region EXCHANGE
+
+                            try
+                            {
+                                string strMessageUri = Client.AppendMessage(fdStorageInfo.Uri, objMailMessageTemp);
+                                try
+                                {
+                                    Client.SetReadFlag(strMessageUri, true);
+                                }
+                                catch
+                                {
+                                }
+                            }
+                            catch
+                            {
+                            }
+
+                            #endregion
+                        }
+                    }
+                    catch { }
+                    try
+                    {
+                        objMailMessage = objMStorageReader.ReadNextMessage();
+                    }
+                    catch
+                    {
+                        objMailMessage = objMStorageReader.ReadNextMessage();
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}

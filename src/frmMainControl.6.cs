@@ -1,0 +1,746 @@
+using Aspose.Email.Storage.Mbox;
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+using System.IO;
+using System.Threading;
+using SautinSoft;
+using Support;
+
+namespace QuadeRio
+{
+    public partial class frmMainControl : System.Windows.Forms.Form
+    {
+        /// <summary>
+        /// Converts every file in srcMboxFiles through Word, mirroring the source folder tree under
+        /// the output path. Per-file errors are swallowed, so one bad file never stops the run.
+        /// Only failures outside the loop reach the outer catch.
+        /// </summary>
+        private void ExtractMboxFoldersWithWord()
+        {
+            try
+            {
+                // initiating the Word converter
+                try
+                {
+                    officeConverter = new UseOffice();
+                    officeConverter.Serial = StringResources.GetString(1497);
+                }
+                catch { }
+
+                try
+                {
+                    // A return value of 4 ends the whole run before any file is read, so neither
+                    // the summary dialog nor the folder opening happens.
+                    int ret = officeConverter.InitWord();
+                    if (ret == 4)
+                    {
+                        string msg;
+                        msg = StringResources.GetString(1520);
+                        DialogResult d = TopMostMessageBox.Show(msg, strMessageBoxCaption);
+                        return;
+                    }
+                }
+                catch { }
+
+                // This length is used below to strip the source directory and its separator from
+                // each file path. For example, source "C:\Mail" (7 chars) and file
+                // "C:\Mail\Inbox\Work.mbox" give Substring(8) = "Inbox\Work.mbox". Every file path
+                // must start with strSourceDirectory. A shorter path throws and that file is
+                // skipped.
+                int laenge = strSourceDirectory.Length;
+
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        bool bMail = false;
+                        // A result of 1 routes the file to the MboxrdStorageReader branch. A
+                        // result of -1 resets reader state first. Any other value falls through to
+                        // the maildir reader.
+                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (iReset == -1) MboxrdReset();
+                        else if (iReset == 1)  bMail = true;
+
+                        // Cancellation is checked before any output is made for this file. The
+                        // break still leads to closing Word and showing the summary.
+                        if (cancelRequested) break;
+
+                        string strFolderName = string.Empty;
+                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (ind != -1)
+                        {
+                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
+                            string strCut = strFolderName;
+                            // Only the last 40 characters are kept for display, behind the prefix
+                            // from resource 247. A 50-character name loses its first 10.
+                            if (strCut.Length > 40)
+                            {
+                                strCut = strCut.Remove(0, strCut.Length - 40);
+                                strCut = StringResources.GetString(247) + strCut;
+                            }
+                            shortFileName = strCut;
+                            ind = strFolderName.ToString().LastIndexOf('.');
+                            if (ind != -1)
+                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                        }
+
+                        string strResultDir = string.Empty;
+                        string templ = string.Empty;
+                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (ind != -1)
+                        {
+                            templ = strSourceDirectory.ToString().Substring(ind + 1);
+                            // Only names longer than four characters are checked for the resource
+                            // 238 suffix, so a name made of the suffix alone is kept.
+                            if (templ.Length > 4)
+                            {
+                                string strt = templ.Substring(templ.Length - 4, 4);
+
+                                if (strt == StringResources.GetString(238)) templ = templ.Replace(StringResources.GetString(238), "");
+                            }
+
+                            strResultDir = templ;
+
+                            // A failed create is ignored here. The loop below calls
+                            // CreateDirectory on deeper paths, which also creates this level.
+                            try
+                            {
+                                strResultDir = outputPathBox.Text + '\\' + strResultDir;
+                                if (!Directory.Exists(strResultDir))
+                                {
+                                    DirectoryInfo dirInfo = Directory.CreateDirectory(strResultDir);
+                                }
+                            }
+                            catch { }
+                        }
+                        else
+                            strResultDir = outputPathBox.Text;
+
+                        // The relative path drives the folder tree. Each backslash-separated
+                        // segment becomes one output folder.
+                        string strTemp = srcMboxFiles[i].ToString().Substring(laenge + 1);
+
+                        if (strTemp.Length > 4)
+                        {
+                            string strt = strTemp.Substring(strTemp.Length - 4, 4);
+
+                            if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
+                        }
+
+                        // Here ind only decides whether the loop below runs at all: it runs when
+                        // either path contains a backslash.
+                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+
+                        strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
+
+                        // Each pass peels one leading segment off strTemp and appends it to
+                        // strResultDir. For "Inbox\Sub\Work" this creates Inbox, then Inbox\Sub.
+                        // The last segment becomes a folder only for mbox files, while maildir
+                        // input keeps its parent folder.
+                        while (ind != -1) // there were folders
+                        {
+                            ind = strTemp.IndexOf('\\');
+                            if (ind != -1)
+                            {
+                                string strMy = strTemp.Substring(0, ind);
+                                if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                {
+                                    strResultDir = strResultDir + '\\' + strMy;
+                                    DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                }
+                                else
+                                    strResultDir = strResultDir + '\\' + strMy;
+                                strTemp = strTemp.Remove(0, ind + 1);
+                            }
+                            else
+                            {
+                                string strMy = strTemp;
+                                if (bMail)
+                                {
+                                    if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                    {
+                                        strResultDir = strResultDir + '\\' + strMy;
+                                        DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                        break;
+                                    }
+                                    else
+                                        strResultDir = strResultDir + '\\' + strMy;
+                                }
+                                break;
+                            }
+                        }
+                        
+                        // The number 7 is the output mode handed to both readers. The sibling
+                        // methods differ mainly in this value (8, 4, 9).
+                        if (!bMail) ReadMaildirFolderStructure(i, 7, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        else
+                        {
+                            // The file is opened read-only, so the source mailbox is never
+                            // modified.
+                            FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader reader = new MboxrdStorageReader(stream, false);
+
+                            ReadFolderStructure(7, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
+
+                            reader.Dispose();
+                        }
+                    }
+                    catch
+                    { }
+                }
+                // closing the MS Word
+                try
+                {
+                    // Word is closed after the loop whether it ended normally or by cancel.
+                    officeConverter.CloseWord();
+                }
+                catch { }
+                string strMessage;
+
+                if (cancelRequested) strMessage = StringResources.GetString(268);
+                else
+                    strMessage = StringResources.GetString(307);
+                // The message shows the trimmed path, while the folder opened below uses the
+                // untrimmed box text.
+                strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                string strTest = outputPathBox.Text;
+                MboxrdReset();
+
+                // The dialogs are modal, so the result folder opens only after the user dismisses
+                // them.
+                DialogResult dr = TopMostMessageBox.Show(strMessage , strMessageBoxCaption);
+
+                if (blDemo)
+                {
+                    strMessage = StringResources.GetString(518);
+                    DialogResult drDemo = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                }
+
+                // The path is quoted so folders with spaces reach the started process as one
+                // argument.
+                if (Directory.Exists(strTest))
+                    Process.Start(StringResources.GetString(752), "\"" + strTest + "\"");
+            }
+            catch (Exception outEx)
+            {
+                DialogResult dr = MessageBox.Show(outEx.Message);
+            }
+        }
+
+        /// <summary>
+        /// Same flow as the mode 7 Word conversion, but it passes output mode 8 to the readers.
+        /// </summary>
+        private void ExtractMboxFoldersWithWordLevel8()
+        {
+            try
+            {
+                // initiating the Word converter
+                try
+                {
+                    officeConverter = new UseOffice();
+                    officeConverter.Serial = StringResources.GetString(1497);
+                }
+                catch { }
+
+                try
+                {
+                    // A return value of 4 ends the run before any file is read, with no summary
+                    // and no folder opened.
+                    int ret = officeConverter.InitWord();
+                    if (ret == 4)
+                    {
+                        string msg;
+                        msg = StringResources.GetString(1520);
+                        DialogResult d = TopMostMessageBox.Show(msg, strMessageBoxCaption);
+                        return;
+                    }
+                }
+                catch { }
+
+                // Each file path must start with strSourceDirectory, because this length plus one
+                // separator is cut off below.
+                int laenge = strSourceDirectory.Length;
+
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        bool bMail = false;
+                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (iReset == -1) MboxrdReset();
+                        else if (iReset == 1) bMail = true;
+
+
+                        // The break still goes on to close Word and show the summary.
+                        if (cancelRequested) break;
+
+                        string strFolderName = string.Empty;
+                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (ind != -1)
+                        {
+                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
+                            string strCut = strFolderName;
+                            if (strCut.Length > 40)
+                            {
+                                strCut = strCut.Remove(0, strCut.Length - 40);
+                                strCut = StringResources.GetString(247) + strCut;
+                            }
+                            shortFileName = strCut;
+                            ind = strFolderName.ToString().LastIndexOf('.');
+                            if (ind != -1)
+                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                        }
+
+                        string strResultDir = string.Empty;
+                        string templ = string.Empty;
+                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (ind != -1)
+                        {
+                            templ = strSourceDirectory.ToString().Substring(ind + 1);
+                            if (templ.Length > 4)
+                            {
+                                string strt = templ.Substring(templ.Length - 4, 4);
+
+                                if (strt == StringResources.GetString(238)) templ = templ.Replace(StringResources.GetString(238), "");
+                            }
+
+                            strResultDir = templ;
+
+                            try
+                            {
+                                strResultDir = outputPathBox.Text + '\\' + strResultDir;
+                                if (!Directory.Exists(strResultDir))
+                                {
+                                    DirectoryInfo dirInfo = Directory.CreateDirectory(strResultDir);
+                                }
+                            }
+                            catch { }
+                        }
+                        else
+                            strResultDir = outputPathBox.Text;
+
+                        // For example, source "C:\Mail" and file "C:\Mail\A\B.mbox" give
+                        // "A\B.mbox".
+                        string strTemp = srcMboxFiles[i].ToString().Substring(laenge + 1);
+
+                        if (strTemp.Length > 4)
+                        {
+                            string strt = strTemp.Substring(strTemp.Length - 4, 4);
+
+                            if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
+                        }
+
+                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+
+                        strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
+
+                        // Each leading segment becomes a folder. The final segment becomes one
+                        // only for mbox files.
+                        while (ind != -1) // there were folders
+                        {
+                            ind = strTemp.IndexOf('\\');
+                            if (ind != -1)
+                            {
+                                string strMy = strTemp.Substring(0, ind);
+                                if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                {
+                                    strResultDir = strResultDir + '\\' + strMy;
+                                    DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                }
+                                else
+                                    strResultDir = strResultDir + '\\' + strMy;
+                                strTemp = strTemp.Remove(0, ind + 1);
+                            }
+                            else
+                            {
+                                string strMy = strTemp;
+                                if (bMail)
+                                {
+                                    if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                    {
+                                        strResultDir = strResultDir + '\\' + strMy;
+                                        DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                        break;
+                                    }
+                                    else
+                                        strResultDir = strResultDir + '\\' + strMy;
+                                }
+                                break;
+                            }
+                        }
+
+                        // Output mode 8 is passed to both readers.
+                        if (!bMail) ReadMaildirFolderStructure(i, 8, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        else
+                        {
+                            FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader reader = new MboxrdStorageReader(stream, false);
+
+                            ReadFolderStructure(8, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
+
+                            reader.Dispose();
+                        }
+                    }
+                    catch
+                    { }
+                }
+                // closing the MS Word
+                try
+                {
+                    // Word is closed whether the loop ended normally or by cancel.
+                    officeConverter.CloseWord();
+                }
+                catch { }
+
+                string strMessage;
+
+                if (cancelRequested) strMessage = StringResources.GetString(268);
+                else
+                    strMessage = StringResources.GetString(307);
+                strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+
+                string strTest = outputPathBox.Text;
+                MboxrdReset();
+
+                DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+
+                if (blDemo)
+                {
+                    strMessage = StringResources.GetString(518);
+                    DialogResult drDemo = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                }
+
+                if (Directory.Exists(strTest))
+                    Process.Start(StringResources.GetString(752), "\"" + strTest + "\"");
+            }
+            catch (Exception outEx)
+            {
+                DialogResult dr = MessageBox.Show(outEx.Message);
+            }
+        }
+
+        /// <summary>
+        /// Plain output writes straight under the output root with mode 4. No Word session is
+        /// opened and no source folder tree is rebuilt here.
+        /// </summary>
+        private void ExtractMboxFoldersPlain()
+        {
+            try
+            {
+                int laenge = strSourceDirectory.Length;
+
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        bool bMail = false;
+                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (iReset == -1)
+                        { MboxrdReset(); }
+                        else if (iReset == 1) bMail = true;
+
+                        // Cancellation is checked before any output is made for this file.
+                        if (cancelRequested) break;
+
+                        string strFolderName = string.Empty;
+                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (ind != -1)
+                        {
+                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
+                            string strCut = strFolderName;
+                            if (strCut.Length > 40)
+                            {
+                                strCut = strCut.Remove(0, strCut.Length - 40);
+                                strCut = StringResources.GetString(247) + strCut;
+                            }
+                            shortFileName = strCut;
+                            ind = strFolderName.ToString().LastIndexOf('.');
+                            if (ind != -1)
+                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                        }
+
+                        // Every file writes into the same root folder. Any further layout is left
+                        // to the readers.
+                        string strResultDir = outputPathBox.Text;
+
+                        if (!bMail) ReadMaildirFolderStructure(i, 4, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        else
+                        {
+                            FileStream streamSrc = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader readerSrc = new MboxrdStorageReader(streamSrc, false);
+
+                            ReadFolderStructure(4, readerSrc, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                            readerSrc.Dispose();
+                        }
+                    }
+                    catch
+                    { }
+                }
+
+                // mboxWriter is a field that is not reset per file in this method, so it is
+                // disposed once after all files.
+                if (mboxWriter != null) mboxWriter.Dispose();
+
+                string strMessage;
+
+                if (cancelRequested) strMessage = StringResources.GetString(268);
+                else
+                    strMessage = StringResources.GetString(307);
+                strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+
+                string strTest = outputPathBox.Text;
+                MboxrdReset();
+                DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+
+                if (blDemo)
+                {
+                    strMessage = StringResources.GetString(518);
+                    TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                }    
+
+                if (Directory.Exists(strTest))
+                    Process.Start(StringResources.GetString(752), "\"" + strTest + "\"");
+            }
+            catch (Exception outEx)
+            {
+                DialogResult dr = MessageBox.Show(outEx.Message);
+            }
+        }
+
+        /// <summary>
+        /// Builds folder output with mode 9, stamps folder times, packs the output folder into
+        /// archivePath, and then deletes that folder.
+        /// </summary>
+        private void ExtractMboxFoldersToArchive()
+        {
+            try
+            {
+                // folderNames and messageDates are parallel lists, matched by index. They are
+                // cleared first so entries from an earlier run are not re-stamped.
+                folderNames.Clear();
+                messageDates.Clear();
+                int laenge = strSourceDirectory.Length;
+
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        bool bMail = false;
+                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (iReset == -1)
+                        {
+                            MboxrdReset();
+                        }
+                        else if (iReset == 1)
+                            bMail = true;
+
+                        // A cancel still leads to timestamping, archiving and deletion of whatever
+                        // was written so far.
+                        if (cancelRequested) break;
+
+                        string strFolderName = string.Empty;
+                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (ind != -1)
+                        {
+                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
+                            string strCut = strFolderName;
+                            if (strCut.Length > 40)
+                            {
+                                strCut = strCut.Remove(0, strCut.Length - 40);
+                                strCut = StringResources.GetString(247) + strCut;
+                            }
+                            shortFileName = strCut;
+                            ind = strFolderName.ToString().LastIndexOf('.');
+                            if (ind != -1)
+                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                        }
+
+                        string strResultDir = string.Empty;
+                        string templ = string.Empty;
+                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (ind != -1)
+                        {
+                            templ = strSourceDirectory.ToString().Substring(ind + 1);
+                            if (templ.Length > 4)
+                            {
+                                string strt = templ.Substring(templ.Length - 4, 4);
+
+                                if (strt == StringResources.GetString(238)) templ = templ.Replace(StringResources.GetString(238), "");
+                            }
+
+                            strResultDir = templ;
+
+                            try
+                            {
+                                strResultDir = outputPathBox.Text + '\\' + strResultDir;
+                                if (!Directory.Exists(strResultDir))
+                                {
+                                    DirectoryInfo dirInfo = Directory.CreateDirectory(strResultDir);
+                                }
+                            }
+                            catch { }
+                        }
+                        else
+                            strResultDir = outputPathBox.Text;
+
+                        // Each file path must start with strSourceDirectory. A shorter path throws
+                        // and only that file is skipped.
+                        string strTemp = srcMboxFiles[i].ToString().Substring(laenge + 1);
+
+                        if (strTemp.Length > 4)
+                        {
+                            string strt = strTemp.Substring(strTemp.Length - 4, 4);
+
+                            if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
+                        }
+
+                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+
+                        strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
+
+                        // Each leading segment becomes a folder under the output root. The last
+                        // becomes one only for mbox files.
+                        while (ind != -1) // there were folders
+                        {
+                            ind = strTemp.IndexOf('\\');
+                            if (ind != -1)
+                            {
+                                string strMy = strTemp.Substring(0, ind);
+                                if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                {
+                                    strResultDir = strResultDir + '\\' + strMy;
+                                    DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                }
+                                else
+                                    strResultDir = strResultDir + '\\' + strMy;
+                                strTemp = strTemp.Remove(0, ind + 1);
+                            }
+                            else
+                            {
+                                string strMy = strTemp;
+                                if (bMail)
+                                {
+                                    if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                    {
+                                        strResultDir = strResultDir + '\\' + strMy;
+                                        DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                        break;
+                                    }
+                                    else
+                                        strResultDir = strResultDir + '\\' + strMy;
+                                }
+                                break;
+                            }
+                        }
+                        
+                        // Output mode 9 is passed to both readers.
+                        if (!bMail) ReadMaildirFolderStructure(i, 9, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        else
+                        {
+                            FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader reader = new MboxrdStorageReader(stream, false);
+
+                            ReadFolderStructure(9, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
+
+                            reader.Dispose();
+                        }
+                    }
+                    catch
+                    {}
+                }
+
+                try
+                {
+                    Waiting(-1);
+                    // The thread blocks for a fixed ten seconds before the stamps are applied.
+                    Thread.Sleep(10000);
+                    // The times are set before the archive is written, so the archived entries can
+                    // carry them. One failure skips all remaining entries, because a single try
+                    // wraps the loop.
+                    for (int i = 0; i < folderNames.Count; i++)                    
+                        File.SetLastWriteTime(folderNames[i], messageDates[i]);
+
+                    folderNames.Clear();
+                    messageDates.Clear();
+                }
+                catch
+                {}
+
+                try
+                {
+                    string source = outputPathBox.Text;
+                    Waiting(-1);
+                    Chilkat.Tar tarObj = new Chilkat.Tar();
+                    // Without a successful unlock, no archive is written and the output folder is
+                    // left in place.
+                    bool bSuccess = tarObj.UnlockComponent(StringResources.GetString(1639));
+
+                    if (bSuccess == true)
+                    {
+                        tarObj.WriteFormat = StringResources.GetString(1692);
+
+                        // The archive root is the whole output folder.
+                        bSuccess = tarObj.AddDirRoot(source);
+
+                        if (bSuccess == true)
+                        {
+                            bSuccess = tarObj.WriteTarGz(archivePath);
+
+                            // The output folder is deleted recursively only after the archive was
+                            // written. On any earlier failure the uncompressed output remains.
+                            // archivePath must lie outside this folder, or the archive is deleted
+                            // with it.
+                            if (bSuccess == true)
+                            {
+                                Waiting(-2);
+                                Directory.Delete(source, true);
+                            }
+                        }
+                    }
+                }
+                catch
+                {}
+
+                string strMessage;
+
+                if (cancelRequested) strMessage = StringResources.GetString(268);
+                else
+                    strMessage = StringResources.GetString(307);
+                // The archive path is reported here, since the output folder may already be gone.
+                strMessage += StringResources.GetString(786) + archivePath;
+
+                string strDestination = string.Empty; // for open folder after operation
+                // This keeps the folder part of archivePath with its trailing backslash. For
+                // example, "D:\Out\mail.tar.gz" gives "D:\Out\". Without a backslash the
+                // destination stays empty and no folder is opened.
+                int inds = archivePath.LastIndexOf('\\');
+                if (inds != -1)
+                {
+                    strDestination = archivePath.Substring(0);
+                    strDestination = strDestination.Remove(inds + 1);
+                }
+                MboxrdReset();
+
+                DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+
+                if (blDemo)
+                {
+                    strMessage = StringResources.GetString(518);
+                    TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                }
+
+                if (Directory.Exists(strDestination))
+                    Process.Start(StringResources.GetString(752), "\"" + strDestination + "\"");
+            }
+            catch (Exception outEx)
+            {
+                MessageBox.Show(outEx.Message);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+
+namespace QuadeRio
+{
+    public partial class frmMainControl : System.Windows.Forms.Form
+    {
+        // Methods
+
+        #region Methods
+
+
+        private void ConvertMboxFiles()
+        {
+            try
+            {
+                int len = strSourceDirectory.Length;
+                int i = 0;
+                while (i < srcMboxFiles.Count)
+                {
+                    // Errors for one file are swallowed so the rest still convert; i++ sits
+                    // outside this try, so the loop always advances.
+                    try
+                    {
+                        bool blMaildir = false;
+                        var blType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (blType == -1)
+                        {
+                            Appenddbg();
+                        }
+                        else if (blType == 1) blMaildir = true;
+                        // Checked before any output folder is made for this file, so a cancelled
+                        // file leaves no empty folders; the final message then reads "Process
+                        // aborted".
+                        if (cancelRequested)
+                        {
+                            break;
+                        }
+                        string foldername = string.Empty;
+                        var pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (pos != -1) 
+                        {
+                            foldername = srcMboxFiles[i].ToString().Substring(pos + 1);
+                            string tmp_folderName = foldername;
+                            // Long names keep their last 40 characters behind "...", e.g. 50
+                            // characters become 43.
+                            if (tmp_folderName.Length > 40)
+                            {
+                                tmp_folderName = tmp_folderName.Remove(0, tmp_folderName.Length - 40);
+                                tmp_folderName = "..." + tmp_folderName;
+                            }
+                            shortFileName = tmp_folderName;
+                            pos = foldername.ToString().LastIndexOf('.');
+                            if (pos != -1) foldername = foldername.ToString().Substring(0, pos);
+                        }
+                        string strDestDirectory = string.Empty;
+                        string strTmpFolder = string.Empty;
+                        pos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (pos != -1)
+                        {
+                            strTmpFolder = strSourceDirectory.ToString().Substring(pos + 1);
+                            // Names of length 4 or less are left alone. Replace drops every ".sbd"
+                            // in the name, e.g. "Local Folders.sbd" becomes "Local Folders".
+                            if (strTmpFolder.Length > 4)
+                            {
+                                string tmpLastFourLetters = strTmpFolder.Substring(strTmpFolder.Length - 4, 4);
+                                if (tmpLastFourLetters == ".sbd") strTmpFolder = strTmpFolder.Replace(".sbd", "");
+                            }
+                            strDestDirectory = strTmpFolder;
+                            // If this folder can't be created the error is ignored, and later
+                            // folder creation under it may fail and skip the file.
+                            try
+                            {
+                                strDestDirectory = outputPathBox.Text + "\\" + strDestDirectory;
+                                if (!System.IO.Directory.Exists(strDestDirectory))
+                                {
+                                    System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        else
+                            strDestDirectory = outputPathBox.Text;
+
+                        // Assumes every listed file path begins with the source directory plus one
+                        // separator; a path that doesn't throws here, and the inner catch skips
+                        // that file.
+                        string folderpath = srcMboxFiles[i].ToString().Substring(len + 1);
+                        if (folderpath.Length > 4)
+                        {
+                            string tmp_folderpath = folderpath.Substring(folderpath.Length - 4, 4);
+                            if (tmp_folderpath == ".sbd")   folderpath = folderpath.Replace(".sbd", "");
+                        }
+                        pos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (pos == -1) pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        // Forward slashes are turned into backslashes so the loop below only has
+                        // to split on one separator.
+                        folderpath = folderpath.Replace("/", "\\");
+                        // Each leading segment of the relative path becomes a subfolder, e.g.
+                        // "a\b\Inbox" creates dest\a and dest\a\b and leaves "Inbox". The pos
+                        // computed just above only decides whether this loop runs.
+                        if (pos != -1)
+                            while (pos != -1)
+                            {
+                                pos = folderpath.IndexOf('\\');
+                                if (pos != -1)
+                                {
+                                    string tmp_folderpath = folderpath.Substring(0, pos);
+                                    if (!System.IO.Directory.Exists(strDestDirectory + '\\' + tmp_folderpath))
+                                    {
+                                        strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+                                        System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                    }
+                                    else
+                                        strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+                                    folderpath = folderpath.Remove(0, pos + 1);
+                                }
+                                else
+                                {
+                                    // The last segment becomes a folder of its own only when
+                                    // blMaildir is set; otherwise the file is written into its
+                                    // parent folder.
+                                    string tmp_folderpath = folderpath;
+                                    if (blMaildir)
+                                    {
+                                        if (!System.IO.Directory.Exists(strDestDirectory + '\\' + tmp_folderpath))
+                                        {
+                                            strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+                                            System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                            break;
+                                        }
+                                    }
+                                    if (!blMaildir)
+                                    {
+                                        break;
+                                    }
+                                    else
+                                        strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+
+                                    break;
+                                }
+                            }
+                        if (!blMaildir)
+                            ReadMaildirFolderStructure(i, 3, null, strDestDirectory, srcMboxFiles[i].ToString(),"");
+                        else
+                        {
+                            System.IO.FileStream srcStream = new System.IO.FileStream(srcMboxFiles[i].ToString(), System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                            Aspose.Email.Storage.Mbox.MboxrdStorageReader srcReader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(srcStream, false);
+                            ReadFolderStructure(3, srcReader, null, strDestDirectory, srcMboxFiles[i].ToString(),"");
+                            srcReader.Dispose();
+                        }
+                    }
+                    catch
+                    {
+                    }
+                    i++;
+                }
+
+                string str;
+
+                if (cancelRequested)
+                    str = "Process aborted" + Environment.NewLine;
+                else
+                    str = "Process completed" + Environment.NewLine + Environment.NewLine;
+                str+= "Export Folder : " + outputPathBox.Text.Trim();
+
+                string ExportFolder = outputPathBox.Text;
+                Appenddbg();
+                TopMostMessageBox.Show(str, strMessageBoxCaption);
+                if (blDemo)
+                {
+                    str = "This is demo version. it have limitation in converting messages";
+                    System.Windows.Forms.DialogResult dResult1 = TopMostMessageBox.Show(str, strMessageBoxCaption);
+                }
+
+                // Explorer is opened only when the output folder exists, even after an abort.
+                if (System.IO.Directory.Exists(ExportFolder))
+                {
+                    // Quoted so a path containing spaces reaches explorer as one argument.
+                    System.Diagnostics.Process.Start("explorer.exe", "\"" + ExportFolder + "\"");
+                }
+            }
+            catch(Exception ex)
+            {
+                System.Windows.Forms.DialogResult dResult1 = System.Windows.Forms.MessageBox.Show(ex.Message);
+            }
+        }
+
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,515 @@
+using System;
+using System.ComponentModel;
+using Aspose.Email.Clients.Exchange;
+using System.Drawing;
+using System.Data;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using Aspose.Email;
+using System.Threading;
+using Aspose.Email.Clients.Exchange.WebService;
+using System.Net.Mail;
+using Chilkat;
+using Support;
+using Attachment=Aspose.Email.Attachment;
+
+namespace QuadeRio
+{
+    public partial class frmMainControl : System.Windows.Forms.Form
+    {
+
+        #region ModeChanged
+        /// <summary>
+        /// Every mode change first restores the default layout, then the selected format adjusts
+        /// it; formatComboBox.SelectedIndex becomes exportMode.
+        /// </summary>
+        private void ModeChanged(object sender, EventArgs e)
+        {
+            // Clearing the box stops a path from the previous mode carrying over into the new one.
+            outputPathBox.Text = "";
+            folderLabel.Visible = true;
+            folderComboBox.Visible = true;
+            fileLabel.Visible = true;
+            outputPathBox.Visible = true;
+            browseButton2.Visible = true;
+
+            // The subject and date boxes stay hidden in every mode except 12, which uses them as
+            // the user ID and password.
+            subjectLabel.Visible = false;
+            subjectBox.Visible = false;
+            dateLabel.Visible = false;
+            dateBox.Visible = false;
+
+
+            exportMode = formatComboBox.SelectedIndex;
+
+            if (exportMode == 0)
+            {
+                // PST
+                folderComboBox.Enabled = false;
+                outputPathBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                outputSaveDialog.InitialDirectory = outputPathBox.Text;
+                // defaultExtension is what StartExport uses to choose between the PST branch and
+                // the folder branch.
+                defaultExtension = StringResources.GetString(161);
+
+                    var now = DateTime.Now.ToString(StringResources.GetString(174));
+                    var strNewFileName = StringResources.GetString(207) + now;
+                    outputSaveDialog.FileName = strNewFileName;
+
+                    // The dialog holds only the file name, but the text box holds the full desktop
+                    // path including the ".pst" extension.
+                    outputPathBox.Text = outputPathBox.Text + "\\" + strNewFileName + ".pst";
+                   
+            }
+            else if (exportMode == 12)
+            {
+                // Mode 12 has no output location, so the folder and path controls are hidden and
+                // the credential boxes are shown.
+                defaultExtension = StringResources.GetString(7206);
+
+                folderLabel.Visible = false;
+                folderComboBox.Visible = false;
+                fileLabel.Visible = false;
+                outputPathBox.Visible = false;
+                browseButton2.Visible = false;
+
+                subjectLabel.Visible = true;
+                subjectBox.Visible = true;
+                dateLabel.Visible = true;
+                dateBox.Visible = true;
+            }
+            else
+            {
+                // Modes 5 and 11 have no folder choice; every other folder-based mode enables it.
+                if (exportMode == 5 || exportMode == 11)
+                    folderComboBox.Enabled = false;
+                else
+                    folderComboBox.Enabled = true;
+
+                var now = DateTime.Now.ToString(StringResources.GetString(174));
+                string strDefaultDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                // The resource suffix plus a timestamp gives each run its own output folder name,
+                // so an earlier run is not overwritten.
+                strDefaultDir += StringResources.GetString(7339) + now;
+                outputPathBox.Text = strDefaultDir;
+
+                defaultExtension = StringResources.GetString(7206);
+            }
+        }
+        #endregion
+
+
+        #region GridCellClicked
+        private void GridCellClicked(object sender,
+            DataGridViewCellEventArgs e)
+        {
+        }
+        #endregion
+
+        #region StartPicking()
+
+        #region - Main Section ...
+        /// <summary>
+        /// One button both starts and stops a run; the caption "Stop" marks a run in progress.
+        /// </summary>
+        private void StartExport(object sender, EventArgs e)
+        {
+            try
+            {
+                if (runButton.Text == "Stop")
+                {
+                    // The worker is held while the question is open, so it does not go on
+                    // exporting while the user decides.
+                    if (workerThread != null)
+                        workerThread.Suspend();
+
+                    string msg = StringResources.GetString(7363);
+                    MessageBoxButtons buttons = MessageBoxButtons.YesNo;
+                    DialogResult result = MessageBox.Show(msg, this.strMessageBoxCaption, buttons, MessageBoxIcon.Question);
+                    if (result == System.Windows.Forms.DialogResult.Yes)
+                    {
+
+                        // This only sets the flag; the thread is not aborted here and is resumed
+                        // below either way.
+                        cancelRequested = true;
+
+                    }
+                    else
+                    {
+
+                        // Answering No clears any earlier request, so the run continues.
+                        cancelRequested = false;
+
+                    }
+
+                    if (workerThread != null)
+                        workerThread.Resume();
+
+                }
+                else
+                {
+                    // One progress step per source file. The maximum is set before the empty
+                    // check, so with zero files it becomes 0 and the method returns after the
+                    // warning.
+                    exportProgress.Maximum = srcMboxFiles.Count;
+
+                    if (srcMboxFiles.Count == 0)
+                    {
+                        string clickMsg = "Please select Source";
+                        System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
+                        DialogResult result1 = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                        return;
+                    }
+
+                    // Mode 12 runs on the BackgroundWorker rather than a new thread, and the
+                    // output box shows a timestamp instead of a path.
+                    if (exportMode == 12)
+                    {
+                        var now = DateTime.Now.ToString(StringResources.GetString(7557));
+                        outputPathBox.Text = now;
+
+                        // Credentials are locked so they cannot change while the sign-in runs.
+                        runButton.Enabled = false;
+                        subjectBox.Enabled = false;
+                        dateBox.Enabled = false;
+
+                        backgroundWorker.RunWorkerAsync();
+
+                    }
+                    else
+                    {
+                        if (outputPathBox.Text.Trim() != "")
+                        {
+                            if (defaultExtension == StringResources.GetString(7206))
+                            {
+                                // BrowseOutput has already created its folder, but the default
+                                // path from ModeChanged has not been created yet.
+                                if (!Directory.Exists(outputPathBox.Text))
+                                {
+                                    DirectoryInfo di = Directory.CreateDirectory(outputPathBox.Text);
+                                }
+                                // Modes 2 and 3 share one method, as do modes 6 and 7; each other
+                                // mode has its own.
+                                if (exportMode == 2 || exportMode == 3)
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode2));
+
+                                #region Extra Utilities checking
+                                else if (exportMode == 1)
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode1));
+                                else if (exportMode == 4)
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode5));
+                                else if (exportMode == 5)
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersPlain));
+                                else if (exportMode == 6 || exportMode == 7)
+                                    workerThread = new Thread(new ThreadStart(ConvertMboxFiles));
+                                #endregion
+
+                                else if (exportMode == 8)
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode6));
+                                else if (exportMode == 9)
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersWithWord));
+                                else if (exportMode == 10)
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersWithWordLevel8));
+                                else if (exportMode == 11)
+                                {
+                                    // Mode 11 needs two locations. With a chosen folder "C:\Out"
+                                    // and a timestamp T, archivePath becomes
+                                    // "C:\Out\T_Emails_to_PDF_Output", while the output box is
+                                    // extended by a resource suffix and that folder is created.
+                                    var now = DateTime.Now.ToString(StringResources.GetString(7602));
+                                    archivePath = outputPathBox.Text;
+                                    archivePath = archivePath + "\\" + now + "_Emails_to_PDF_Output";
+                                    outputPathBox.Text = outputPathBox.Text + StringResources.GetString(7632);
+                                    Directory.CreateDirectory(outputPathBox.Text);
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToArchive));
+                                }
+
+                                // The controls are locked only when a thread was created for the
+                                // selected mode.
+                                if (workerThread != null)
+                                {
+                                    runButton.Text = "Stop";
+                                    browseButton2.Enabled = false;
+                                    folderComboBox.Enabled = false;
+                                    formatComboBox.Enabled = false;
+                                }
+
+                                workerThread.Start();
+                            }
+                            else if (defaultExtension == StringResources.GetString(161))
+                            {
+                                workerThread = new Thread(new ThreadStart(ConvertMailboxesToPst));
+                                if (workerThread != null)
+                                {
+                                    runButton.Text = "Stop";
+                                    folderComboBox.Enabled = false;
+                                    formatComboBox.Enabled = false;
+                                }
+                                workerThread.Start();
+                            }
+                        }
+                        else
+                        {
+
+                            string clickMsg = "Please select Output";
+                            System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
+                            DialogResult result1 = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+
+                            return;
+                        }
+
+
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.DialogResult result1 = System.Windows.Forms.MessageBox.Show(ex.ToString());
+                
+            }
+        }
+        #endregion
+
+
+
+        #endregion
+
+
+        #region BrowseOutput
+        /// <summary>
+        /// Mode 0 picks a single PST file through the save dialog; every other mode picks a parent
+        /// folder and gets a timestamped subfolder inside it.
+        /// </summary>
+        private void BrowseOutput(object sender, EventArgs e)
+        {
+            string currentTime;
+            string strDefaultDir;
+
+            if (exportMode == 0)
+            {
+                currentTime = DateTime.Now.ToString(StringResources.GetString(174));
+                outputSaveDialog.FileName = StringResources.GetString(207) + currentTime;
+                if (outputSaveDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    outputPathBox.Text = outputSaveDialog.FileName;
+                    defaultExtension = StringResources.GetString(161);
+                }
+            }
+            else
+            {
+                // The path is cleared before the dialog opens, so cancelling leaves it empty and
+                // StartExport then asks for an output.
+                outputPathBox.Text = string.Empty;
+
+                //Get Output folder if All files selected ...
+                folderBrowserDialog.SelectedPath = string.Empty;
+                if (folderBrowserDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                {
+                    return;
+                }
+
+                currentTime = DateTime.Now.ToString(StringResources.GetString(174));
+                strDefaultDir = folderBrowserDialog.SelectedPath;
+                strDefaultDir += StringResources.GetString(7339) + currentTime;
+                // The subfolder is created now, at selection time, not when the run starts.
+                Directory.CreateDirectory(strDefaultDir);
+
+                outputPathBox.Text = strDefaultDir;
+                defaultExtension = StringResources.GetString(7206);
+            }
+
+        }
+        #endregion
+
+        #region Office365Option()
+
+        /// <summary>
+        /// Runs on the BackgroundWorker thread. subjectBox holds the user ID and dateBox the
+        /// password.
+        /// </summary>
+        public void Office365Option()
+        {
+            try
+            {
+
+                if ((subjectBox.Text.Trim() != string.Empty)
+                    && (dateBox.Text.Trim() != string.Empty))
+                {
+                    try
+                    {
+                        UpdateProgress(-1);
+
+                        // The domain is left empty; the user ID alone identifies the account.
+                        System.Net.NetworkCredential cred = new System.Net.NetworkCredential(subjectBox.Text, dateBox.Text, "");
+                        Client = EWSClient.GetEWSClient(
+                            StringResources.GetString(7722),
+                            cred);
+
+                        // Folder paths on this client are separated with '/'.
+                        Client.UseSlashAsFolderSeparator = true;
+                        mailboxInfo = Client.GetMailboxInfo(subjectBox.Text);
+                        
+                     
+
+                        if (Client == null)
+                        {
+                            string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
+                            System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
+                            DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            EndPickEmailing();
+                            return;
+                        }
+                    }
+                    catch
+                    {
+                        // A message appears only when no client was created. If the client exists
+                        // and a later call threw, the method still goes on to RunMailboxExport.
+                        if (Client == null)
+                        {
+                            string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
+                            System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
+                            DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            EndPickEmailing();
+                            return;
+                        }
+                    }
+
+                    RunMailboxExport();
+
+                }
+                else
+                {
+                    string clickMsg = "Please input connecting URL, User Id and User Password.";
+                    System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
+                    DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    EndPickEmailing();
+
+                }
+
+
+            }
+            catch (Exception)
+            {
+                // Any failure outside the inner block shows a generic resource message and ends
+                // the run.
+                string clickMsg = StringResources.GetString(7908);
+                System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
+                DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                EndPickEmailing();
+            }
+
+        }
+        #endregion
+
+        #region RunMailboxExport()
+        /// <summary>
+        /// Called from the worker thread, so it re-invokes itself on the UI thread before touching
+        /// controls. Invoke blocks the caller until that call returns.
+        /// </summary>
+        private void RunMailboxExport()
+        {
+            try
+            {
+                if (this.statusLabel.InvokeRequired == false)
+                {
+                    this.runButton.Enabled = true;
+
+                    var now = DateTime.Now;
+                    string strNewFileName;
+
+                    strNewFileName = now.ToString(StringResources.GetString(7557));
+                    outputPathBox.Text = strNewFileName;
+                    
+                    // The export runs on its own thread, so the BackgroundWorker can finish while
+                    // the export goes on.
+                    workerThread = new Thread(new ThreadStart(ExportMboxFiles));
+
+                    if (workerThread != null)
+                    {
+                        runButton.Text = "Stop";
+                        browseButton2.Enabled = false;
+                        subjectBox.Enabled = false;
+                        dateBox.Enabled = false;
+                    }
+
+                    workerThread.Start();
+
+                }
+                else
+                {
+                    InvokeDelegate d = new InvokeDelegate(RunMailboxExport);
+                    object returned = this.Invoke(d, new object[0]);
+                }
+            }
+            catch 
+            {
+
+                // Any failure while starting ends the run through EndPickEmailing.
+                EndPickEmailing();
+            }
+
+        }
+        #endregion
+
+
+
+        #region OnExportDoWork
+        /// <summary>
+        /// Exceptions are swallowed here; Office365Option reports its own failures.
+        /// </summary>
+        private void OnExportDoWork(object sender, DoWorkEventArgs e)
+        {
+            try
+            {
+                this.Office365Option();
+            }
+            catch { }
+        }
+        #endregion
+
+        public delegate void CloseDelagate();
+        private delegate void StepDelegate();
+        private delegate void ProgressDelegate(int Total);
+        private delegate void MaximumDelegate(int Total);
+        private delegate void TotalChangedDelegate(int Total);
+        private delegate void InvokeDelegate();
+    } // End of frmmainControl 
+
+    ///////////////////////////////////TopMostMessageBox class///////////////
+    public static class TopMostMessageBox
+    {
+        public static System.Windows.Forms.DialogResult Show(string message)
+        {
+            return Show(message, string.Empty, MessageBoxButtons.OK);
+        }
+
+        public static System.Windows.Forms.DialogResult Show(string message, string title)
+        {
+            return Show(message, title, MessageBoxButtons.OK);
+        }
+
+        /// <summary>
+        /// A tiny topmost form owns the message box, so the box opens above other windows. The form
+        /// is disposed once the box closes.
+        /// </summary>
+        public static System.Windows.Forms.DialogResult Show(string message, string title,
+            MessageBoxButtons buttons)
+        {
+            Form topmostForm = new Form();
+            topmostForm.Size = new Size(1, 1);
+            topmostForm.StartPosition = FormStartPosition.Manual;
+            System.Drawing.Rectangle rect = SystemInformation.VirtualScreen;
+            topmostForm.Location = new System.Drawing.Point(rect.Bottom + 10, rect.Right + 10);
+            topmostForm.Show();
+            var focused = topmostForm.Focus();
+            topmostForm.BringToFront();
+            topmostForm.TopMost = true;
+            System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(topmostForm, message, title, buttons);
+            topmostForm.Dispose();
+            return result;
+        }
+    }
+
+}
