@@ -11,17 +11,6 @@ namespace QuadeRio
 {
     public partial class frmMainControl : Form
     {
-        public string strMessageBoxCaption;
-        public bool blDemo = false;
-
-        private bool cancelRequested = false;
-        private string shortFileName = string.Empty;
-        public string strSourceDirectory = string.Empty;
-        private TextBox outputPathBox;
-        private SaveFileDialog outputSaveDialog;
-
-        public ArrayList srcMboxFiles;
-
         /// <summary>
         /// Builds one Unicode PST from every entry in srcMboxFiles, then reports the output path
         /// and opens its folder. It must run after srcMboxFiles and strSourceDirectory are filled.

@@ -19,12 +19,30 @@ using NReco.PdfGenerator;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
 using System.Drawing.Imaging;
-using SautinSoft.UseOffice;
+using static SautinSoft.UseOffice;
 using Support;
 
 
 namespace QuadeRio
 {
+    /// <summary>
+    /// The saving types of ReadFolderStructure.
+    /// </summary>
+    enum _format
+    {
+        PST = 0,
+        MSG = 1,
+        EML = 2,
+        MHTML = 3,
+        MBOX = 4,
+        PDF = 5,
+        TXT = 6,
+        DOC = 7,
+        DOCX = 8,
+        NSF = 9,
+        EXCHANGE = 11
+    }
+
     public partial class frmMainControl : Form
     {
         public void ReadFolderStructure(int iSavingType, MboxrdStorageReader objMStorageReader, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
@@ -84,7 +102,7 @@ namespace QuadeRio
 
                             string strFromMail = string.Empty;
                             string strTargetFile = string.Empty;
-                            strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                            strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                             strTargetFile = folderPath + "\\" + strFromMail + ".msg";
                             if (System.IO.File.Exists(strTargetFile)==true)
                             {
@@ -118,7 +136,7 @@ namespace QuadeRio
                             {
                                 string strTargetPath = string.Empty;
                                 string strFromMail = string.Empty;
-                                strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 strTargetPath = folderPath + "\\" + strFromMail + ".mht";
                                 if (System.IO.File.Exists(strTargetPath) == true)
                                 {
@@ -160,7 +178,7 @@ namespace QuadeRio
                                     string strTargetPath = string.Empty;
                                     string strTargetName = string.Empty;
                                     string strFromMail = string.Empty;
-                                    strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                    strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                     strTargetName = folderPath + "\\" + strFromMail + ".htm";
                                     if (System.IO.File.Exists(strTargetName) == true)
                                     {
@@ -298,7 +316,7 @@ namespace QuadeRio
 
                             string strFromMail = string.Empty;
                             string strTargetPath = string.Empty;
-                            strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                            strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                             strTargetPath = folderPath + "\\" +  strFromMail + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {
@@ -460,7 +478,7 @@ namespace QuadeRio
 
 
                                 string strPdfFileName = string.Empty;
-                                strPdfFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                strPdfFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 string strPdfPath = string.Empty;
                                 strPdfPath = folderPath + "\\" + strPdfFileName + ".pdf";
                                 if (System.IO.File.Exists(strPdfPath) == true)
@@ -738,7 +756,7 @@ namespace QuadeRio
 
 
                                 string strPdFileName = string.Empty;
-                                strPdFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                strPdFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
 
 
                                 string strPdfPath = string.Empty;
@@ -925,7 +943,7 @@ namespace QuadeRio
 
 
                                 string strDocFileName = string.Empty;
-                                strDocFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                strDocFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 string strDocPath = string.Empty;
                                 strDocPath = folderPath + "\\" + strDocFileName + ".doc";
                                 if (System.IO.File.Exists(strDocPath) == true)
@@ -1109,7 +1127,7 @@ namespace QuadeRio
 
 
                                 string strDocxFileName = string.Empty;
-                                strDocxFileName = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                                strDocxFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 string strDocxPath = string.Empty;
                                 strDocxPath = folderPath + "\\" + strDocxFileName + ".docx";
                                 if (System.IO.File.Exists(strDocxPath) == true)
@@ -1147,7 +1165,7 @@ namespace QuadeRio
 
                             string strFromMail = string.Empty;
                             string strTargetPath = string.Empty;
-                            strFromMail = getFileName(objMapiMessage, objMailMessageTemp, messagecounter);
+                            strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                             strTargetPath = folderPath + "\\" + strFromMail + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {

@@ -1,7 +1,7 @@
 namespace QuadeRio
 {
     using NReco.PdfGenerator;
-    using SautinSoft.UseOffice;
+    using static SautinSoft.UseOffice;
     using System;
     using System.IO;
     using System.Text;
@@ -85,7 +85,7 @@ namespace QuadeRio
                         // create fails, for example because of a bad character or a path that is
                         // too long, fall back to num alone. For num 17 that gives folderPath,
                         // resource 220, "17" and the extension.
-                        strNmFormat = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                        strNmFormat = parseMorePath(maMesReceive, maMess, num, strTreePath);
                         fileNmNew = folderPath + Support.StringResources.GetString(220) + strNmFormat + Support.StringResources.GetString(877);
                         if (File.Exists(fileNmNew))
                         {
@@ -111,7 +111,7 @@ namespace QuadeRio
                             string strNm_New = string.Empty;
                             string fileNm_New = string.Empty;
                             FileStream fsMhtNew;
-                            strNm_New = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                            strNm_New = parseMorePath(maMesReceive, maMess, num, strTreePath);
                             fileNm_New = folderPath + Support.StringResources.GetString(220) + strNm_New + Support.StringResources.GetString(886);
                             if (File.Exists(fileNm_New))
                             {
@@ -139,7 +139,7 @@ namespace QuadeRio
                                 string strNm_New = string.Empty;
                                 string fileNm_New = string.Empty;
                                 FileStream fsHtmlNew;
-                                strNm_New = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                                strNm_New = parseMorePath(maMesReceive, maMess, num, strTreePath);
                                 fileNm_New = folderPath + Support.StringResources.GetString(220) + strNm_New + Support.StringResources.GetString(904);
                                 if (File.Exists(fileNm_New))
                                 {
@@ -223,7 +223,7 @@ namespace QuadeRio
                         string strsMHTNew = string.Empty;
                         string fileNmNewMHT = string.Empty;
                         FileStream fsMhtNew;
-                        strsMHTNew = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                        strsMHTNew = parseMorePath(maMesReceive, maMess, num, strTreePath);
                         fileNmNewMHT = folderPath + Support.StringResources.GetString(220) + strsMHTNew + Support.StringResources.GetString(1320);
                         if (File.Exists(fileNmNewMHT))
                         {
@@ -306,7 +306,7 @@ namespace QuadeRio
                             string strsMHTNew2 = string.Empty;
                             string fileNmNewMHT2 = string.Empty;
                             FileStream fsMhtNew;
-                            strsMHTNew2 = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                            strsMHTNew2 = parseMorePath(maMesReceive, maMess, num, strTreePath);
                             fileNmNewMHT2 = folderPath + Support.StringResources.GetString(220) + strsMHTNew2 + Support.StringResources.GetString(1332);
                             if (File.Exists(fileNmNewMHT2))
                             {
@@ -481,7 +481,7 @@ namespace QuadeRio
                             string strNm_All = string.Empty;
                             string fileNm_Alr = string.Empty;
                             FileStream fsDat;
-                            strNm_All = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                            strNm_All = parseMorePath(maMesReceive, maMess, num, strTreePath);
                             fileNm_Alr = folderPath + Support.StringResources.GetString(220) + strNm_All + Support.StringResources.GetString(1384);
                             if (File.Exists(fileNm_Alr))
                             {
@@ -580,7 +580,7 @@ namespace QuadeRio
                             string strNmDoc = string.Empty;
                             string strDocFile = string.Empty;
                             FileStream fs7;
-                            strNmDoc = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                            strNmDoc = parseMorePath(maMesReceive, maMess, num, strTreePath);
                             strDocFile = folderPath + Support.StringResources.GetString(220) + strNmDoc + Support.StringResources.GetString(1393);
                             if (File.Exists(strDocFile))
                             {
@@ -670,7 +670,7 @@ namespace QuadeRio
                             string strNmFolder = string.Empty;
                             string strAttchmnt = string.Empty;
                             FileStream fs8;
-                            strNmFolder = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                            strNmFolder = parseMorePath(maMesReceive, maMess, num, strTreePath);
                             strAttchmnt = folderPath + Support.StringResources.GetString(220) + strNmFolder + Support.StringResources.GetString(1402);
                             if (File.Exists(strAttchmnt))
                             {
@@ -692,7 +692,7 @@ namespace QuadeRio
                         string fileNameFull = string.Empty;
                         string fileNm_All = string.Empty;
                         FileStream fsDat;
-                        fileNameFull = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
+                        fileNameFull = parseMorePath(maMesReceive, maMess, num, strTreePath);
                         fileNm_All = folderPath + Support.StringResources.GetString(220) + fileNameFull + Support.StringResources.GetString(1320);
                         if (File.Exists(fileNm_All))
                         {

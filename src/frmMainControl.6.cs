@@ -59,7 +59,7 @@ namespace QuadeRio
                         // result of -1 resets reader state first. Any other value falls through to
                         // the maildir reader.
                         int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if (iReset == -1) MboxrdReset();
+                        if (iReset == -1) RestoreControls();
                         else if (iReset == 1)  bMail = true;
 
                         // Cancellation is checked before any output is made for this file. The
@@ -206,7 +206,7 @@ namespace QuadeRio
                 // untrimmed box text.
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
                 string strTest = outputPathBox.Text;
-                MboxrdReset();
+                RestoreControls();
 
                 // The dialogs are modal, so the result folder opens only after the user dismisses
                 // them.
@@ -269,7 +269,7 @@ namespace QuadeRio
                     {
                         bool bMail = false;
                         int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if (iReset == -1) MboxrdReset();
+                        if (iReset == -1) RestoreControls();
                         else if (iReset == 1) bMail = true;
 
 
@@ -403,7 +403,7 @@ namespace QuadeRio
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
 
                 string strTest = outputPathBox.Text;
-                MboxrdReset();
+                RestoreControls();
 
                 DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 
@@ -439,7 +439,7 @@ namespace QuadeRio
                         bool bMail = false;
                         int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
                         if (iReset == -1)
-                        { MboxrdReset(); }
+                        { RestoreControls(); }
                         else if (iReset == 1) bMail = true;
 
                         // Cancellation is checked before any output is made for this file.
@@ -492,7 +492,7 @@ namespace QuadeRio
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
 
                 string strTest = outputPathBox.Text;
-                MboxrdReset();
+                RestoreControls();
                 DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 
                 if (blDemo)
@@ -532,7 +532,7 @@ namespace QuadeRio
                         int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
                         if (iReset == -1)
                         {
-                            MboxrdReset();
+                            RestoreControls();
                         }
                         else if (iReset == 1)
                             bMail = true;
@@ -723,7 +723,7 @@ namespace QuadeRio
                     strDestination = archivePath.Substring(0);
                     strDestination = strDestination.Remove(inds + 1);
                 }
-                MboxrdReset();
+                RestoreControls();
 
                 DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 

@@ -26,7 +26,7 @@ namespace QuadeRio
                         var blType = CheckMboxFile(srcMboxFiles[i].ToString());
                         if (blType == -1)
                         {
-                            Appenddbg();
+                            RestoreControls();
                         }
                         else if (blType == 1) blMaildir = true;
                         // Checked before any output folder is made for this file, so a cancelled
@@ -167,7 +167,7 @@ namespace QuadeRio
                 str+= "Export Folder : " + outputPathBox.Text.Trim();
 
                 string ExportFolder = outputPathBox.Text;
-                Appenddbg();
+                RestoreControls();
                 TopMostMessageBox.Show(str, strMessageBoxCaption);
                 if (blDemo)
                 {

@@ -358,7 +358,7 @@ namespace QuadeRio
                             string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
                             System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
                             DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
-                            EndPickEmailing();
+                            RestoreControls();
                             return;
                         }
                     }
@@ -371,7 +371,7 @@ namespace QuadeRio
                             string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
                             System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
                             DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
-                            EndPickEmailing();
+                            RestoreControls();
                             return;
                         }
                     }
@@ -384,7 +384,7 @@ namespace QuadeRio
                     string clickMsg = "Please input connecting URL, User Id and User Password.";
                     System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
                     DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
-                    EndPickEmailing();
+                    RestoreControls();
 
                 }
 
@@ -397,7 +397,7 @@ namespace QuadeRio
                 string clickMsg = StringResources.GetString(7908);
                 System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
                 DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
-                EndPickEmailing();
+                RestoreControls();
             }
 
         }
@@ -446,8 +446,8 @@ namespace QuadeRio
             catch 
             {
 
-                // Any failure while starting ends the run through EndPickEmailing.
-                EndPickEmailing();
+                // Any failure while starting ends the run through RestoreControls.
+                RestoreControls();
             }
 
         }
@@ -466,6 +466,105 @@ namespace QuadeRio
                 this.Office365Option();
             }
             catch { }
+        }
+        #endregion
+
+        #region NamingChanged
+        private void NamingChanged(object sender, EventArgs e)
+        {
+            OutputMode = folderComboBox.SelectedIndex;
+        }
+        #endregion
+
+        #region Progress and end of run
+        /// <summary>
+        /// Moves the progress bar to file num; -1 shows it busy with no count. Like the methods
+        /// below, it is called from the worker thread and runs on the UI thread.
+        /// </summary>
+        private void UpdateProgress(int num)
+        {
+            if (exportProgress.InvokeRequired)
+            {
+                this.Invoke(new ProgressDelegate(UpdateProgress), new object[] { num });
+                return;
+            }
+            if (num == -1)
+                exportProgress.Style = ProgressBarStyle.Marquee;
+            else
+            {
+                exportProgress.Style = ProgressBarStyle.Blocks;
+                exportProgress.Value = num;
+            }
+        }
+
+        /// <summary>
+        /// Shows the current file and how many of its messages have been read.
+        /// </summary>
+        private void changeCaption(int count)
+        {
+            if (statusLabel.InvokeRequired)
+            {
+                this.Invoke(new TotalChangedDelegate(changeCaption), new object[] { count });
+                return;
+            }
+            statusLabel.Text = shortFileName + " : " + count;
+        }
+
+        /// <summary>
+        /// Shows the bar busy: -1 while the archive is stamped and written, -2 while the output
+        /// folder is deleted.
+        /// </summary>
+        private void Waiting(int state)
+        {
+            if (exportProgress.InvokeRequired)
+            {
+                this.Invoke(new MaximumDelegate(Waiting), new object[] { state });
+                return;
+            }
+            exportProgress.Style = ProgressBarStyle.Marquee;
+            statusLabel.Text = state == -2 ? "Deleting the output folder..." : "Please wait...";
+        }
+
+        /// <summary>
+        /// Gives back the controls that StartExport and RunMailboxExport locked. cancelRequested
+        /// is left as it is.
+        /// </summary>
+        private void RestoreControls()
+        {
+            if (runButton.InvokeRequired)
+            {
+                this.Invoke(new InvokeDelegate(RestoreControls));
+                return;
+            }
+            runButton.Text = "Convert";
+            runButton.Enabled = true;
+            browseButton2.Enabled = true;
+            formatComboBox.Enabled = true;
+            // As ModeChanged leaves it: modes 0, 5 and 11 have no folder choice.
+            folderComboBox.Enabled = !(exportMode == 0 || exportMode == 5 || exportMode == 11);
+            subjectBox.Enabled = true;
+            dateBox.Enabled = true;
+            exportProgress.Style = ProgressBarStyle.Blocks;
+            exportProgress.Value = 0;
+        }
+
+        private void CloseForm()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new CloseDelagate(CloseForm));
+                return;
+            }
+            this.Close();
+        }
+
+        /// <summary>
+        /// Closing the window asks a running export to stop.
+        /// </summary>
+        private void frmMainControl_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (workerThread != null && workerThread.IsAlive)
+                cancelRequested = true;
         }
         #endregion
 

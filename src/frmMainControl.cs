@@ -46,7 +46,7 @@ namespace QuadeRio
         private Thread workerThread = null;
         string shortFileName;
         /// <summary>
-        /// Selects the file-name layout in BuildFileName, from 0 to 9.
+        /// Selects the file-name layout in parseMorePath, from 0 to 10.
         /// </summary>
         int OutputMode;
         int exportMode;
@@ -182,7 +182,7 @@ namespace QuadeRio
         private void OnFormLoad(object sender, EventArgs e)
         {
             bool blExport = PrepareForm();
-            UnlockAllControls();
+            RestoreControls();
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace QuadeRio
                 demoButton.Visible = true;
                 logoPicture.Enabled = false;
             }
-            // Mode 0 puts the subject first, then the date, in BuildFileName.
+            // Mode 0 keeps the source file's name, in parseMorePath.
             OutputMode = 0;
 
             //set the format defaults
