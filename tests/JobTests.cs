@@ -7,7 +7,6 @@ using System.Net;
 using System.Reflection;
 using Aspose.Email;
 using Aspose.Email.Clients.Exchange.WebService;
-using Aspose.Email.Storage.Pst;
 using Xunit;
 
 namespace QuadeRio.Tests
@@ -45,15 +44,12 @@ namespace QuadeRio.Tests
         {
             using (Mail mail = new Mail())
             {
-                string pstPath = Path.Combine(mail.Output, "mail.pst");
-                PersonalStorage store = PersonalStorage.Create(pstPath, FileFormatVersion.Unicode);
-                FolderInfo inbox = store.CreatePredefinedFolder("Inbox", StandardIpmFolder.IpmSubtree);
+                string listing = mail.Pst(inbox =>
+                {
+                    mail.ReadMbox(0, mail.Mbox(2), inbox);
+                    mail.Form.ReadMaildirFolderStructure(0, 0, inbox, "", mail.Eml(), "");
+                });
 
-                mail.ReadMbox(0, mail.Mbox(2), inbox);
-                mail.Form.ReadMaildirFolderStructure(0, 0, inbox, "", mail.Eml(), "");
-                store.Dispose();
-
-                string listing = File.ReadAllText(pstPath);
                 Assert.Contains("/Inbox\n  Message 1 | Sender 1 <sender1@example.com>", listing);
                 Assert.Contains("  Message 2 | ", listing);
                 Assert.Contains("  Message 7 | ", listing);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using Aspose.Email.Storage.Mbox;
+using Aspose.Email.Storage.Pst;
 using QuadeRio;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -71,7 +72,19 @@ namespace QuadeRio.Tests
         public void ReadMbox(int savingType, string mboxPath, object folder = null, string treePath = "C:\\mail\\Inbox")
         {
             using (MboxrdStorageReader reader = new MboxrdStorageReader(File.OpenRead(mboxPath), false))
-                Form.ReadFolderStructure(savingType, reader, (Aspose.Email.Storage.Pst.FolderInfo)folder, Output, treePath, "");
+                Form.ReadFolderStructure(savingType, reader, (FolderInfo)folder, Output, treePath, "");
+        }
+
+        /// <summary>
+        /// Runs read on the Inbox of a new store and gives back the store's listing.
+        /// </summary>
+        public string Pst(Action<FolderInfo> read)
+        {
+            string path = Path.Combine(Output, "mail.pst");
+            PersonalStorage store = PersonalStorage.Create(path, FileFormatVersion.Unicode);
+            read(store.CreatePredefinedFolder("Inbox", StandardIpmFolder.IpmSubtree));
+            store.Dispose();
+            return File.ReadAllText(path);
         }
 
         public void Dispose()

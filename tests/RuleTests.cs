@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Aspose.Email.Storage.Pst;
 using Xunit;
 
 namespace QuadeRio.Tests
@@ -16,14 +15,11 @@ namespace QuadeRio.Tests
         {
             using (Mail mail = new Mail())
             {
-                string pstPath = Path.Combine(mail.Output, "mail.pst");
-                PersonalStorage store = PersonalStorage.Create(pstPath, FileFormatVersion.Unicode);
                 mail.Form.blDemo = true;
 
-                mail.ReadMbox(0, mail.Mbox(30), store.CreatePredefinedFolder("Inbox", StandardIpmFolder.IpmSubtree));
-                store.Dispose();
+                string listing = mail.Pst(inbox => mail.ReadMbox(0, mail.Mbox(30), inbox));
 
-                Assert.Equal(25, File.ReadAllLines(pstPath).Count(l => l.StartsWith("  Message ")));
+                Assert.Equal(25, listing.Split('\n').Count(l => l.StartsWith("  Message ")));
             }
         }
 
