@@ -56,7 +56,7 @@ namespace QuadeRio
                     {
                         bool bMail = false;
                         // A result of 1 routes the file to the MboxrdStorageReader branch. A
-                        // result of -1 resets reader state first. Any other value falls through to
+                        // result of -1 restores the controls first. Any other value falls through to
                         // the maildir reader.
                         int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
                         if (iReset == -1) RestoreControls();
