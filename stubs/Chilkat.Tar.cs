@@ -39,7 +39,7 @@ namespace Chilkat
             using (GZipOutputStream gzip = new GZipOutputStream(File.Create(tarGzPath)))
             using (TarArchive archive = TarArchive.CreateOutputTarArchive(gzip, Encoding.UTF8))
             {
-                archive.RootPath = Path.GetDirectoryName(root).Replace('\\', '/');
+                archive.RootPath = Path.GetDirectoryName(root);
                 archive.WriteEntry(TarEntry.CreateEntryFromFile(root), true);
             }
             return true;
