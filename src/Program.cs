@@ -31,7 +31,7 @@ namespace QuadeRio
                 if (mailMessage.Subject.ToString().Length > 0)
                 {
                     finalSubjectReference = mailMessage.Subject.ToString();
-                    string dummyValue = finalSubjectReference.Trim();
+                    finalSubjectReference = finalSubjectReference.Trim();
                     finalSubjectReference = finalSubjectReference.Replace(':', '_');
                     finalSubjectReference = finalSubjectReference.Replace('*', '_');
                     finalSubjectReference = finalSubjectReference.Replace('?', '_');
@@ -54,7 +54,7 @@ namespace QuadeRio
                 if (mailMessage.From.ToString().Length > 0)
                 {
                     finalFromReference = mailMessage.From.ToString();
-                    string dummyValue = finalFromReference.Trim();
+                    finalFromReference = finalFromReference.Trim();
                     finalFromReference = finalFromReference.Replace(':', '_');
                     finalFromReference = finalFromReference.Replace('*', '_');
                     finalFromReference = finalFromReference.Replace('?', '_');

@@ -26,10 +26,11 @@ namespace QuadeRio
                 // Used to cut the source directory and its separator off each file path. Example:
                 // "C:\Mail" (7 chars) and "C:\Mail\Work\inbox" give "Work\inbox".
                 int num = strSourceDirectory.Length;
+                int nSkipped = 0;
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
-                    // Each file has its own try, so a failing file is skipped and the loop goes
-                    // on.
+                    // Each file has its own try, so a failing file is skipped, counted for the
+                    // summary, and the loop goes on.
                     try
                     {
                         bool bMBoxFile = false;
@@ -59,11 +60,11 @@ namespace QuadeRio
                         if (nn != -1)
                         {
                             subFolderName = strSourceDirectory.ToString().Substring(nn + 1);
-                            if (subFolderName.Length > 4)
+                            if (subFolderName.Length > 5)
                             {
-                                string thisChar = subFolderName.Substring(subFolderName.Length - 4, 4);
+                                string thisChar = subFolderName.Substring(subFolderName.Length - 5, 5);
                                 if (thisChar == ".mbox")
-                                    subFolderName = subFolderName.Replace(".mbox", "");
+                                    subFolderName = subFolderName.Remove(subFolderName.Length - 5);
                             }
                             // If this fails, the file's folders go directly under the IPM subtree
                             // instead of a folder named after the source directory.
@@ -82,11 +83,11 @@ namespace QuadeRio
 
                         string strMboxFileName = string.Empty;
                         strMboxFileName = srcMboxFiles[i].ToString().Substring(num + 1);
-                        if (strMboxFileName.Length > 4)
+                        if (strMboxFileName.Length > 5)
                         {
-                            string thisChar = strMboxFileName.Substring(strMboxFileName.Length - 4, 4);
+                            string thisChar = strMboxFileName.Substring(strMboxFileName.Length - 5, 5);
                             if (thisChar == ".mbox")
-                                strMboxFileName = strMboxFileName.Replace(".mbox", "");
+                                strMboxFileName = strMboxFileName.Remove(strMboxFileName.Length - 5);
                         }
 
                         // If the source directory has no backslash, the file path's own backslash
@@ -157,7 +158,7 @@ namespace QuadeRio
                             ReadMaildirFolderStructure(i, 0, root, "", srcMboxFiles[i].ToString(), "");
                         }
                     }
-                    catch { }
+                    catch { nSkipped++; }
                 }
 
                 // The store is closed before the result is reported and its folder is opened.
@@ -170,6 +171,7 @@ namespace QuadeRio
                     strMsg = "Conversion is done.\r\nData is saved at ";
 
                 strMsg += " " + outputPathBox.Text.Trim();
+                strMsg += SkippedFilesNote(nSkipped);
 
                 string strFilePath = string.Empty;
                 // Keeps the directory part of the output path, including the trailing backslash.

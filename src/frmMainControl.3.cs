@@ -237,7 +237,7 @@ namespace QuadeRio
 
                                     try
                                     {
-                                        if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                        if (objMapiMessage.DeliveryTime != DateTime.MinValue)
                                             strAtts = strAtts + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
                                         else
                                             if (objMailMessageTemp.Date.ToString().Length > 0)
@@ -271,7 +271,7 @@ namespace QuadeRio
                                     try
                                     {
                                         if (objMailMessageTemp.CC.Count > 0)
-                                            strAtts = strAtts + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                            strAtts = strAtts + "<b>" + "Cc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.CC.ToString()) + "<br/></b>";
                                     }
                                     catch
                                     {
@@ -279,7 +279,7 @@ namespace QuadeRio
                                     try
                                     {
                                         if (objMailMessageTemp.Bcc.Count > 0)
-                                            strAtts = strAtts + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                            strAtts = strAtts + "<b>" + "Bcc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Bcc.ToString()) + "<br/></b>";
                                     }
                                     catch
                                     {
@@ -287,14 +287,14 @@ namespace QuadeRio
                                     try
                                     {
                                         if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                            strAtts = strAtts + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                            strAtts = strAtts + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
                                     }
                                     catch
                                     {
                                     }
 
                                     if (strAtt.Length > 0)
-                                        strAtts = strAtts + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                        strAtts = strAtts + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
 
                                     strAtts = strAtts + "</font></div></div>";
                                     strAtts = strAtts + System.Text.Encoding.UTF8.GetString(bytes);
@@ -410,7 +410,7 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                    if (objMapiMessage.DeliveryTime != DateTime.MinValue)
                                         strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
                                     else
                                         if (objMailMessageTemp.Date.ToString().Length > 0)
@@ -444,7 +444,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.CC.Count > 0)
-                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Cc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.CC.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -452,7 +452,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Bcc.Count > 0)
-                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Bcc.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -460,14 +460,14 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
                                 }
 
                                 if (strAtt.Length > 0)
-                                    strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                    strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
 
 
                                 strContent = strContent + "</font></div></div>";
@@ -555,6 +555,11 @@ namespace QuadeRio
                                         if (fileName != null)
                                         {
                                             fileName = Path.GetFileName(fileName);
+                                            // A name already taken in folderPath gets the message
+                                            // number as a prefix, so no file there is overwritten
+                                            // and then deleted below.
+                                            if (System.IO.File.Exists(folderPath + '\\' + fileName))
+                                                fileName = messagecounter + "_" + fileName;
                                             attachment.Save(folderPath + '\\' + fileName);
 
                                             string strTempPath_Attachmnet = folderPath + '\\' + fileName;
@@ -657,7 +662,8 @@ namespace QuadeRio
                                         fileName = strFileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
-                                    attachment.Save(strEmailAttachmentPath);
+                                    if (fileName.Length > 0)
+                                        attachment.Save(strEmailAttachmentPath);
 
                                     if (fileName.Length > 0)
                                     {
@@ -680,7 +686,7 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                    if (objMapiMessage.DeliveryTime != DateTime.MinValue)
                                         strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
                                     else
                                         if (objMailMessageTemp.Date.ToString().Length > 0)
@@ -714,7 +720,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.CC.Count > 0)
-                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Cc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.CC.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -722,7 +728,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Bcc.Count > 0)
-                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Bcc.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -730,7 +736,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -739,7 +745,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -843,7 +849,8 @@ namespace QuadeRio
                                         fileName = strFileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
-                                    attachment.Save(strEmailAttachmentPath);
+                                    if (fileName.Length > 0)
+                                        attachment.Save(strEmailAttachmentPath);
 
 
                                     if (fileName.Length > 0)
@@ -867,7 +874,7 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                    if (objMapiMessage.DeliveryTime != DateTime.MinValue)
                                         strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
                                     else
                                         if (objMailMessageTemp.Date.ToString().Length > 0)
@@ -901,7 +908,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.CC.Count > 0)
-                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Cc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.CC.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -909,7 +916,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Bcc.Count > 0)
-                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Bcc.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -917,7 +924,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -926,7 +933,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1029,7 +1036,8 @@ namespace QuadeRio
                                         fileName = strFileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
-                                    attachment.Save(strEmailAttachmentPath);
+                                    if (fileName.Length > 0)
+                                        attachment.Save(strEmailAttachmentPath);
 
 
                                     if (fileName.Length > 0)
@@ -1053,7 +1061,7 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    if (objMapiMessage.DeliveryTime.ToString().Length > 0)
+                                    if (objMapiMessage.DeliveryTime != DateTime.MinValue)
                                         strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
                                     else
                                         if (objMailMessageTemp.Date.ToString().Length > 0)
@@ -1076,7 +1084,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.To.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "To" + ": " + objMailMessageTemp.To.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "To" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.To.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1084,7 +1092,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.CC.Count > 0)
-                                        strContent = strContent + "<b>" + "Cc" + ": " + objMailMessageTemp.CC.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Cc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.CC.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1092,7 +1100,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Bcc.Count > 0)
-                                        strContent = strContent + "<b>" + "Bcc" + ": " + objMailMessageTemp.Bcc.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Bcc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Bcc.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1100,7 +1108,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + objMailMessageTemp.Subject.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1109,7 +1117,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + strAtt.ToString() + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
                                 }
                                 catch
                                 {

@@ -42,10 +42,12 @@ namespace QuadeRio
                         di = folderPath.Substring(ip + 1);
                     }
                     string il = folderPath + Support.StringResources.GetString(220) + di + Support.StringResources.GetString(866);
-                    // A new mbox writer is opened only when this folder's mbox file is not on disk
-                    // yet. Later calls for the same folder find the file and keep using the
-                    // current writer. That is why the writer lives in a field rather than a local.
-                    if (!File.Exists(il))
+                    // A new mbox writer is opened when this folder's mbox file is not on disk yet,
+                    // or when no writer is open, as after an earlier run that left the file; that
+                    // writer appends to it. Later calls for the same folder find the file and keep
+                    // using the current writer. That is why the writer lives in a field rather than
+                    // a local.
+                    if (!File.Exists(il) || mboxWriter == null)
                     {
                         // The writer of the previous folder is disposed before it is replaced, so
                         // its file is flushed and closed and not left locked.
@@ -54,7 +56,7 @@ namespace QuadeRio
                             ((MboxStorageWriter)mboxWriter).Dispose();
                             mboxWriter = null;
                         }
-                        mboxWriter = new MboxrdStorageWriter(il, false);
+                        mboxWriter = new MboxrdStorageWriter(il, File.Exists(il));
                     }
                 }
                 else if (iSavingType == 11) maFol = targetFolder;
@@ -181,7 +183,7 @@ namespace QuadeRio
                                 {
                                     // The date shown comes from the MAPI DeliveryTime. The MIME
                                     // Date is the second choice.
-                                    if (maMesReceive.DeliveryTime.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
+                                    if (maMesReceive.DeliveryTime != DateTime.MinValue) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
                                     else if (maMess.Date.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMess.Date.ToString() + Support.StringResources.GetString(1125);
                                 }
                                 catch { }
@@ -203,10 +205,10 @@ namespace QuadeRio
                                     if (maMess.To.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1173) + str2 + Support.StringResources.GetString(1125);
                                 }
                                 catch { }
-                                try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + maMess.CC.ToString() + Support.StringResources.GetString(1125); } catch { }
-                                try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + maMess.Bcc.ToString() + Support.StringResources.GetString(1125); } catch { }
-                                try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + maMess.Subject.ToString() + Support.StringResources.GetString(1125); } catch { }
-                                if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + strAttachedNames.ToString() + Support.StringResources.GetString(1125);
+                                try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                                try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                                try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                                if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttachedNames.ToString()) + Support.StringResources.GetString(1125);
                                 strMessInfo = strMessInfo + Support.StringResources.GetString(1286);
                                 // The saved HTML is read back as UTF-8 and rewritten as UTF-8 with
                                 // the header in front and resource 1291 after it. The whole file
@@ -275,7 +277,7 @@ namespace QuadeRio
                             strMInfo = Support.StringResources.GetString(929) + strFrom + Support.StringResources.GetString(1073);
                             try
                             {
-                                if (maMesReceive.DeliveryTime.ToString().Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
+                                if (maMesReceive.DeliveryTime != DateTime.MinValue) strMInfo = strMInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
                                 else if (maMess.Date.ToString().Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1104) + maMess.Date.ToString() + Support.StringResources.GetString(1125);
                             }
                             catch { }
@@ -295,10 +297,10 @@ namespace QuadeRio
                                 if (maMess.To.ToString().Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1173) + srt2 + Support.StringResources.GetString(1125);
                             }
                             catch { }
-                            try { if (maMess.CC.Count > 0) strMInfo = strMInfo + Support.StringResources.GetString(1190) + maMess.CC.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Bcc.Count > 0) strMInfo = strMInfo + Support.StringResources.GetString(1207) + maMess.Bcc.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1226) + maMess.Subject.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            if (strAttchNames.Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1253) + strAttchNames.ToString() + Support.StringResources.GetString(1125);
+                            try { if (maMess.CC.Count > 0) strMInfo = strMInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Bcc.Count > 0) strMInfo = strMInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Subject.ToString().Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            if (strAttchNames.Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchNames.ToString()) + Support.StringResources.GetString(1125);
                             strMInfo = strMInfo + Support.StringResources.GetString(1286);
                             strMInfo = strMInfo + Encoding.UTF8.GetString(bodyBuffer);
                             strMInfo = strMInfo + Support.StringResources.GetString(1291);
@@ -363,6 +365,10 @@ namespace QuadeRio
                                 {
                                     if (fileNm_L != null)
                                     {
+                                        // A name already taken in folderPath gets num and resource
+                                        // 232 as a prefix, so no file there is overwritten and
+                                        // then deleted below.
+                                        if (File.Exists(folderPath + '\\' + fileNm_L)) fileNm_L = num + Support.StringResources.GetString(232) + fileNm_L;
                                         message_att.Save(folderPath + '\\' + fileNm_L);
                                         string fileNm = (folderPath + '\\' + fileNm_L);
                                         // No bytes are passed, so iTextSharp reads the attachment
@@ -422,9 +428,10 @@ namespace QuadeRio
                                 else if (message_att.DisplayName != null) strAttachNm = message_att.DisplayName;
                                 else if (message_att.FileName != null) strAttachNm = message_att.FileName;
                                 strAttachNm = AttachmentFileName(strAttachNm);
-                                // Types 6, 7 and 8 save every attachment into the subfolder
-                                // resource 1361 and keep it there. A name clash gets num and
-                                // resource 232 as a prefix. The header lists the name as saved.
+                                // Types 6, 7 and 8 save every named attachment into the
+                                // subfolder resource 1361 and keep it there; one without a name
+                                // has no file name to take and is left out. A name clash gets num
+                                // and resource 232 as a prefix. The header lists the name as saved.
                                 string strNm_Folder = folderPath + Support.StringResources.GetString(1361);
                                 if (!Directory.Exists(strNm_Folder)) Directory.CreateDirectory(strNm_Folder);
                                 string strAttch = strNm_Folder + Support.StringResources.GetString(220) + strAttachNm;
@@ -434,7 +441,7 @@ namespace QuadeRio
                                     strAttachNm = s23;
                                     strAttch = strNm_Folder + Support.StringResources.GetString(220) + strAttachNm;
                                 }
-                                message_att.Save(strAttch);
+                                if (strAttachNm.Length > 0) message_att.Save(strAttch);
                                 if (strAttachNm.Length > 0)
                                 {
                                     strAttachedNames = strAttachedNames + strAttachNm;
@@ -447,7 +454,7 @@ namespace QuadeRio
                             strMessInfo = Support.StringResources.GetString(929) + strFrom + Support.StringResources.GetString(1073);
                             try
                             {
-                                if (maMesReceive.DeliveryTime.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
+                                if (maMesReceive.DeliveryTime != DateTime.MinValue) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
                                 else if (maMess.Date.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMess.Date.ToString() + Support.StringResources.GetString(1125);
                             }
                             catch { }
@@ -467,10 +474,10 @@ namespace QuadeRio
                                 if (maMess.To.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1173) + sr2 + Support.StringResources.GetString(1125);
                             }
                             catch { }
-                            try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + maMess.CC.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + maMess.Bcc.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + maMess.Subject.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + strAttachedNames.ToString() + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttachedNames.ToString()) + Support.StringResources.GetString(1125); } catch { }
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1286);
                             strMessInfo = strMessInfo + Encoding.UTF8.GetString(memsBufHTML);
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1291);
@@ -533,7 +540,7 @@ namespace QuadeRio
                                     strAttachNm = sft;
                                     strAttn = strNmFol + Support.StringResources.GetString(220) + strAttachNm;
                                 }
-                                message_att.Save(strAttn);
+                                if (strAttachNm.Length > 0) message_att.Save(strAttn);
                                 if (strAttachNm.Length > 0)
                                 {
                                     strAttchmNms = strAttchmNms + strAttachNm;
@@ -546,7 +553,7 @@ namespace QuadeRio
                             strMessInfo = Support.StringResources.GetString(929) + strFrom + Support.StringResources.GetString(1073);
                             try
                             {
-                                if (maMesReceive.DeliveryTime.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
+                                if (maMesReceive.DeliveryTime != DateTime.MinValue) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
                                 else if (maMess.Date.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1104) + maMess.Date.ToString() + Support.StringResources.GetString(1125);
                             }
                             catch { }
@@ -566,10 +573,10 @@ namespace QuadeRio
                                 if (maMess.To.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1173) + sr2 + Support.StringResources.GetString(1125);
                             }
                             catch { }
-                            try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + maMess.CC.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + maMess.Bcc.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + maMess.Subject.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (strAttchmNms.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + strAttchmNms.ToString() + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (strAttchmNms.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchmNms.ToString()) + Support.StringResources.GetString(1125); } catch { }
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1286);
                             strMessInfo = strMessInfo + Encoding.UTF8.GetString(body_Bytes);
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1291);
@@ -625,7 +632,7 @@ namespace QuadeRio
                                     strAttachNm = sft;
                                     strAttch = fileNameNew + Support.StringResources.GetString(220) + strAttachNm;
                                 }
-                                message_att.Save(strAttch);
+                                if (strAttachNm.Length > 0) message_att.Save(strAttch);
                                 if (strAttachNm.Length > 0)
                                 {
                                     strAttchNames = strAttchNames + strAttachNm;
@@ -638,7 +645,7 @@ namespace QuadeRio
                             strHinfo = Support.StringResources.GetString(929) + strFrom + Support.StringResources.GetString(1073);
                             try
                             {
-                                if (maMesReceive.DeliveryTime.ToString().Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
+                                if (maMesReceive.DeliveryTime != DateTime.MinValue) strHinfo = strHinfo + Support.StringResources.GetString(1104) + maMesReceive.DeliveryTime.ToString() + Support.StringResources.GetString(1125);
                                 else if (maMess.Date.ToString().Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1104) + maMess.Date.ToString() + Support.StringResources.GetString(1125);
                             }
                             catch { }
@@ -658,10 +665,10 @@ namespace QuadeRio
                                 if (maMess.To.ToString().Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1173) + sr2 + Support.StringResources.GetString(1125);
                             }
                             catch { }
-                            try { if (maMess.CC.Count > 0) strHinfo = strHinfo + Support.StringResources.GetString(1190) + maMess.CC.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Bcc.Count > 0) strHinfo = strHinfo + Support.StringResources.GetString(1207) + maMess.Bcc.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1226) + maMess.Subject.ToString() + Support.StringResources.GetString(1125); } catch { }
-                            try { if (strAttchNames.Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1253) + strAttchNames.ToString() + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.CC.Count > 0) strHinfo = strHinfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Bcc.Count > 0) strHinfo = strHinfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Subject.ToString().Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (strAttchNames.Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchNames.ToString()) + Support.StringResources.GetString(1125); } catch { }
                             strHinfo = strHinfo + Support.StringResources.GetString(1286);
                             strHinfo = strHinfo + Encoding.UTF8.GetString(bodyBuffer);
                             strHinfo = strHinfo + Support.StringResources.GetString(1291);

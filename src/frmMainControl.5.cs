@@ -27,6 +27,7 @@ namespace QuadeRio
 
                 // Convert files from source directory:
                 int i = 0;
+                int nSkipped = 0;
                 // Files are handled in list order. This method checks cancelRequested once per
                 // file, after the format check and before extraction.
                 while(i < srcMboxFiles.Count)
@@ -206,13 +207,13 @@ namespace QuadeRio
                          
                     }
                     catch
-                    { ;}
+                    { nSkipped++; }
 
                     // Convert the next file:
                     i++;
                 }
                 
-                // OUT: Conversion was successful if the function is here:
+                // OUT: the run has ended if the function is here:
                 string strConvResMessage;
                 // The summary is chosen only by cancelRequested: resource 268 after a cancel,
                 // resource 307 otherwise.
@@ -222,6 +223,7 @@ namespace QuadeRio
                     strConvResMessage = StringResources.GetString(307);
 
                 strConvResMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                strConvResMessage += SkippedFilesNote(nSkipped);
                 // Both the message and the folder to open are read from outputPathBox before
                 // CloseForm. The message uses the trimmed text, while the existence test and the
                 // launch use it untrimmed.
@@ -342,10 +344,10 @@ namespace QuadeRio
                         {
                             // Once here, the first line alone decides the result, even if one
                             // message was read above. It must begin at position 0 with resource
-                            // 1447 or 1472, otherwise the result is 0.
+                            // 1447 or 1472, otherwise (an empty file too) the result is 0.
                             string strLine = sReader.ReadLine();
                             //a mailbox starts with one of the known header lines
-                            if (strLine.IndexOf(StringResources.GetString(1447)) == 0 || strLine.IndexOf(StringResources.GetString(1472)) == 0)
+                            if (strLine != null && (strLine.IndexOf(StringResources.GetString(1447)) == 0 || strLine.IndexOf(StringResources.GetString(1472)) == 0))
                                 type = 1;
                             else
                                 type = 0;
@@ -353,6 +355,12 @@ namespace QuadeRio
                             sReader.Close();
                         }
                     }                   
+                    else
+                    {
+                        // Two messages were read: the reader and its stream are released here.
+                        mboxrdReader.Dispose();
+                        fileStr.Close();
+                    }
                 }
             }
             catch {}
@@ -377,6 +385,7 @@ namespace QuadeRio
 
                 // Convert files from source directory:
                 int i = 0;
+                int nSkipped = 0;
                 while (i < srcMboxFiles.Count)
                 {
                     // A failure for one file is swallowed and the next file is tried.
@@ -533,13 +542,14 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        nSkipped++;
                     }
 
                     // Convert the next file:
                     i++;
                 }
 
-                // OUT: Conversion was successful if the function is here:
+                // OUT: the run has ended if the function is here:
                 string strConvResMessage;
                 if (cancelRequested == true)
                     strConvResMessage = StringResources.GetString(268);
@@ -547,6 +557,7 @@ namespace QuadeRio
                     strConvResMessage = StringResources.GetString(307);
 
                 strConvResMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                strConvResMessage += SkippedFilesNote(nSkipped);
                 // Read before CloseForm; the message uses the trimmed text and the launch uses it
                 // as entered.
                 string tmpStr = outputPathBox.Text;
@@ -587,6 +598,7 @@ namespace QuadeRio
 
                 // Convert files from source directory:
                 int i = 0;
+                int nSkipped = 0;
                 while(i < srcMboxFiles.Count)
                 {
                     // A failure for one file is swallowed and the next file is tried.
@@ -734,13 +746,13 @@ namespace QuadeRio
                          
                     }
                     catch
-                    { ;}
+                    { nSkipped++; }
 
                     // Convert the next file:
                     i++;
                 }
                 
-                // OUT: Conversion was successful if the function is here:
+                // OUT: the run has ended if the function is here:
                 string strConvResMessage;
                 if (cancelRequested == true)
                     strConvResMessage = StringResources.GetString(268);
@@ -748,6 +760,7 @@ namespace QuadeRio
                     strConvResMessage = StringResources.GetString(307);
 
                 strConvResMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                strConvResMessage += SkippedFilesNote(nSkipped);
                 // Read before CloseForm, so the message and the folder to open share the path
                 // shown when the run ended.
                 string tmpStr2 = outputPathBox.Text;
@@ -788,6 +801,7 @@ namespace QuadeRio
 
                 // Convert files from source directory:
                 int i = 0;
+                int nSkipped = 0;
                 while(i < srcMboxFiles.Count)
                 {
                     // A failure for one file is swallowed and the next file is tried.
@@ -935,13 +949,13 @@ namespace QuadeRio
                          
                     }
                     catch
-                    { ;}
+                    { nSkipped++; }
 
                     // Convert the next file:
                     i++;
                 }
                 
-                // OUT: Conversion was successful if the function is here:
+                // OUT: the run has ended if the function is here:
                 string strConvResMessage;
                     if(cancelRequested == true)
                     strConvResMessage= StringResources.GetString(268);
@@ -949,6 +963,7 @@ namespace QuadeRio
                     strConvResMessage= StringResources.GetString(307);
 
                     strConvResMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                    strConvResMessage += SkippedFilesNote(nSkipped);
                 string tmpStr2 = outputPathBox.Text;
 
                 CloseForm();

@@ -49,6 +49,7 @@ namespace QuadeRio
                 // must start with strSourceDirectory. A shorter path throws and that file is
                 // skipped.
                 int laenge = strSourceDirectory.Length;
+                int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
@@ -188,7 +189,7 @@ namespace QuadeRio
                         }
                     }
                     catch
-                    { }
+                    { nSkipped++; }
                 }
                 // closing the MS Word
                 try
@@ -205,6 +206,7 @@ namespace QuadeRio
                 // The message shows the trimmed path, while the folder opened below uses the
                 // untrimmed box text.
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                strMessage += SkippedFilesNote(nSkipped);
                 string strTest = outputPathBox.Text;
                 RestoreControls();
 
@@ -262,6 +264,7 @@ namespace QuadeRio
                 // Each file path must start with strSourceDirectory, because this length plus one
                 // separator is cut off below.
                 int laenge = strSourceDirectory.Length;
+                int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
@@ -385,7 +388,7 @@ namespace QuadeRio
                         }
                     }
                     catch
-                    { }
+                    { nSkipped++; }
                 }
                 // closing the MS Word
                 try
@@ -401,6 +404,7 @@ namespace QuadeRio
                 else
                     strMessage = StringResources.GetString(307);
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                strMessage += SkippedFilesNote(nSkipped);
 
                 string strTest = outputPathBox.Text;
                 RestoreControls();
@@ -431,6 +435,7 @@ namespace QuadeRio
             try
             {
                 int laenge = strSourceDirectory.Length;
+                int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
@@ -477,12 +482,13 @@ namespace QuadeRio
                         }
                     }
                     catch
-                    { }
+                    { nSkipped++; }
                 }
 
                 // mboxWriter is a field that is not reset per file in this method, so it is
-                // disposed once after all files.
+                // disposed once after all files, and cleared so that the next run opens its own.
                 if (mboxWriter != null) mboxWriter.Dispose();
+                mboxWriter = null;
 
                 string strMessage;
 
@@ -490,6 +496,7 @@ namespace QuadeRio
                 else
                     strMessage = StringResources.GetString(307);
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
+                strMessage += SkippedFilesNote(nSkipped);
 
                 string strTest = outputPathBox.Text;
                 RestoreControls();
@@ -523,6 +530,7 @@ namespace QuadeRio
                 folderNames.Clear();
                 messageDates.Clear();
                 int laenge = strSourceDirectory.Length;
+                int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
@@ -650,7 +658,7 @@ namespace QuadeRio
                         }
                     }
                     catch
-                    {}
+                    { nSkipped++; }
                 }
 
                 try
@@ -711,7 +719,10 @@ namespace QuadeRio
                 else
                     strMessage = StringResources.GetString(307);
                 // The archive path is reported here, since the output folder may already be gone.
-                strMessage += StringResources.GetString(786) + archivePath;
+                // With no archive written, the output folder, which still holds the files, is
+                // reported instead.
+                strMessage += StringResources.GetString(786) + (File.Exists(archivePath) ? archivePath : outputPathBox.Text.Trim());
+                strMessage += SkippedFilesNote(nSkipped);
 
                 string strDestination = string.Empty; // for open folder after operation
                 // This keeps the folder part of archivePath with its trailing backslash. For

@@ -16,9 +16,10 @@ namespace QuadeRio
             {
                 int len = strSourceDirectory.Length;
                 int i = 0;
+                int nSkipped = 0;
                 while (i < srcMboxFiles.Count)
                 {
-                    // Errors for one file are swallowed so the rest still convert; i++ sits
+                    // Errors for one file are counted and the rest still convert; i++ sits
                     // outside this try, so the loop always advances.
                     try
                     {
@@ -154,6 +155,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        nSkipped++;
                     }
                     i++;
                 }
@@ -165,6 +167,7 @@ namespace QuadeRio
                 else
                     str = "Process completed" + Environment.NewLine + Environment.NewLine;
                 str+= "Export Folder : " + outputPathBox.Text.Trim();
+                str += SkippedFilesNote(nSkipped);
 
                 string ExportFolder = outputPathBox.Text;
                 RestoreControls();

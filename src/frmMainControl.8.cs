@@ -340,6 +340,9 @@ namespace QuadeRio
                     try
                     {
                         UpdateProgress(-1);
+                        // Cleared first, so that info left from an earlier run is never used when
+                        // this sign-in fails.
+                        mailboxInfo = null;
 
                         // The domain is left empty; the user ID alone identifies the account.
                         System.Net.NetworkCredential cred = new System.Net.NetworkCredential(subjectBox.Text, dateBox.Text, "");
@@ -364,9 +367,9 @@ namespace QuadeRio
                     }
                     catch
                     {
-                        // A message appears only when no client was created. If the client exists
-                        // and a later call threw, the method still goes on to RunMailboxExport.
-                        if (Client == null)
+                        // Any failure here leaves mailboxInfo empty, so the message appears and
+                        // the export does not start.
+                        if (Client == null || mailboxInfo == null)
                         {
                             string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
                             System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
@@ -556,6 +559,15 @@ namespace QuadeRio
                 return;
             }
             this.Close();
+        }
+
+        /// <summary>
+        /// The line a run's summary ends with when files failed and were skipped; empty when none
+        /// was, so that such a run is not reported as a full success.
+        /// </summary>
+        private static string SkippedFilesNote(int count)
+        {
+            return count == 0 ? string.Empty : Environment.NewLine + count + " file(s) could not be converted and were skipped.";
         }
 
         /// <summary>

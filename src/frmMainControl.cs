@@ -152,6 +152,7 @@ namespace QuadeRio
 
             widthOfMessage = grpText.MeasureString(StringResources.GetString(158), this.Font);
             double widthOfDash = widthOfMessage.Width;
+            grpText.Dispose();
 
             String strLine = StringResources.GetString(158);
             // With widthOfForm 300 and a title 200 wide, initialXPosition is 200. With a 10-wide
@@ -285,7 +286,7 @@ namespace QuadeRio
                 if (msgMail.Subject.ToString().Length > 0)
                 {
                     strSubject = msgMail.Subject.ToString();
-                    strSubject.Trim();
+                    strSubject = strSubject.Trim();
 
                     // Each character Windows forbids in file names, plus tab and newline, becomes
                     // an underscore, so the subject cannot split the name into path segments.
@@ -313,7 +314,7 @@ namespace QuadeRio
                 if (msgMail.From.ToString().Length > 0)
                 {
                     strSender = msgMail.From.ToString();
-                    strSender.Trim();
+                    strSender = strSender.Trim();
 
                     strSender = strSender.Replace(':', '_');
                     strSender = strSender.Replace('*', '_');
@@ -414,6 +415,7 @@ namespace QuadeRio
                 // skip the files path 
                 int strSkipLength = strSourceDirectory.Length;
                 int fCntr = 0;
+                int nSkipped = 0;
 
                 while (fCntr < srcMboxFiles.Count)
                 {
@@ -446,7 +448,7 @@ namespace QuadeRio
                         // separator character, so with source D:\M the file D:\M\Inbox gives
                         // Inbox. An entry that does not start with strSourceDirectory, or is not
                         // longer than it, makes Substring throw. The inner catch then skips that
-                        // file with no message.
+                        // file, which the summary counts.
                         string strFolderPath = srcMboxFiles[fCntr].ToString().Substring(strSkipLength + 1);
 
                         // Remove the extension from the root folder name if it exists
@@ -535,7 +537,7 @@ namespace QuadeRio
                     }
                     catch
                     {
-                        ;
+                        nSkipped++;
                     }
                     fCntr++;
                 }
@@ -547,6 +549,7 @@ namespace QuadeRio
                     strMssg = StringResources.GetString(307);
 
                 strMssg = strMssg + StringResources.GetString(376) + outputPathBox.Text.Trim();
+                strMssg += SkippedFilesNote(nSkipped);
 
                 // Get the folder of the output file
                 string strDestFolder = string.Empty;
