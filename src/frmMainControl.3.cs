@@ -662,11 +662,10 @@ namespace QuadeRio
                                         fileName = strFileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
-                                    if (fileName.Length > 0)
-                                        attachment.Save(strEmailAttachmentPath);
 
                                     if (fileName.Length > 0)
                                     {
+                                        attachment.Save(strEmailAttachmentPath);
                                         strAtt = strAtt + fileName;
                                         strAtt = strAtt + " | ";
                                     }
@@ -849,12 +848,11 @@ namespace QuadeRio
                                         fileName = strFileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
-                                    if (fileName.Length > 0)
-                                        attachment.Save(strEmailAttachmentPath);
 
 
                                     if (fileName.Length > 0)
                                     {
+                                        attachment.Save(strEmailAttachmentPath);
                                         strAtt = strAtt + fileName;
                                         strAtt = strAtt + " | ";
                                     }
@@ -1036,12 +1034,11 @@ namespace QuadeRio
                                         fileName = strFileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
-                                    if (fileName.Length > 0)
-                                        attachment.Save(strEmailAttachmentPath);
 
 
                                     if (fileName.Length > 0)
                                     {
+                                        attachment.Save(strEmailAttachmentPath);
                                         strAtt = strAtt + fileName;
                                         strAtt = strAtt + " | ";
                                     }

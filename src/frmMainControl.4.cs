@@ -441,9 +441,9 @@ namespace QuadeRio
                                     strAttachNm = s23;
                                     strAttch = strNm_Folder + Support.StringResources.GetString(220) + strAttachNm;
                                 }
-                                if (strAttachNm.Length > 0) message_att.Save(strAttch);
                                 if (strAttachNm.Length > 0)
                                 {
+                                    message_att.Save(strAttch);
                                     strAttachedNames = strAttachedNames + strAttachNm;
                                     strAttachedNames = strAttachedNames + Support.StringResources.GetString(915);
                                 }
@@ -540,9 +540,9 @@ namespace QuadeRio
                                     strAttachNm = sft;
                                     strAttn = strNmFol + Support.StringResources.GetString(220) + strAttachNm;
                                 }
-                                if (strAttachNm.Length > 0) message_att.Save(strAttn);
                                 if (strAttachNm.Length > 0)
                                 {
+                                    message_att.Save(strAttn);
                                     strAttchmNms = strAttchmNms + strAttachNm;
                                     strAttchmNms = strAttchmNms + Support.StringResources.GetString(915);
                                 }
@@ -632,9 +632,9 @@ namespace QuadeRio
                                     strAttachNm = sft;
                                     strAttch = fileNameNew + Support.StringResources.GetString(220) + strAttachNm;
                                 }
-                                if (strAttachNm.Length > 0) message_att.Save(strAttch);
                                 if (strAttachNm.Length > 0)
                                 {
+                                    message_att.Save(strAttch);
                                     strAttchNames = strAttchNames + strAttachNm;
                                     strAttchNames = strAttchNames + Support.StringResources.GetString(915);
                                 }

@@ -369,7 +369,7 @@ namespace QuadeRio
                     {
                         // Any failure here leaves mailboxInfo empty, so the message appears and
                         // the export does not start.
-                        if (Client == null || mailboxInfo == null)
+                        if (mailboxInfo == null)
                         {
                             string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
                             System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
