@@ -8,8 +8,8 @@ namespace QuadeRio
         #region Windows Form Designer generated code
         /// <summary>
         /// Required method for Designer support - creates only the controls the code uses. The
-        /// format items follow exportMode (0 to 12) and the naming items parseMorePath's
-        /// OutputMode (0 to 10).
+        /// format items follow exportMode (0 to 12) and the naming items BuildMessageFileName's
+        /// fileNameMode (0 to 10).
         /// </summary>
         private void InitializeComponent()
         {
@@ -19,15 +19,15 @@ namespace QuadeRio
             this.demoButton = new System.Windows.Forms.Button();
             this.formatLabel = new System.Windows.Forms.Label();
             this.formatComboBox = new System.Windows.Forms.ComboBox();
-            this.folderLabel = new System.Windows.Forms.Label();
-            this.folderComboBox = new System.Windows.Forms.ComboBox();
-            this.fileLabel = new System.Windows.Forms.Label();
+            this.namingLabel = new System.Windows.Forms.Label();
+            this.namingComboBox = new System.Windows.Forms.ComboBox();
+            this.outputLabel = new System.Windows.Forms.Label();
             this.outputPathBox = new System.Windows.Forms.TextBox();
-            this.browseButton2 = new System.Windows.Forms.Button();
-            this.subjectLabel = new System.Windows.Forms.Label();
-            this.subjectBox = new System.Windows.Forms.TextBox();
-            this.dateLabel = new System.Windows.Forms.Label();
-            this.dateBox = new System.Windows.Forms.TextBox();
+            this.browseOutputButton = new System.Windows.Forms.Button();
+            this.userIdLabel = new System.Windows.Forms.Label();
+            this.userIdBox = new System.Windows.Forms.TextBox();
+            this.passwordLabel = new System.Windows.Forms.Label();
+            this.passwordBox = new System.Windows.Forms.TextBox();
             this.statusLabel = new System.Windows.Forms.Label();
             this.exportProgress = new System.Windows.Forms.ProgressBar();
             this.runButton = new System.Windows.Forms.Button();
@@ -79,16 +79,16 @@ namespace QuadeRio
             this.formatComboBox.Size = new System.Drawing.Size(330, 21);
             this.formatComboBox.SelectedIndexChanged += new System.EventHandler(this.ModeChanged);
             //
-            // folderLabel
+            // namingLabel
             //
-            this.folderLabel.Location = new System.Drawing.Point(16, 118);
-            this.folderLabel.Size = new System.Drawing.Size(110, 20);
-            this.folderLabel.Text = "File names:";
+            this.namingLabel.Location = new System.Drawing.Point(16, 118);
+            this.namingLabel.Size = new System.Drawing.Size(110, 20);
+            this.namingLabel.Text = "File names:";
             //
-            // folderComboBox
+            // namingComboBox
             //
-            this.folderComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.folderComboBox.Items.AddRange(new object[] {
+            this.namingComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.namingComboBox.Items.AddRange(new object[] {
             "Source file name",
             "Subject, date (D M Y)",
             "Sender, subject, date (Y M D)",
@@ -100,54 +100,54 @@ namespace QuadeRio
             "Date (M D Y), subject, sender",
             "Date (Y M D), sender, subject",
             "Running number"});
-            this.folderComboBox.Location = new System.Drawing.Point(130, 115);
-            this.folderComboBox.Size = new System.Drawing.Size(330, 21);
-            this.folderComboBox.SelectedIndexChanged += new System.EventHandler(this.NamingChanged);
+            this.namingComboBox.Location = new System.Drawing.Point(130, 115);
+            this.namingComboBox.Size = new System.Drawing.Size(330, 21);
+            this.namingComboBox.SelectedIndexChanged += new System.EventHandler(this.NamingChanged);
             //
-            // fileLabel
+            // outputLabel
             //
-            this.fileLabel.Location = new System.Drawing.Point(16, 152);
-            this.fileLabel.Size = new System.Drawing.Size(110, 20);
-            this.fileLabel.Text = "Output:";
+            this.outputLabel.Location = new System.Drawing.Point(16, 152);
+            this.outputLabel.Size = new System.Drawing.Size(110, 20);
+            this.outputLabel.Text = "Output:";
             //
             // outputPathBox
             //
             this.outputPathBox.Location = new System.Drawing.Point(130, 149);
             this.outputPathBox.Size = new System.Drawing.Size(330, 20);
             //
-            // browseButton2
+            // browseOutputButton
             //
-            this.browseButton2.Location = new System.Drawing.Point(470, 147);
-            this.browseButton2.Size = new System.Drawing.Size(100, 26);
-            this.browseButton2.Text = "Browse...";
-            this.browseButton2.Click += new System.EventHandler(this.BrowseOutput);
+            this.browseOutputButton.Location = new System.Drawing.Point(470, 147);
+            this.browseOutputButton.Size = new System.Drawing.Size(100, 26);
+            this.browseOutputButton.Text = "Browse...";
+            this.browseOutputButton.Click += new System.EventHandler(this.BrowseOutput);
             //
-            // subjectLabel
+            // userIdLabel
             //
-            this.subjectLabel.Location = new System.Drawing.Point(16, 118);
-            this.subjectLabel.Size = new System.Drawing.Size(110, 20);
-            this.subjectLabel.Text = "User ID:";
-            this.subjectLabel.Visible = false;
+            this.userIdLabel.Location = new System.Drawing.Point(16, 118);
+            this.userIdLabel.Size = new System.Drawing.Size(110, 20);
+            this.userIdLabel.Text = "User ID:";
+            this.userIdLabel.Visible = false;
             //
-            // subjectBox
+            // userIdBox
             //
-            this.subjectBox.Location = new System.Drawing.Point(130, 115);
-            this.subjectBox.Size = new System.Drawing.Size(330, 20);
-            this.subjectBox.Visible = false;
+            this.userIdBox.Location = new System.Drawing.Point(130, 115);
+            this.userIdBox.Size = new System.Drawing.Size(330, 20);
+            this.userIdBox.Visible = false;
             //
-            // dateLabel
+            // passwordLabel
             //
-            this.dateLabel.Location = new System.Drawing.Point(16, 152);
-            this.dateLabel.Size = new System.Drawing.Size(110, 20);
-            this.dateLabel.Text = "Password:";
-            this.dateLabel.Visible = false;
+            this.passwordLabel.Location = new System.Drawing.Point(16, 152);
+            this.passwordLabel.Size = new System.Drawing.Size(110, 20);
+            this.passwordLabel.Text = "Password:";
+            this.passwordLabel.Visible = false;
             //
-            // dateBox
+            // passwordBox
             //
-            this.dateBox.Location = new System.Drawing.Point(130, 149);
-            this.dateBox.PasswordChar = '*';
-            this.dateBox.Size = new System.Drawing.Size(330, 20);
-            this.dateBox.Visible = false;
+            this.passwordBox.Location = new System.Drawing.Point(130, 149);
+            this.passwordBox.PasswordChar = '*';
+            this.passwordBox.Size = new System.Drawing.Size(330, 20);
+            this.passwordBox.Visible = false;
             //
             // statusLabel
             //
@@ -183,15 +183,15 @@ namespace QuadeRio
             this.Controls.Add(this.demoButton);
             this.Controls.Add(this.formatLabel);
             this.Controls.Add(this.formatComboBox);
-            this.Controls.Add(this.folderLabel);
-            this.Controls.Add(this.folderComboBox);
-            this.Controls.Add(this.fileLabel);
+            this.Controls.Add(this.namingLabel);
+            this.Controls.Add(this.namingComboBox);
+            this.Controls.Add(this.outputLabel);
             this.Controls.Add(this.outputPathBox);
-            this.Controls.Add(this.browseButton2);
-            this.Controls.Add(this.subjectLabel);
-            this.Controls.Add(this.subjectBox);
-            this.Controls.Add(this.dateLabel);
-            this.Controls.Add(this.dateBox);
+            this.Controls.Add(this.browseOutputButton);
+            this.Controls.Add(this.userIdLabel);
+            this.Controls.Add(this.userIdBox);
+            this.Controls.Add(this.passwordLabel);
+            this.Controls.Add(this.passwordBox);
             this.Controls.Add(this.statusLabel);
             this.Controls.Add(this.exportProgress);
             this.Controls.Add(this.runButton);

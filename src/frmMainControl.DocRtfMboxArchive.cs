@@ -16,7 +16,7 @@ namespace QuadeRio
         /// the output path. Per-file errors are swallowed, so one bad file never stops the run.
         /// Only failures outside the loop reach the outer catch.
         /// </summary>
-        private void ExtractMboxFoldersWithWord()
+        private void ExtractMboxFoldersToDoc()
         {
             try
             {
@@ -175,7 +175,7 @@ namespace QuadeRio
                         
                         // The number 7 is the output mode handed to both readers. The sibling
                         // methods differ mainly in this value (8, 4, 9).
-                        if (!bMail) ReadMaildirFolderStructure(i, 7, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMail) ReadMessageFile(i, SavingType.DOC, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             // The file is opened read-only, so the source mailbox is never
@@ -183,7 +183,7 @@ namespace QuadeRio
                             FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader reader = new MboxrdStorageReader(stream, false);
 
-                            ReadFolderStructure(7, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.DOC, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
 
                             reader.Dispose();
                         }
@@ -234,7 +234,7 @@ namespace QuadeRio
         /// <summary>
         /// Same flow as the mode 7 Word conversion, but it passes output mode 8 to the readers.
         /// </summary>
-        private void ExtractMboxFoldersWithWordLevel8()
+        private void ExtractMboxFoldersToDocxOrRtf()
         {
             try
             {
@@ -376,13 +376,13 @@ namespace QuadeRio
                         }
 
                         // Output mode 8 is passed to both readers.
-                        if (!bMail) ReadMaildirFolderStructure(i, 8, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMail) ReadMessageFile(i, SavingType.DOCX, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader reader = new MboxrdStorageReader(stream, false);
 
-                            ReadFolderStructure(8, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.DOCX, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
 
                             reader.Dispose();
                         }
@@ -430,7 +430,7 @@ namespace QuadeRio
         /// Plain output writes straight under the output root with mode 4. No Word session is
         /// opened and no source folder tree is rebuilt here.
         /// </summary>
-        private void ExtractMboxFoldersPlain()
+        private void ExtractMboxFoldersToMbox()
         {
             try
             {
@@ -471,13 +471,13 @@ namespace QuadeRio
                         // to the readers.
                         string strResultDir = outputPathBox.Text;
 
-                        if (!bMail) ReadMaildirFolderStructure(i, 4, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMail) ReadMessageFile(i, SavingType.MBOX, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             FileStream streamSrc = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader readerSrc = new MboxrdStorageReader(streamSrc, false);
 
-                            ReadFolderStructure(4, readerSrc, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.MBOX, readerSrc, null, strResultDir, srcMboxFiles[i].ToString(), "");
                             readerSrc.Dispose();
                         }
                     }
@@ -646,13 +646,13 @@ namespace QuadeRio
                         }
                         
                         // Output mode 9 is passed to both readers.
-                        if (!bMail) ReadMaildirFolderStructure(i, 9, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMail) ReadMessageFile(i, SavingType.NSF, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader reader = new MboxrdStorageReader(stream, false);
 
-                            ReadFolderStructure(9, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.NSF, reader, null, strResultDir, srcMboxFiles[i].ToString(), "");
 
                             reader.Dispose();
                         }

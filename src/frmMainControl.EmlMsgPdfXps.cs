@@ -16,7 +16,7 @@ namespace QuadeRio
         /// <summary>
         /// Rebuilds the source folder structure in the output directory and extracts the selected mailboxes (mode 2)
         /// </summary>
-        private void ExtractMboxFoldersMode2()
+        private void ExtractMboxFoldersToEml()
         {
             try
             {
@@ -179,7 +179,7 @@ namespace QuadeRio
                                 {
                                     // Only a mailbox gets a folder of its own name, e.g.
                                     // dest\A\B\Inbox. Anything else is handed to
-                                    // ReadMaildirFolderStructure with its parent folder as
+                                    // ReadMessageFile with its parent folder as
                                     // destPath.
                                     pDir = strTmp;
                                     // a mailbox file gets its own directory:
@@ -195,13 +195,13 @@ namespace QuadeRio
 
                         // Extract the mailbox into the prepared directory:
                         if (!blIsMbox)
-                            ReadMaildirFolderStructure(i, 2, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadMessageFile(i, SavingType.EML, null, destPath, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             //load file into stream
                             FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(2, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.EML, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
                             mboxr.Dispose();
                         }
                          
@@ -373,7 +373,7 @@ namespace QuadeRio
         /// <summary>
         /// Rebuilds the source folder structure in the output directory and extracts the selected mailboxes (mode 1)
         /// </summary>
-        private void ExtractMboxFoldersMode1()
+        private void ExtractMboxFoldersToMsg()
         {
             // Same steps as mode 2; only the mode number 1 passed to the readers differs.
             try
@@ -529,13 +529,13 @@ namespace QuadeRio
 
                         // Extract the mailbox into the prepared directory:
                         if (!blIsMbox)
-                            ReadMaildirFolderStructure(i, 1, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadMessageFile(i, SavingType.MSG, null, destPath, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             //load file into stream
                             FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(1, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.MSG, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
                             mboxr.Dispose();
                         }
 
@@ -586,7 +586,7 @@ namespace QuadeRio
         /// <summary>
         /// Rebuilds the source folder structure in the output directory and extracts the selected mailboxes (mode 5)
         /// </summary>
-        private void ExtractMboxFoldersMode5()
+        private void ExtractMboxFoldersToPdf()
         {
             // Same steps as mode 2, passing mode 5 to the readers.
             try
@@ -734,13 +734,13 @@ namespace QuadeRio
 
                         // Extract the mailbox into the prepared directory:
                         if (!blIsMbox)
-                            ReadMaildirFolderStructure(i, 5, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadMessageFile(i, SavingType.PDF, null, destPath, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             //load file into stream
                             FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(5, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.PDF, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
                             mboxr.Dispose();
                         }
                          
@@ -789,7 +789,7 @@ namespace QuadeRio
         /// <summary>
         /// Rebuilds the source folder structure in the output directory and extracts the selected mailboxes (mode 6)
         /// </summary>
-        private void ExtractMboxFoldersMode6()
+        private void ExtractMboxFoldersToXps()
         {
             // Same steps as mode 2, passing mode 6 to the readers.
             try
@@ -937,13 +937,13 @@ namespace QuadeRio
 
                         // Extract the mailbox into the prepared directory:
                         if (!blIsMbox)
-                            ReadMaildirFolderStructure(i, 6, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadMessageFile(i, SavingType.TXT, null, destPath, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             //load file into stream
                             FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(6, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.TXT, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
                             mboxr.Dispose();
                         }
                          

@@ -28,18 +28,17 @@ namespace QuadeRio
         {
             // Clearing the box stops a path from the previous mode carrying over into the new one.
             outputPathBox.Text = "";
-            folderLabel.Visible = true;
-            folderComboBox.Visible = true;
-            fileLabel.Visible = true;
+            namingLabel.Visible = true;
+            namingComboBox.Visible = true;
+            outputLabel.Visible = true;
             outputPathBox.Visible = true;
-            browseButton2.Visible = true;
+            browseOutputButton.Visible = true;
 
-            // The subject and date boxes stay hidden in every mode except 12, which uses them as
-            // the user ID and password.
-            subjectLabel.Visible = false;
-            subjectBox.Visible = false;
-            dateLabel.Visible = false;
-            dateBox.Visible = false;
+            // The user ID and password boxes stay hidden in every mode except 12.
+            userIdLabel.Visible = false;
+            userIdBox.Visible = false;
+            passwordLabel.Visible = false;
+            passwordBox.Visible = false;
 
 
             exportMode = formatComboBox.SelectedIndex;
@@ -47,7 +46,7 @@ namespace QuadeRio
             if (exportMode == 0)
             {
                 // PST
-                folderComboBox.Enabled = false;
+                namingComboBox.Enabled = false;
                 outputPathBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 outputSaveDialog.InitialDirectory = outputPathBox.Text;
                 // defaultExtension is what StartExport uses to choose between the PST branch and
@@ -69,24 +68,24 @@ namespace QuadeRio
                 // the credential boxes are shown.
                 defaultExtension = StringResources.GetString(7206);
 
-                folderLabel.Visible = false;
-                folderComboBox.Visible = false;
-                fileLabel.Visible = false;
+                namingLabel.Visible = false;
+                namingComboBox.Visible = false;
+                outputLabel.Visible = false;
                 outputPathBox.Visible = false;
-                browseButton2.Visible = false;
+                browseOutputButton.Visible = false;
 
-                subjectLabel.Visible = true;
-                subjectBox.Visible = true;
-                dateLabel.Visible = true;
-                dateBox.Visible = true;
+                userIdLabel.Visible = true;
+                userIdBox.Visible = true;
+                passwordLabel.Visible = true;
+                passwordBox.Visible = true;
             }
             else
             {
                 // Modes 5 and 11 have no folder choice; every other folder-based mode enables it.
                 if (exportMode == 5 || exportMode == 11)
-                    folderComboBox.Enabled = false;
+                    namingComboBox.Enabled = false;
                 else
-                    folderComboBox.Enabled = true;
+                    namingComboBox.Enabled = true;
 
                 var now = DateTime.Now.ToString(StringResources.GetString(174));
                 string strDefaultDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -172,8 +171,8 @@ namespace QuadeRio
 
                         // Credentials are locked so they cannot change while the sign-in runs.
                         runButton.Enabled = false;
-                        subjectBox.Enabled = false;
-                        dateBox.Enabled = false;
+                        userIdBox.Enabled = false;
+                        passwordBox.Enabled = false;
 
                         backgroundWorker.RunWorkerAsync();
 
@@ -193,25 +192,25 @@ namespace QuadeRio
                                 // Modes 2 and 3 share one method, as do modes 6 and 7; each other
                                 // mode has its own.
                                 if (exportMode == 2 || exportMode == 3)
-                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode2));
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToEml));
 
                                 #region Extra Utilities checking
                                 else if (exportMode == 1)
-                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode1));
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToMsg));
                                 else if (exportMode == 4)
-                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode5));
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToPdf));
                                 else if (exportMode == 5)
-                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersPlain));
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToMbox));
                                 else if (exportMode == 6 || exportMode == 7)
-                                    workerThread = new Thread(new ThreadStart(ConvertMboxFiles));
+                                    workerThread = new Thread(new ThreadStart(ConvertMboxFilesToHtml));
                                 #endregion
 
                                 else if (exportMode == 8)
-                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersMode6));
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToXps));
                                 else if (exportMode == 9)
-                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersWithWord));
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToDoc));
                                 else if (exportMode == 10)
-                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersWithWordLevel8));
+                                    workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToDocxOrRtf));
                                 else if (exportMode == 11)
                                 {
                                     // Mode 11 needs two locations. With a chosen folder "C:\Out"
@@ -231,8 +230,8 @@ namespace QuadeRio
                                 if (workerThread != null)
                                 {
                                     runButton.Text = "Stop";
-                                    browseButton2.Enabled = false;
-                                    folderComboBox.Enabled = false;
+                                    browseOutputButton.Enabled = false;
+                                    namingComboBox.Enabled = false;
                                     formatComboBox.Enabled = false;
                                 }
 
@@ -244,7 +243,7 @@ namespace QuadeRio
                                 if (workerThread != null)
                                 {
                                     runButton.Text = "Stop";
-                                    folderComboBox.Enabled = false;
+                                    namingComboBox.Enabled = false;
                                     formatComboBox.Enabled = false;
                                 }
                                 workerThread.Start();
@@ -326,16 +325,15 @@ namespace QuadeRio
         #region Office365Option()
 
         /// <summary>
-        /// Runs on the BackgroundWorker thread. subjectBox holds the user ID and dateBox the
-        /// password.
+        /// Runs on the BackgroundWorker thread.
         /// </summary>
         public void Office365Option()
         {
             try
             {
 
-                if ((subjectBox.Text.Trim() != string.Empty)
-                    && (dateBox.Text.Trim() != string.Empty))
+                if ((userIdBox.Text.Trim() != string.Empty)
+                    && (passwordBox.Text.Trim() != string.Empty))
                 {
                     try
                     {
@@ -345,14 +343,14 @@ namespace QuadeRio
                         mailboxInfo = null;
 
                         // The domain is left empty; the user ID alone identifies the account.
-                        System.Net.NetworkCredential cred = new System.Net.NetworkCredential(subjectBox.Text, dateBox.Text, "");
+                        System.Net.NetworkCredential cred = new System.Net.NetworkCredential(userIdBox.Text, passwordBox.Text, "");
                         Client = EWSClient.GetEWSClient(
                             StringResources.GetString(7722),
                             cred);
 
                         // Folder paths on this client are separated with '/'.
                         Client.UseSlashAsFolderSeparator = true;
-                        mailboxInfo = Client.GetMailboxInfo(subjectBox.Text);
+                        mailboxInfo = Client.GetMailboxInfo(userIdBox.Text);
                         
                      
 
@@ -432,9 +430,9 @@ namespace QuadeRio
                     if (workerThread != null)
                     {
                         runButton.Text = "Stop";
-                        browseButton2.Enabled = false;
-                        subjectBox.Enabled = false;
-                        dateBox.Enabled = false;
+                        browseOutputButton.Enabled = false;
+                        userIdBox.Enabled = false;
+                        passwordBox.Enabled = false;
                     }
 
                     workerThread.Start();
@@ -475,7 +473,7 @@ namespace QuadeRio
         #region NamingChanged
         private void NamingChanged(object sender, EventArgs e)
         {
-            OutputMode = folderComboBox.SelectedIndex;
+            fileNameMode = namingComboBox.SelectedIndex;
         }
         #endregion
 
@@ -541,12 +539,12 @@ namespace QuadeRio
             }
             runButton.Text = "Convert";
             runButton.Enabled = true;
-            browseButton2.Enabled = true;
+            browseOutputButton.Enabled = true;
             formatComboBox.Enabled = true;
             // As ModeChanged leaves it: modes 0, 5 and 11 have no folder choice.
-            folderComboBox.Enabled = !(exportMode == 0 || exportMode == 5 || exportMode == 11);
-            subjectBox.Enabled = true;
-            dateBox.Enabled = true;
+            namingComboBox.Enabled = !(exportMode == 0 || exportMode == 5 || exportMode == 11);
+            userIdBox.Enabled = true;
+            passwordBox.Enabled = true;
             exportProgress.Style = ProgressBarStyle.Blocks;
             exportProgress.Value = 0;
         }
@@ -555,7 +553,7 @@ namespace QuadeRio
         {
             if (this.InvokeRequired)
             {
-                this.Invoke(new CloseDelagate(CloseForm));
+                this.Invoke(new CloseDelegate(CloseForm));
                 return;
             }
             this.Close();
@@ -580,7 +578,7 @@ namespace QuadeRio
         }
         #endregion
 
-        public delegate void CloseDelagate();
+        public delegate void CloseDelegate();
         private delegate void StepDelegate();
         private delegate void ProgressDelegate(int Total);
         private delegate void MaximumDelegate(int Total);

@@ -7,21 +7,21 @@ namespace QuadeRio
     public partial class frmMainControl : Form
     {
         /// <summary>
-        /// Builds the output file name for one message according to OutputMode. Subject and sender
+        /// Builds the output file name for one message according to fileNameMode. Subject and sender
         /// come from mailMessage. The date comes from mapiMessage's delivery time, or from
-        /// mailMessage's date if reading that throws. The integer is used only by mode 10 and the
-        /// string only by mode 0.
+        /// mailMessage's date if reading that throws. messageNumber is used only by mode 10 and
+        /// sourcePath only by mode 0.
         /// </summary>
-        private string parseMorePath(Aspose.Email.Mapi.MapiMessage mapiMessage, Aspose.Email.MailMessage mailMessage, int variableResolutionIntegerForInput, string variableResolutionStringForInput) {
-            string variableResolutionOutput = string.Empty;
-            string finalSubjectReference = string.Empty;
-            string finalFromReference = string.Empty;
-            string reportDay = string.Empty;
-            string reportMonth = string.Empty;
-            string reportYear = string.Empty;
-            string reportHour = string.Empty;
-            string reportMinute = string.Empty;
-            string reportSecond = string.Empty;
+        private string BuildMessageFileName(Aspose.Email.Mapi.MapiMessage mapiMessage, Aspose.Email.MailMessage mailMessage, int messageNumber, string sourcePath) {
+            string fileName = string.Empty;
+            string subject = string.Empty;
+            string sender = string.Empty;
+            string day = string.Empty;
+            string month = string.Empty;
+            string year = string.Empty;
+            string hour = string.Empty;
+            string minute = string.Empty;
+            string second = string.Empty;
 
             try
             {
@@ -30,19 +30,19 @@ namespace QuadeRio
                 // names, plus tab and newline, and each becomes an underscore.
                 if (mailMessage.Subject.ToString().Length > 0)
                 {
-                    finalSubjectReference = mailMessage.Subject.ToString();
-                    finalSubjectReference = finalSubjectReference.Trim();
-                    finalSubjectReference = finalSubjectReference.Replace(':', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('*', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('?', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('>', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('<', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('|', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('"', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('\\', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('/', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('\t', '_');
-                    finalSubjectReference = finalSubjectReference.Replace('\n', '_');
+                    subject = mailMessage.Subject.ToString();
+                    subject = subject.Trim();
+                    subject = subject.Replace(':', '_');
+                    subject = subject.Replace('*', '_');
+                    subject = subject.Replace('?', '_');
+                    subject = subject.Replace('>', '_');
+                    subject = subject.Replace('<', '_');
+                    subject = subject.Replace('|', '_');
+                    subject = subject.Replace('"', '_');
+                    subject = subject.Replace('\\', '_');
+                    subject = subject.Replace('/', '_');
+                    subject = subject.Replace('\t', '_');
+                    subject = subject.Replace('\n', '_');
                 }
             }
             catch { }
@@ -53,19 +53,19 @@ namespace QuadeRio
             {
                 if (mailMessage.From.ToString().Length > 0)
                 {
-                    finalFromReference = mailMessage.From.ToString();
-                    finalFromReference = finalFromReference.Trim();
-                    finalFromReference = finalFromReference.Replace(':', '_');
-                    finalFromReference = finalFromReference.Replace('*', '_');
-                    finalFromReference = finalFromReference.Replace('?', '_');
-                    finalFromReference = finalFromReference.Replace('>', '_');
-                    finalFromReference = finalFromReference.Replace('<', '_');
-                    finalFromReference = finalFromReference.Replace('|', '_');
-                    finalFromReference = finalFromReference.Replace('"', '_');
-                    finalFromReference = finalFromReference.Replace('\\', '_');
-                    finalFromReference = finalFromReference.Replace('/', '_');
-                    finalFromReference = finalFromReference.Replace('\t', '_');
-                    finalFromReference = finalFromReference.Replace('\n', '_');
+                    sender = mailMessage.From.ToString();
+                    sender = sender.Trim();
+                    sender = sender.Replace(':', '_');
+                    sender = sender.Replace('*', '_');
+                    sender = sender.Replace('?', '_');
+                    sender = sender.Replace('>', '_');
+                    sender = sender.Replace('<', '_');
+                    sender = sender.Replace('|', '_');
+                    sender = sender.Replace('"', '_');
+                    sender = sender.Replace('\\', '_');
+                    sender = sender.Replace('/', '_');
+                    sender = sender.Replace('\t', '_');
+                    sender = sender.Replace('\n', '_');
                 }
             }
             catch { }
@@ -76,165 +76,165 @@ namespace QuadeRio
             {
                 // Numbers are not zero-padded. 5 March 2024 at 09:05:07 gives "5", "3", "2024",
                 // "9", "5" and "7", so names for different dates can differ in length.
-                reportDay = mapiMessage.DeliveryTime.Day.ToString();
-                reportMonth = mapiMessage.DeliveryTime.Month.ToString();
-                reportYear = mapiMessage.DeliveryTime.Year.ToString();
-                reportHour = mapiMessage.DeliveryTime.Hour.ToString();
-                reportMinute = mapiMessage.DeliveryTime.Minute.ToString();
-                reportSecond = mapiMessage.DeliveryTime.Second.ToString();
+                day = mapiMessage.DeliveryTime.Day.ToString();
+                month = mapiMessage.DeliveryTime.Month.ToString();
+                year = mapiMessage.DeliveryTime.Year.ToString();
+                hour = mapiMessage.DeliveryTime.Hour.ToString();
+                minute = mapiMessage.DeliveryTime.Minute.ToString();
+                second = mapiMessage.DeliveryTime.Second.ToString();
             }
             catch
             {
-                reportDay = mailMessage.Date.Day.ToString();
-                reportMonth = mailMessage.Date.Month.ToString();
-                reportYear = mailMessage.Date.Year.ToString();
-                reportHour = mailMessage.Date.Hour.ToString();
-                reportMinute = mailMessage.Date.Minute.ToString();
-                reportSecond = mailMessage.Date.Second.ToString();
+                day = mailMessage.Date.Day.ToString();
+                month = mailMessage.Date.Month.ToString();
+                year = mailMessage.Date.Year.ToString();
+                hour = mailMessage.Date.Hour.ToString();
+                minute = mailMessage.Date.Minute.ToString();
+                second = mailMessage.Date.Second.ToString();
             }
 
-            if (OutputMode == 0)
+            if (fileNameMode == 0)
             {
-                string rightNameOfFile = string.Empty;
+                string sourceName = string.Empty;
                 // Takes the text after the last backslash, then drops everything from the last
                 // dot, so "C:\mail\a.b.msg" gives "a.b". A path with no backslash leaves the name
                 // empty. A name with no dot is kept whole.
-                int currentPositionOfSlash = variableResolutionStringForInput.LastIndexOf('\\');
-                if (currentPositionOfSlash != -1)
+                int position = sourcePath.LastIndexOf('\\');
+                if (position != -1)
                 {
-                    rightNameOfFile = variableResolutionStringForInput.Substring(currentPositionOfSlash + 1);
-                    currentPositionOfSlash = rightNameOfFile.ToString().LastIndexOf('.');
-                    if (currentPositionOfSlash != -1)
-                        rightNameOfFile = rightNameOfFile.ToString().Substring(0, currentPositionOfSlash);
+                    sourceName = sourcePath.Substring(position + 1);
+                    position = sourceName.ToString().LastIndexOf('.');
+                    if (position != -1)
+                        sourceName = sourceName.ToString().Substring(0, position);
                 }
-                variableResolutionOutput = rightNameOfFile;
+                fileName = sourceName;
             }
-            else if (OutputMode == 1)
+            else if (fileNameMode == 1)
             {
-                variableResolutionOutput = finalSubjectReference
+                fileName = subject
                     + StringResources.GetString(232)
-                    + reportDay
+                    + day
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportYear;
+                    + year;
             }
-            else if (OutputMode == 2)
+            else if (fileNameMode == 2)
             {
                 // Modes 2 and 3 hold the same fields. Mode 2 puts the year first in the date, and
                 // mode 3 puts the day first.
-                variableResolutionOutput = finalFromReference
+                fileName = sender
                     + StringResources.GetString(232)
-                    + finalSubjectReference
+                    + subject
                     + StringResources.GetString(232)
-                    + reportYear
+                    + year
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportDay;
+                    + day;
             }
-            else if (OutputMode == 3)
+            else if (fileNameMode == 3)
             {
-                variableResolutionOutput = finalFromReference
+                fileName = sender
                     + StringResources.GetString(232)
-                    + finalSubjectReference
+                    + subject
                     + StringResources.GetString(232)
-                    + reportDay
+                    + day
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportYear;
+                    + year;
             }
-            else if (OutputMode == 4)
+            else if (fileNameMode == 4)
             {
-                variableResolutionOutput = reportDay
+                fileName = day
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportYear
+                    + year
                     + StringResources.GetString(232)
-                    + finalFromReference
+                    + sender
                     + StringResources.GetString(232)
-                    + finalSubjectReference;
+                    + subject;
             }
-            else if (OutputMode == 5)
+            else if (fileNameMode == 5)
             {
                 // This is the only mode that includes seconds, and the time parts follow the date.
-                variableResolutionOutput = reportYear
+                fileName = year
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportDay
+                    + day
                     + StringResources.GetString(158)
-                    + reportHour
+                    + hour
                     + StringResources.GetString(232)
-                    + reportMinute
+                    + minute
                     + StringResources.GetString(232)
-                    + reportSecond
+                    + second
                     + StringResources.GetString(232)
-                    + finalFromReference
+                    + sender
                     + StringResources.GetString(232)
-                    + finalSubjectReference;
+                    + subject;
             }
-            else if (OutputMode == 6)
+            else if (fileNameMode == 6)
             {
                 // Hour and minute are joined with no separator, so 9:05 gives "95" and 19:05 gives
                 // "195".
-                variableResolutionOutput = reportYear
+                fileName = year
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportDay
+                    + day
                     + StringResources.GetString(235)
-                    + reportHour
-                    + reportMinute;
+                    + hour
+                    + minute;
             }
-            else if (OutputMode == 7)
+            else if (fileNameMode == 7)
             {
-                variableResolutionOutput = finalFromReference
+                fileName = sender
                     + StringResources.GetString(232)
-                    + reportYear
+                    + year
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportDay
+                    + day
                     + StringResources.GetString(235)
-                    + reportHour
-                    + reportMinute;
+                    + hour
+                    + minute;
             }
-            else if (OutputMode == 8)
+            else if (fileNameMode == 8)
             {
                 // The month comes first here, unlike every other mode.
-                variableResolutionOutput = reportMonth
+                fileName = month
                     + StringResources.GetString(235)
-                    + reportDay
+                    + day
                     + StringResources.GetString(235)
-                    + reportYear
+                    + year
                     + StringResources.GetString(232)
-                    + finalSubjectReference
+                    + subject
                     + StringResources.GetString(232)
-                    + finalFromReference;
+                    + sender;
             }
-            else if (OutputMode == 9)
+            else if (fileNameMode == 9)
             {
-                variableResolutionOutput = reportYear
+                fileName = year
                     + StringResources.GetString(235)
-                    + reportMonth
+                    + month
                     + StringResources.GetString(235)
-                    + reportDay
+                    + day
                     + StringResources.GetString(232)
-                    + finalFromReference
+                    + sender
                     + StringResources.GetString(232)
-                    + finalSubjectReference;
+                    + subject;
             }
-            else if (OutputMode == 10)
+            else if (fileNameMode == 10)
             {
                 // Uses the running number passed in, without padding.
-                variableResolutionOutput = variableResolutionIntegerForInput.ToString();
+                fileName = messageNumber.ToString();
             }
 
-            // An OutputMode outside 0 to 10 returns an empty string.
-            return variableResolutionOutput;
+            // A fileNameMode outside 0 to 10 returns an empty string.
+            return fileName;
         }
     }
 }

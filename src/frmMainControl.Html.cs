@@ -10,7 +10,7 @@ namespace QuadeRio
         #region Methods
 
 
-        private void ConvertMboxFiles()
+        private void ConvertMboxFilesToHtml()
         {
             try
             {
@@ -144,12 +144,12 @@ namespace QuadeRio
                                 }
                             }
                         if (!blMaildir)
-                            ReadMaildirFolderStructure(i, 3, null, strDestDirectory, srcMboxFiles[i].ToString(),"");
+                            ReadMessageFile(i, SavingType.MHTML, null, strDestDirectory, srcMboxFiles[i].ToString(),"");
                         else
                         {
                             System.IO.FileStream srcStream = new System.IO.FileStream(srcMboxFiles[i].ToString(), System.IO.FileMode.Open, System.IO.FileAccess.Read);
                             Aspose.Email.Storage.Mbox.MboxrdStorageReader srcReader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(srcStream, false);
-                            ReadFolderStructure(3, srcReader, null, strDestDirectory, srcMboxFiles[i].ToString(),"");
+                            ReadFolderStructure(SavingType.MHTML, srcReader, null, strDestDirectory, srcMboxFiles[i].ToString(),"");
                             srcReader.Dispose();
                         }
                     }

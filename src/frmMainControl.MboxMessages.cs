@@ -28,7 +28,7 @@ namespace QuadeRio
     /// <summary>
     /// The saving types of ReadFolderStructure.
     /// </summary>
-    enum _format
+    public enum SavingType
     {
         PST = 0,
         MSG = 1,
@@ -45,13 +45,13 @@ namespace QuadeRio
 
     public partial class frmMainControl : Form
     {
-        public void ReadFolderStructure(int iSavingType, MboxrdStorageReader objMStorageReader, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
+        public void ReadFolderStructure(SavingType savingType, MboxrdStorageReader objMStorageReader, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
         {
             try
             {
                 ExchangeFolderInfo fdStorageInfo = new ExchangeFolderInfo();
                 MailMessage objMailMessage = objMStorageReader.ReadNextMessage();
-                if (iSavingType == (int)_format.MBOX)
+                if (savingType == SavingType.MBOX)
                 {
                     #region convert
                     if (mboxWriter == null)
@@ -64,7 +64,7 @@ namespace QuadeRio
                     }
                     #endregion
                 }
-                else if (iSavingType == (int)_format.EXCHANGE)
+                else if (savingType == SavingType.EXCHANGE)
                 {
                     #region EXCHANGE
 
@@ -88,7 +88,7 @@ namespace QuadeRio
                         options.ConvertAsTnef = false;
                         MailMessage objMailMessageTemp = objMapiMessage.ToMailMessage(options);
 
-                        if (iSavingType == (int)_format.PST)
+                        if (savingType == SavingType.PST)
                         {
                             #region PST
 
@@ -96,13 +96,13 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.MSG)
+                        else if (savingType == SavingType.MSG)
                         {
                             #region MSG
 
                             string strFromMail = string.Empty;
                             string strTargetFile = string.Empty;
-                            strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                            strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                             strTargetFile = folderPath + "\\" + strFromMail + ".msg";
                             if (System.IO.File.Exists(strTargetFile)==true)
                             {
@@ -128,7 +128,7 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.MHTML)
+                        else if (savingType == SavingType.MHTML)
                         {
                             #region MHTML
 
@@ -136,7 +136,7 @@ namespace QuadeRio
                             {
                                 string strTargetPath = string.Empty;
                                 string strFromMail = string.Empty;
-                                strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 strTargetPath = folderPath + "\\" + strFromMail + ".mht";
                                 if (System.IO.File.Exists(strTargetPath) == true)
                                 {
@@ -178,7 +178,7 @@ namespace QuadeRio
                                     string strTargetPath = string.Empty;
                                     string strTargetName = string.Empty;
                                     string strFromMail = string.Empty;
-                                    strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                    strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                     strTargetName = folderPath + "\\" + strFromMail + ".htm";
                                     if (System.IO.File.Exists(strTargetName) == true)
                                     {
@@ -310,13 +310,13 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.EML)
+                        else if (savingType == SavingType.EML)
                         {
                             #region EML
 
                             string strFromMail = string.Empty;
                             string strTargetPath = string.Empty;
-                            strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                            strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                             strTargetPath = folderPath + "\\" +  strFromMail + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {
@@ -342,7 +342,7 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.MBOX)
+                        else if (savingType == SavingType.MBOX)
                         {
                             #region MBOX
 
@@ -350,7 +350,7 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.PDF)
+                        else if (savingType == SavingType.PDF)
                         {
                             #region PDF
 
@@ -478,7 +478,7 @@ namespace QuadeRio
 
 
                                 string strPdfFileName = string.Empty;
-                                strPdfFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                strPdfFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 string strPdfPath = string.Empty;
                                 strPdfPath = folderPath + "\\" + strPdfFileName + ".pdf";
                                 if (System.IO.File.Exists(strPdfPath) == true)
@@ -609,7 +609,7 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.TXT)
+                        else if (savingType == SavingType.TXT)
                         {
                             #region TXT
 
@@ -761,7 +761,7 @@ namespace QuadeRio
 
 
                                 string strPdFileName = string.Empty;
-                                strPdFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                strPdFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
 
 
                                 string strPdfPath = string.Empty;
@@ -796,7 +796,7 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.DOC)
+                        else if (savingType == SavingType.DOC)
                         {
                             #region DOC
 
@@ -948,7 +948,7 @@ namespace QuadeRio
 
 
                                 string strDocFileName = string.Empty;
-                                strDocFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                strDocFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 string strDocPath = string.Empty;
                                 strDocPath = folderPath + "\\" + strDocFileName + ".doc";
                                 if (System.IO.File.Exists(strDocPath) == true)
@@ -980,7 +980,7 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.DOCX)
+                        else if (savingType == SavingType.DOCX)
                         {
                             #region DOCX
 
@@ -1132,7 +1132,7 @@ namespace QuadeRio
 
 
                                 string strDocxFileName = string.Empty;
-                                strDocxFileName = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                strDocxFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 string strDocxPath = string.Empty;
                                 strDocxPath = folderPath + "\\" + strDocxFileName + ".docx";
                                 if (System.IO.File.Exists(strDocxPath) == true)
@@ -1164,13 +1164,13 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.NSF)
+                        else if (savingType == SavingType.NSF)
                         {
                             #region NSF
 
                             string strFromMail = string.Empty;
                             string strTargetPath = string.Empty;
-                            strFromMail = parseMorePath(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                            strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                             strTargetPath = folderPath + "\\" + strFromMail + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {
@@ -1207,7 +1207,7 @@ namespace QuadeRio
 
                             #endregion
                         }
-                        else if (iSavingType == (int)_format.EXCHANGE)
+                        else if (savingType == SavingType.EXCHANGE)
                         {
                             #region EXCHANGE
 

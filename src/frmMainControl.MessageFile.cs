@@ -16,7 +16,7 @@ namespace QuadeRio
     public partial class frmMainControl : Form
     {
         /// <summary>
-        /// Exports one stored message, read from strTreePath, in the format chosen by iSavingType.
+        /// Exports one stored message, read from strTreePath, in the format chosen by savingType.
         /// 0 adds it to a personal folder, 1 writes a single-message file, 2 and 9 write EML, 3
         /// writes MHTML or HTML, 4 appends to mbox, 5 writes PDF, 6 XPS, 7 DOC, 8 RTF, and 11
         /// uploads to the server. Any other value only loads the message. num drives the progress
@@ -24,14 +24,14 @@ namespace QuadeRio
         /// cannot be read or written is skipped without notice and the export goes on with the next
         /// call.
         /// </summary>
-        public void ReadMaildirFolderStructure(int num, int iSavingType, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
+        public void ReadMessageFile(int num, SavingType savingType, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
         {
             try
             {
                 // The folder stays a blank instance except for uploads (type 11), which take the
                 // chosen server folder.
                 ExchangeFolderInfo maFol = new ExchangeFolderInfo();
-                if (iSavingType == 4)
+                if (savingType == SavingType.MBOX)
                 {
                     string di = string.Empty;
                     // The mbox file takes its name from the last path segment, so "C:\Out\Inbox"
@@ -59,7 +59,7 @@ namespace QuadeRio
                         mboxWriter = new MboxrdStorageWriter(il, File.Exists(il));
                     }
                 }
-                else if (iSavingType == 11) maFol = targetFolder;
+                else if (savingType == SavingType.EXCHANGE) maFol = targetFolder;
                 try
                 {
                     // Progress advances before the load, so it still moves when this message fails
@@ -70,11 +70,11 @@ namespace QuadeRio
                     // file-name data. maMess is the same object as maMess1, not a copy.
                     MapiMessage maMesReceive = MapiMessage.FromMailMessage(maMess1, MapiConversionOptions.UnicodeFormat);
                     MailMessage maMess = maMess1;
-                    if (iSavingType == 0)
+                    if (savingType == SavingType.PST)
                     {
                         string strsType = folderInfo_Write.AddMessage(maMesReceive);
                     }
-                    else if (iSavingType == 1)
+                    else if (savingType == SavingType.MSG)
                     {
                         string strNmFormat, fileNmNew;
                         FileStream fs;
@@ -87,7 +87,7 @@ namespace QuadeRio
                         // create fails, for example because of a bad character or a path that is
                         // too long, fall back to num alone. For num 17 that gives folderPath,
                         // resource 220, "17" and the extension.
-                        strNmFormat = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                        strNmFormat = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                         fileNmNew = folderPath + Support.StringResources.GetString(220) + strNmFormat + Support.StringResources.GetString(877);
                         if (File.Exists(fileNmNew))
                         {
@@ -106,14 +106,14 @@ namespace QuadeRio
                         so = mOpt;
                         maMess.Save(fileNmNew, so);
                     }
-                    else if (iSavingType == 3)
+                    else if (savingType == SavingType.MHTML)
                     {
                         if (exportMode == 7)
                         {
                             string strNm_New = string.Empty;
                             string fileNm_New = string.Empty;
                             FileStream fsMhtNew;
-                            strNm_New = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                            strNm_New = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                             fileNm_New = folderPath + Support.StringResources.GetString(220) + strNm_New + Support.StringResources.GetString(886);
                             if (File.Exists(fileNm_New))
                             {
@@ -141,7 +141,7 @@ namespace QuadeRio
                                 string strNm_New = string.Empty;
                                 string fileNm_New = string.Empty;
                                 FileStream fsHtmlNew;
-                                strNm_New = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                                strNm_New = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                                 fileNm_New = folderPath + Support.StringResources.GetString(220) + strNm_New + Support.StringResources.GetString(904);
                                 if (File.Exists(fileNm_New))
                                 {
@@ -220,12 +220,12 @@ namespace QuadeRio
                             catch { }
                         }
                     }
-                    else if (iSavingType == 2)
+                    else if (savingType == SavingType.EML)
                     {
                         string strsMHTNew = string.Empty;
                         string fileNmNewMHT = string.Empty;
                         FileStream fsMhtNew;
-                        strsMHTNew = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                        strsMHTNew = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                         fileNmNewMHT = folderPath + Support.StringResources.GetString(220) + strsMHTNew + Support.StringResources.GetString(1320);
                         if (File.Exists(fileNmNewMHT))
                         {
@@ -240,11 +240,11 @@ namespace QuadeRio
                         if (exportMode == 3) fileNmNewMHT += Support.StringResources.GetString(1329);
                         maMess.Save(fileNmNewMHT, SaveOptions.DefaultEml);
                     }
-                    else if (iSavingType == 4)
+                    else if (savingType == SavingType.MBOX)
                     {
                         ((MboxStorageWriter)mboxWriter).WriteMessage(maMess);
                     }
-                    else if (iSavingType == 5)
+                    else if (savingType == SavingType.PDF)
                     {
                         // PDF export takes several steps. It writes a working MSG and then HTML
                         // with the header added, renders the HTML to PDF, embeds the attachments
@@ -308,7 +308,7 @@ namespace QuadeRio
                             string strsMHTNew2 = string.Empty;
                             string fileNmNewMHT2 = string.Empty;
                             FileStream fsMhtNew;
-                            strsMHTNew2 = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                            strsMHTNew2 = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                             fileNmNewMHT2 = folderPath + Support.StringResources.GetString(220) + strsMHTNew2 + Support.StringResources.GetString(1332);
                             if (File.Exists(fileNmNewMHT2))
                             {
@@ -409,7 +409,7 @@ namespace QuadeRio
                         }
                         catch { }
                     }
-                    else if (iSavingType == 6)
+                    else if (savingType == SavingType.TXT)
                     {
                         string fileNm_D = folderPath + Support.StringResources.GetString(895) + num + Support.StringResources.GetString(1320);
                         maMess.Save(fileNm_D, SaveOptions.DefaultEml);
@@ -488,7 +488,7 @@ namespace QuadeRio
                             string strNm_All = string.Empty;
                             string fileNm_Alr = string.Empty;
                             FileStream fsDat;
-                            strNm_All = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                            strNm_All = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                             fileNm_Alr = folderPath + Support.StringResources.GetString(220) + strNm_All + Support.StringResources.GetString(1384);
                             if (File.Exists(fileNm_Alr))
                             {
@@ -509,7 +509,7 @@ namespace QuadeRio
                         }
                         catch { }
                     }
-                    else if (iSavingType == 7)
+                    else if (savingType == SavingType.DOC)
                     {
                         string fileNmNew = folderPath + Support.StringResources.GetString(895) + num + Support.StringResources.GetString(1320);
                         maMess.Save(fileNmNew, SaveOptions.DefaultEml);
@@ -587,7 +587,7 @@ namespace QuadeRio
                             string strNmDoc = string.Empty;
                             string strDocFile = string.Empty;
                             FileStream fs7;
-                            strNmDoc = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                            strNmDoc = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                             strDocFile = folderPath + Support.StringResources.GetString(220) + strNmDoc + Support.StringResources.GetString(1393);
                             if (File.Exists(strDocFile))
                             {
@@ -604,7 +604,7 @@ namespace QuadeRio
                         }
                         catch { }
                     }
-                    else if (iSavingType == 8)
+                    else if (savingType == SavingType.DOCX)
                     {
                         string strNFol = folderPath + Support.StringResources.GetString(895) + num + Support.StringResources.GetString(1320);
                         maMess.Save(strNFol, SaveOptions.DefaultEml);
@@ -677,7 +677,7 @@ namespace QuadeRio
                             string strNmFolder = string.Empty;
                             string strAttchmnt = string.Empty;
                             FileStream fs8;
-                            strNmFolder = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                            strNmFolder = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                             strAttchmnt = folderPath + Support.StringResources.GetString(220) + strNmFolder + Support.StringResources.GetString(1402);
                             if (File.Exists(strAttchmnt))
                             {
@@ -694,12 +694,12 @@ namespace QuadeRio
                         }
                         catch { }
                     }
-                    else if (iSavingType == 9)
+                    else if (savingType == SavingType.NSF)
                     {
                         string fileNameFull = string.Empty;
                         string fileNm_All = string.Empty;
                         FileStream fsDat;
-                        fileNameFull = parseMorePath(maMesReceive, maMess, num, strTreePath);
+                        fileNameFull = BuildMessageFileName(maMesReceive, maMess, num, strTreePath);
                         fileNm_All = folderPath + Support.StringResources.GetString(220) + fileNameFull + Support.StringResources.GetString(1320);
                         if (File.Exists(fileNm_All))
                         {
@@ -726,7 +726,7 @@ namespace QuadeRio
                             catch { }
                         }
                     }
-                    else if (iSavingType == 11)
+                    else if (savingType == SavingType.EXCHANGE)
                     {
                         try
                         {

@@ -149,13 +149,13 @@ namespace QuadeRio
                             FileStream mailboxStream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader storageReader = new MboxrdStorageReader(mailboxStream, false);
 
-                            ReadFolderStructure(0, storageReader, root, "", srcMboxFiles[i].ToString(), "");
+                            ReadFolderStructure(SavingType.PST, storageReader, root, "", srcMboxFiles[i].ToString(), "");
 
                             storageReader.Dispose();
                         }
                         else
                         {
-                            ReadMaildirFolderStructure(i, 0, root, "", srcMboxFiles[i].ToString(), "");
+                            ReadMessageFile(i, SavingType.PST, root, "", srcMboxFiles[i].ToString(), "");
                         }
                     }
                     catch { nSkipped++; }

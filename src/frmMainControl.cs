@@ -46,9 +46,9 @@ namespace QuadeRio
         private Thread workerThread = null;
         string shortFileName;
         /// <summary>
-        /// Selects the file-name layout in parseMorePath, from 0 to 10.
+        /// Selects the file-name layout in BuildMessageFileName, from 0 to 10.
         /// </summary>
-        int OutputMode;
+        int fileNameMode;
         int exportMode;
         public string strSourceDirectory;
         #endregion
@@ -74,21 +74,21 @@ namespace QuadeRio
         private System.Windows.Forms.PictureBox logoPicture;
         private System.Windows.Forms.PictureBox bannerPicture;
         private System.Windows.Forms.Button demoButton;
-        private System.Windows.Forms.ComboBox folderComboBox;
+        private System.Windows.Forms.ComboBox namingComboBox;
         private System.Windows.Forms.ComboBox formatComboBox;
         private System.Windows.Forms.Label formatLabel;
-        private System.Windows.Forms.Label folderLabel;
+        private System.Windows.Forms.Label namingLabel;
         private System.Windows.Forms.Button runButton;
-        private System.Windows.Forms.Label fileLabel;
+        private System.Windows.Forms.Label outputLabel;
         private System.Windows.Forms.PictureBox iconPicture;
         private System.Windows.Forms.Label pathLabel;
         private System.Windows.Forms.Label fileNameLabel;
-        private System.Windows.Forms.Label subjectLabel;
-        private System.Windows.Forms.TextBox subjectBox;
-        private System.Windows.Forms.Label dateLabel;
-        private System.Windows.Forms.TextBox dateBox;
+        private System.Windows.Forms.Label userIdLabel;
+        private System.Windows.Forms.TextBox userIdBox;
+        private System.Windows.Forms.Label passwordLabel;
+        private System.Windows.Forms.TextBox passwordBox;
         private System.ComponentModel.BackgroundWorker backgroundWorker;
-        private System.Windows.Forms.Button browseButton2;
+        private System.Windows.Forms.Button browseOutputButton;
         #endregion
 
         IEWSClient exchangeClient;
@@ -200,14 +200,14 @@ namespace QuadeRio
                 demoButton.Visible = true;
                 logoPicture.Enabled = false;
             }
-            // Mode 0 keeps the source file's name, in parseMorePath.
-            OutputMode = 0;
+            // Mode 0 keeps the source file's name, in BuildMessageFileName.
+            fileNameMode = 0;
 
             //set the format defaults
-            this.folderComboBox.SelectedIndex = 0;
+            this.namingComboBox.SelectedIndex = 0;
             this.formatComboBox.SelectedIndex = 0;
             exportMode = 0;
-            this.folderComboBox.Enabled = false;
+            this.namingComboBox.Enabled = false;
 
             //set the default output directory
             this.outputPathBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -264,7 +264,7 @@ namespace QuadeRio
 
         /// <summary>
         /// Builds the export name from subject, sender and delivery date in the layout chosen by
-        /// OutputMode. Counter is used only by mode 9, and an OutputMode outside 0 to 9 returns an
+        /// fileNameMode. Counter is used only by mode 9, and a fileNameMode outside 0 to 9 returns an
         /// empty string.
         /// </summary>
         string BuildFileName(MapiMessage mapiMessage, MailMessage msgMail, int Counter)
@@ -358,45 +358,45 @@ namespace QuadeRio
                 strSec = msgMail.Date.Second.ToString();
             }
 
-            if (OutputMode == 0)
+            if (fileNameMode == 0)
             {
                 strFileName = strSubject + StringResources.GetString(232) + strDay + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strYear;
             }
-            else if (OutputMode == 1)
+            else if (fileNameMode == 1)
             {
                 strFileName = strSender + StringResources.GetString(232) + strSubject + StringResources.GetString(232) + strYear + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strDay;
             }
-            else if (OutputMode == 2)
+            else if (fileNameMode == 2)
             {
                 strFileName = strSender + StringResources.GetString(232) + strSubject + StringResources.GetString(232) + strDay + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strYear;
             }
-            else if (OutputMode == 3)
+            else if (fileNameMode == 3)
             {
                 strFileName = strDay + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strYear + StringResources.GetString(232) + strSender + StringResources.GetString(232) + strSubject;
             }
-            else if (OutputMode == 4)
+            else if (fileNameMode == 4)
             {
                 strFileName = strYear + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strDay + StringResources.GetString(158) + strHour + StringResources.GetString(232) + strMin + StringResources.GetString(232) + strSec + StringResources.GetString(232) + strSender + StringResources.GetString(232) + strSubject;
             }
-            else if (OutputMode == 5)
+            else if (fileNameMode == 5)
             {
                 // Modes 5 and 6 join hour and minute with no separator, so 9:07 becomes 97 and
                 // 10:30 becomes 1030.
                 strFileName = strYear + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strDay + StringResources.GetString(235) + strHour + strMin;
             }
-            else if (OutputMode == 6)
+            else if (fileNameMode == 6)
             {
                 strFileName = strSender + StringResources.GetString(232) + strYear + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strDay + StringResources.GetString(235) + strHour + strMin;
             }
-            else if (OutputMode == 7)
+            else if (fileNameMode == 7)
             {
                 strFileName = strMonth + StringResources.GetString(235) + strDay + StringResources.GetString(235) + strYear + StringResources.GetString(232) + strSubject + StringResources.GetString(232) + strSender;
             }
-            else if (OutputMode == 8)
+            else if (fileNameMode == 8)
             {
                 strFileName = strYear + StringResources.GetString(235) + strMonth + StringResources.GetString(235) + strDay + StringResources.GetString(232) + strSender + StringResources.GetString(232) + strSubject;
             }
-            else if (OutputMode == 9)
+            else if (fileNameMode == 9)
             {
                 strFileName = Counter.ToString();
             }
@@ -524,14 +524,14 @@ namespace QuadeRio
 
                         // A CheckMboxFile result of 1 sends the file through MboxrdStorageReader
                         // and ReadFolderStructure. Any other result goes to
-                        // ReadMaildirFolderStructure.
+                        // ReadMessageFile.
                         if (blSubfolderExitsts == false)
-                            ReadMaildirFolderStructure(fCntr, 11, null, "", srcMboxFiles[fCntr].ToString(), "");
+                            ReadMessageFile(fCntr, SavingType.EXCHANGE, null, "", srcMboxFiles[fCntr].ToString(), "");
                         else
                         {
                             FileStream fsSrcFile = new FileStream(srcMboxFiles[fCntr].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader mboxStorageReader = new MboxrdStorageReader(fsSrcFile, false);
-                            ReadFolderStructure(11, mboxStorageReader, null, "", srcMboxFiles[fCntr].ToString(), "");
+                            ReadFolderStructure(SavingType.EXCHANGE, mboxStorageReader, null, "", srcMboxFiles[fCntr].ToString(), "");
                             mboxStorageReader.Dispose();
                         }
                     }

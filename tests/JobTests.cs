@@ -46,8 +46,8 @@ namespace QuadeRio.Tests
             {
                 string listing = mail.Pst(inbox =>
                 {
-                    mail.ReadMbox(0, mail.Mbox(2), inbox);
-                    mail.Form.ReadMaildirFolderStructure(0, 0, inbox, "", mail.Eml(), "");
+                    mail.ReadMbox(SavingType.PST, mail.Mbox(2), inbox);
+                    mail.Form.ReadMessageFile(0, SavingType.PST, inbox, "", mail.Eml(), "");
                 });
 
                 Assert.Contains("/Inbox\n  Message 1 | Sender 1 <sender1@example.com>", listing);
@@ -61,9 +61,9 @@ namespace QuadeRio.Tests
         {
             using (Mail mail = new Mail())
             {
-                mail.Set("OutputMode", 10);
+                mail.Set("fileNameMode", 10);
 
-                mail.ReadMbox(1, mail.Mbox(2));
+                mail.ReadMbox(SavingType.MSG, mail.Mbox(2));
 
                 foreach (string name in new[] { "1.msg", "2.msg" })
                     Assert.Equal(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 }, File.ReadAllBytes(Path.Combine(mail.Output, name)).Take(4));
@@ -76,9 +76,9 @@ namespace QuadeRio.Tests
         {
             using (Mail mail = new Mail())
             {
-                mail.Set("OutputMode", 10);
+                mail.Set("fileNameMode", 10);
 
-                mail.ReadMbox(2, mail.Mbox(2));
+                mail.ReadMbox(SavingType.EML, mail.Mbox(2));
 
                 Assert.Contains("Subject: Message 1", File.ReadAllText(Path.Combine(mail.Output, "1.eml")));
                 Assert.Contains("filename=notes.txt", File.ReadAllText(Path.Combine(mail.Output, "2.eml")));
@@ -90,10 +90,10 @@ namespace QuadeRio.Tests
         {
             using (Mail mail = new Mail())
             {
-                mail.Set("OutputMode", 10);
+                mail.Set("fileNameMode", 10);
                 mail.Set("exportMode", 7);
 
-                mail.ReadMbox(3, mail.Mbox(2));
+                mail.ReadMbox(SavingType.MHTML, mail.Mbox(2));
 
                 Assert.Equal(new[] { "1.mht", "2.mht" }, Directory.GetFiles(mail.Output).Select(Path.GetFileName).OrderBy(n => n));
                 Assert.Contains("multipart/related", File.ReadAllText(Path.Combine(mail.Output, "1.mht")));
@@ -105,9 +105,9 @@ namespace QuadeRio.Tests
         {
             using (Mail mail = new Mail())
             {
-                mail.Set("OutputMode", 10);
+                mail.Set("fileNameMode", 10);
 
-                mail.ReadMbox(9, mail.Mbox(2));
+                mail.ReadMbox(SavingType.NSF, mail.Mbox(2));
 
                 List<string> names = (List<string>)mail.Get("folderNames");
                 Assert.Equal(new[] { "1.eml", "2.eml" }, names.Select(n => Path.GetFileName(n.Replace('\\', '/'))));
@@ -127,8 +127,8 @@ namespace QuadeRio.Tests
                 mail.Form.Client.UseSlashAsFolderSeparator = true;
                 mail.Set("targetFolder", mail.Form.Client.CreateFolder(mail.Form.Client.GetMailboxInfo("user").RootUri, "Export/Inbox"));
 
-                mail.ReadMbox(11, mail.Mbox(2));
-                mail.Form.ReadMaildirFolderStructure(0, 11, null, "", mail.Eml(), "");
+                mail.ReadMbox(SavingType.EXCHANGE, mail.Mbox(2));
+                mail.Form.ReadMessageFile(0, SavingType.EXCHANGE, null, "", mail.Eml(), "");
 
                 string folder = Path.Combine(mail.Output, "user", "Export", "Inbox");
                 string[] subjects = Directory.GetFiles(folder, "*.eml").Select(f => MailMessage.Load(f).Subject).OrderBy(s => s).ToArray();
@@ -143,13 +143,13 @@ namespace QuadeRio.Tests
             using (Mail mail = new Mail())
             {
                 MailMessage message = MailMessage.Load(mail.Eml());
-                MethodInfo parseMorePath = typeof(frmMainControl).GetMethod("parseMorePath", BindingFlags.Instance | BindingFlags.NonPublic);
-                Func<string, object> name = path => parseMorePath.Invoke(mail.Form, new object[] { null, message, 12, path });
+                MethodInfo buildMessageFileName = typeof(frmMainControl).GetMethod("BuildMessageFileName", BindingFlags.Instance | BindingFlags.NonPublic);
+                Func<string, object> name = path => buildMessageFileName.Invoke(mail.Form, new object[] { null, message, 12, path });
 
                 Assert.Equal("a.b", name("C:\\mail\\a.b.msg"));
                 Assert.Equal("Inbox", name("C:\\mail\\Inbox"));
                 Assert.Equal("", name("a.b.msg"));
-                mail.Set("OutputMode", 10);
+                mail.Set("fileNameMode", 10);
                 Assert.Equal("12", name("C:\\mail\\a.b.msg"));
             }
         }

@@ -69,7 +69,7 @@ namespace QuadeRio.Tests
         /// <summary>
         /// ReadFolderStructure on the mbox, named as if it stood at treePath.
         /// </summary>
-        public void ReadMbox(int savingType, string mboxPath, object folder = null, string treePath = "C:\\mail\\Inbox")
+        public void ReadMbox(SavingType savingType, string mboxPath, object folder = null, string treePath = "C:\\mail\\Inbox")
         {
             using (MboxrdStorageReader reader = new MboxrdStorageReader(File.OpenRead(mboxPath), false))
                 Form.ReadFolderStructure(savingType, reader, (FolderInfo)folder, Output, treePath, "");

@@ -17,7 +17,7 @@ namespace QuadeRio.Tests
             {
                 mail.Form.blDemo = true;
 
-                string listing = mail.Pst(inbox => mail.ReadMbox(0, mail.Mbox(30), inbox));
+                string listing = mail.Pst(inbox => mail.ReadMbox(SavingType.PST, mail.Mbox(30), inbox));
 
                 Assert.Equal(25, listing.Split('\n').Count(l => l.StartsWith("  Message ")));
             }
@@ -30,7 +30,7 @@ namespace QuadeRio.Tests
             {
                 mail.Set("cancelRequested", true);
 
-                mail.ReadMbox(2, mail.Mbox(2));
+                mail.ReadMbox(SavingType.EML, mail.Mbox(2));
 
                 Assert.Empty(Directory.GetFiles(mail.Output));
             }
@@ -41,7 +41,7 @@ namespace QuadeRio.Tests
         {
             using (Mail mail = new Mail())
             {
-                mail.ReadMbox(2, mail.Mbox(3));
+                mail.ReadMbox(SavingType.EML, mail.Mbox(3));
 
                 Assert.Equal(new[] { "Inbox.eml", "Inbox_2.eml", "Inbox_3.eml" }, Directory.GetFiles(mail.Output).Select(Path.GetFileName).OrderBy(n => n));
             }
