@@ -81,17 +81,17 @@ namespace QuadeRio
                                 strCut = StringResources.GetString(247) + strCut;
                             }
                             shortFileName = strCut;
-                            ind = strFolderName.ToString().LastIndexOf('.');
+                            ind = strFolderName.LastIndexOf('.');
                             if (ind != -1)
-                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                                strFolderName = strFolderName.Substring(0, ind);
                         }
 
                         string strResultDir = string.Empty;
                         string templ = string.Empty;
-                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        ind = strSourceDirectory.LastIndexOf('\\');
                         if (ind != -1)
                         {
-                            templ = strSourceDirectory.ToString().Substring(ind + 1);
+                            templ = strSourceDirectory.Substring(ind + 1);
                             // Only names longer than four characters are checked for the resource
                             // 238 suffix, so a name made of the suffix alone is kept.
                             if (templ.Length > 4)
@@ -131,7 +131,7 @@ namespace QuadeRio
 
                         // Here ind only decides whether the loop below runs at all: it runs when
                         // either path contains a backslash.
-                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        ind = strSourceDirectory.LastIndexOf('\\');
                         if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
                         strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
@@ -291,17 +291,17 @@ namespace QuadeRio
                                 strCut = StringResources.GetString(247) + strCut;
                             }
                             shortFileName = strCut;
-                            ind = strFolderName.ToString().LastIndexOf('.');
+                            ind = strFolderName.LastIndexOf('.');
                             if (ind != -1)
-                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                                strFolderName = strFolderName.Substring(0, ind);
                         }
 
                         string strResultDir = string.Empty;
                         string templ = string.Empty;
-                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        ind = strSourceDirectory.LastIndexOf('\\');
                         if (ind != -1)
                         {
-                            templ = strSourceDirectory.ToString().Substring(ind + 1);
+                            templ = strSourceDirectory.Substring(ind + 1);
                             if (templ.Length > 4)
                             {
                                 string strt = templ.Substring(templ.Length - 4, 4);
@@ -335,7 +335,7 @@ namespace QuadeRio
                             if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
                         }
 
-                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        ind = strSourceDirectory.LastIndexOf('\\');
                         if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
                         strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
@@ -462,9 +462,9 @@ namespace QuadeRio
                                 strCut = StringResources.GetString(247) + strCut;
                             }
                             shortFileName = strCut;
-                            ind = strFolderName.ToString().LastIndexOf('.');
+                            ind = strFolderName.LastIndexOf('.');
                             if (ind != -1)
-                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                                strFolderName = strFolderName.Substring(0, ind);
                         }
 
                         // Every file writes into the same root folder. Any further layout is left
@@ -561,17 +561,17 @@ namespace QuadeRio
                                 strCut = StringResources.GetString(247) + strCut;
                             }
                             shortFileName = strCut;
-                            ind = strFolderName.ToString().LastIndexOf('.');
+                            ind = strFolderName.LastIndexOf('.');
                             if (ind != -1)
-                                strFolderName = strFolderName.ToString().Substring(0, ind);
+                                strFolderName = strFolderName.Substring(0, ind);
                         }
 
                         string strResultDir = string.Empty;
                         string templ = string.Empty;
-                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        ind = strSourceDirectory.LastIndexOf('\\');
                         if (ind != -1)
                         {
-                            templ = strSourceDirectory.ToString().Substring(ind + 1);
+                            templ = strSourceDirectory.Substring(ind + 1);
                             if (templ.Length > 4)
                             {
                                 string strt = templ.Substring(templ.Length - 4, 4);
@@ -605,7 +605,7 @@ namespace QuadeRio
                             if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
                         }
 
-                        ind = strSourceDirectory.ToString().LastIndexOf('\\');
+                        ind = strSourceDirectory.LastIndexOf('\\');
                         if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
                         strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));

@@ -77,9 +77,9 @@ namespace QuadeRio
                             shortFileName = strTmp1;
 
                             // Delete the file extension:
-                            slashPos = mailName.ToString().LastIndexOf('.');
+                            slashPos = mailName.LastIndexOf('.');
                             if (slashPos != -1)
-                                mailName = mailName.ToString().Substring(0, slashPos);
+                                mailName = mailName.Substring(0, slashPos);
                         }
                         
                         // Create resulting directory:
@@ -93,11 +93,11 @@ namespace QuadeRio
                         // directory, with the resource 238 text removed when the name ends with
                         // it. With no backslash in the source directory, files go straight into
                         // the output root.
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
                         if(slashPos != -1)
                         {
                             // get mailbox name and path to new location:
-                            strTmp = strSourceDirectory.ToString().Substring(slashPos + 1);
+                            strTmp = strSourceDirectory.Substring(slashPos + 1);
                             // A name of four characters or fewer is never stripped, and this test
                             // also keeps the four-character Substring in range.
                             if (strTmp.Length > 4)
@@ -140,7 +140,7 @@ namespace QuadeRio
                         // This slashPos only decides whether the folder loop runs at all, which
                         // happens when either the source directory or the file path holds a
                         // backslash. Inside the loop it is reset from strTmp.
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
 
                         if(slashPos == -1)
                             slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
@@ -427,9 +427,9 @@ namespace QuadeRio
                             shortFileName = strTmp1;
 
                             // Delete the file extension:
-                            slashPos = mailName.ToString().LastIndexOf('.');
+                            slashPos = mailName.LastIndexOf('.');
                             if (slashPos != -1)
-                                mailName = mailName.ToString().Substring(0, slashPos);
+                                mailName = mailName.Substring(0, slashPos);
                         }
 
                         // Create resulting directory:
@@ -440,11 +440,11 @@ namespace QuadeRio
                         string pDir;
                         string strTmp = string.Empty;
 
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
                         if (slashPos != -1)
                         {
                             // get mailbox name and path to new location:
-                            strTmp = strSourceDirectory.ToString().Substring(slashPos + 1);
+                            strTmp = strSourceDirectory.Substring(slashPos + 1);
                             if (strTmp.Length > 4)
                             {
                                 string strTmp1 = strTmp.Substring(strTmp.Length - 4, 4);
@@ -481,7 +481,7 @@ namespace QuadeRio
                         }
                         // Decides only whether the folder loop runs; inside it slashPos is taken
                         // from tmpStr.
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
 
                         if (slashPos == -1)
                             slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
@@ -640,9 +640,9 @@ namespace QuadeRio
                             shortFileName = tmpStr1;
 
                             // Delete the file extension:
-                            slashPos = mailName.ToString().LastIndexOf('.');
+                            slashPos = mailName.LastIndexOf('.');
                             if (slashPos != -1)
-                                mailName = mailName.ToString().Substring(0, slashPos);
+                                mailName = mailName.Substring(0, slashPos);
                         }
                         
                         // Create resulting directory:
@@ -652,11 +652,11 @@ namespace QuadeRio
                         // Pointer to dest directory:
                         string pDir;
                         string tmpStr = string.Empty;
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
                         if(slashPos != -1)
                         {
                             // get mailbox name and path to new location:
-                            tmpStr = strSourceDirectory.ToString().Substring(slashPos + 1);
+                            tmpStr = strSourceDirectory.Substring(slashPos + 1);
                             if (tmpStr.Length > 4)
                             {
                                 string strTmp1 = tmpStr.Substring(tmpStr.Length - 4, 4);
@@ -687,7 +687,7 @@ namespace QuadeRio
                             if (strTmp1 == StringResources.GetString(238))
                                 tmpStr = tmpStr.Replace(StringResources.GetString(238), "");
                         }
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
 
                         if(slashPos == -1)
                             slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
@@ -843,9 +843,9 @@ namespace QuadeRio
                             shortFileName = tmpStr1;
 
                             // Delete the file extension:
-                            slashPos = mailName.ToString().LastIndexOf('.');
+                            slashPos = mailName.LastIndexOf('.');
                             if (slashPos != -1)
-                                mailName = mailName.ToString().Substring(0, slashPos);
+                                mailName = mailName.Substring(0, slashPos);
                         }
                         
                         // Create resulting directory:
@@ -855,11 +855,11 @@ namespace QuadeRio
                         // Pointer to dest directory:
                         string pDir;
                         string tmpStr = string.Empty;
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
                         if(slashPos != -1)
                         {
                             // get mailbox name and path to new location:
-                            tmpStr = strSourceDirectory.ToString().Substring(slashPos + 1);
+                            tmpStr = strSourceDirectory.Substring(slashPos + 1);
                             if (tmpStr.Length > 4)
                             {
                                 string strTmp1 = tmpStr.Substring(tmpStr.Length - 4, 4);
@@ -892,7 +892,7 @@ namespace QuadeRio
                             if (strTmp1 == StringResources.GetString(238))
                                 tmpStr = tmpStr.Replace(StringResources.GetString(238), "");
                         }
-                        slashPos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
 
                         if(slashPos == -1)
                             slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');

@@ -28,9 +28,9 @@ namespace QuadeRio
                 // A missing subject or any exception here leaves this part empty instead of
                 // stopping the name. The replaced characters are those Windows forbids in file
                 // names, plus tab and newline, and each becomes an underscore.
-                if (mailMessage.Subject.ToString().Length > 0)
+                if (mailMessage.Subject.Length > 0)
                 {
-                    subject = mailMessage.Subject.ToString();
+                    subject = mailMessage.Subject;
                     subject = subject.Trim();
                     subject = subject.Replace(':', '_');
                     subject = subject.Replace('*', '_');
@@ -103,9 +103,9 @@ namespace QuadeRio
                 if (position != -1)
                 {
                     sourceName = sourcePath.Substring(position + 1);
-                    position = sourceName.ToString().LastIndexOf('.');
+                    position = sourceName.LastIndexOf('.');
                     if (position != -1)
-                        sourceName = sourceName.ToString().Substring(0, position);
+                        sourceName = sourceName.Substring(0, position);
                 }
                 fileName = sourceName;
             }

@@ -51,15 +51,15 @@ namespace QuadeRio
                                 tmp_folderName = "..." + tmp_folderName;
                             }
                             shortFileName = tmp_folderName;
-                            pos = foldername.ToString().LastIndexOf('.');
-                            if (pos != -1) foldername = foldername.ToString().Substring(0, pos);
+                            pos = foldername.LastIndexOf('.');
+                            if (pos != -1) foldername = foldername.Substring(0, pos);
                         }
                         string strDestDirectory = string.Empty;
                         string strTmpFolder = string.Empty;
-                        pos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        pos = strSourceDirectory.LastIndexOf('\\');
                         if (pos != -1)
                         {
-                            strTmpFolder = strSourceDirectory.ToString().Substring(pos + 1);
+                            strTmpFolder = strSourceDirectory.Substring(pos + 1);
                             // Names of length 4 or less are left alone. Replace drops every ".sbd"
                             // in the name, e.g. "Local Folders.sbd" becomes "Local Folders".
                             if (strTmpFolder.Length > 4)
@@ -94,7 +94,7 @@ namespace QuadeRio
                             string tmp_folderpath = folderpath.Substring(folderpath.Length - 4, 4);
                             if (tmp_folderpath == ".sbd")   folderpath = folderpath.Replace(".sbd", "");
                         }
-                        pos = strSourceDirectory.ToString().LastIndexOf('\\');
+                        pos = strSourceDirectory.LastIndexOf('\\');
                         if (pos == -1) pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
                         // Forward slashes are turned into backslashes so the loop below only has
                         // to split on one separator.

@@ -212,11 +212,11 @@ namespace QuadeRio
                                     {
                                         string fileName = string.Empty;
                                         if (attachment.LongFileName != null)
-                                            fileName = attachment.LongFileName.ToString();
+                                            fileName = attachment.LongFileName;
                                         else if (attachment.DisplayName != null)
-                                            fileName = attachment.DisplayName.ToString();
+                                            fileName = attachment.DisplayName;
                                         else if (attachment.FileName != null)
-                                            fileName = attachment.FileName.ToString();
+                                            fileName = attachment.FileName;
                                         if (fileName.Length > 0)
                                         {
                                             strAtt = strAtt + fileName;
@@ -286,15 +286,15 @@ namespace QuadeRio
                                     }
                                     try
                                     {
-                                        if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                            strAtts = strAtts + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
+                                        if (objMailMessageTemp.Subject.Length > 0)
+                                            strAtts = strAtts + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject) + "<br/></b>";
                                     }
                                     catch
                                     {
                                     }
 
                                     if (strAtt.Length > 0)
-                                        strAtts = strAtts + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
+                                        strAtts = strAtts + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
 
                                     strAtts = strAtts + "</font></div></div>";
                                     strAtts = strAtts + System.Text.Encoding.UTF8.GetString(bytes);
@@ -384,11 +384,11 @@ namespace QuadeRio
                                 {
                                     string fileName = string.Empty;
                                     if (attachment.LongFileName != null)
-                                        fileName = attachment.LongFileName.ToString();
+                                        fileName = attachment.LongFileName;
                                     else if (attachment.DisplayName != null)
-                                        fileName = attachment.DisplayName.ToString();
+                                        fileName = attachment.DisplayName;
                                     else if (attachment.FileName != null)
-                                        fileName = attachment.FileName.ToString();
+                                        fileName = attachment.FileName;
                                     if (fileName.Length > 0)
                                     {
                                         strAtt = strAtt + fileName;
@@ -459,15 +459,15 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
+                                    if (objMailMessageTemp.Subject.Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject) + "<br/></b>";
                                 }
                                 catch
                                 {
                                 }
 
                                 if (strAtt.Length > 0)
-                                    strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
+                                    strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
 
 
                                 strContent = strContent + "</font></div></div>";
@@ -545,11 +545,11 @@ namespace QuadeRio
                                 {
                                     string fileName = string.Empty;
                                     if (attachment.LongFileName != null)
-                                        fileName = attachment.LongFileName.ToString();
+                                        fileName = attachment.LongFileName;
                                     else if (attachment.DisplayName != null)
-                                        fileName = attachment.DisplayName.ToString();
+                                        fileName = attachment.DisplayName;
                                     else if (attachment.FileName != null)
-                                        fileName = attachment.FileName.ToString();
+                                        fileName = attachment.FileName;
                                     try
                                     {
                                         if (fileName != null)
@@ -644,11 +644,11 @@ namespace QuadeRio
                                 {
                                     string fileName = string.Empty;
                                     if (attachment.LongFileName != null)
-                                        fileName = attachment.LongFileName.ToString();
+                                        fileName = attachment.LongFileName;
                                     else if (attachment.DisplayName != null)
-                                        fileName = attachment.DisplayName.ToString();
+                                        fileName = attachment.DisplayName;
                                     else if (attachment.FileName != null)
-                                        fileName = attachment.FileName.ToString();
+                                        fileName = attachment.FileName;
                                     string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
                                     if (!Directory.Exists(strAttachmentFolder))
                                     {
@@ -734,8 +734,8 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
+                                    if (objMailMessageTemp.Subject.Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -744,7 +744,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -831,11 +831,11 @@ namespace QuadeRio
                                 {
                                     string fileName = string.Empty;
                                     if (attachment.LongFileName != null)
-                                        fileName = attachment.LongFileName.ToString();
+                                        fileName = attachment.LongFileName;
                                     else if (attachment.DisplayName != null)
-                                        fileName = attachment.DisplayName.ToString();
+                                        fileName = attachment.DisplayName;
                                     else if (attachment.FileName != null)
-                                        fileName = attachment.FileName.ToString();
+                                        fileName = attachment.FileName;
                                     string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
                                     if (!Directory.Exists(strAttachmentFolder))
                                         Directory.CreateDirectory(strAttachmentFolder);
@@ -921,8 +921,8 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
+                                    if (objMailMessageTemp.Subject.Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -931,7 +931,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1015,11 +1015,11 @@ namespace QuadeRio
                                 {
                                     string fileName = string.Empty;
                                     if (attachment.LongFileName != null)
-                                        fileName = attachment.LongFileName.ToString();
+                                        fileName = attachment.LongFileName;
                                     else if (attachment.DisplayName != null)
-                                        fileName = attachment.DisplayName.ToString();
+                                        fileName = attachment.DisplayName;
                                     else if (attachment.FileName != null)
-                                        fileName = attachment.FileName.ToString();
+                                        fileName = attachment.FileName;
                                     string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
                                     if (!Directory.Exists(strAttachmentFolder))
                                     {
@@ -1104,8 +1104,8 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    if (objMailMessageTemp.Subject.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject.ToString()) + "<br/></b>";
+                                    if (objMailMessageTemp.Subject.Length > 0)
+                                        strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1114,7 +1114,7 @@ namespace QuadeRio
                                 try
                                 {
                                     if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt.ToString()) + "<br/></b>";
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
                                 }
                                 catch
                                 {

@@ -207,8 +207,8 @@ namespace QuadeRio
                                 catch { }
                                 try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
                                 try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                                try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                                if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttachedNames.ToString()) + Support.StringResources.GetString(1125);
+                                try { if (maMess.Subject.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject) + Support.StringResources.GetString(1125); } catch { }
+                                if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttachedNames) + Support.StringResources.GetString(1125);
                                 strMessInfo = strMessInfo + Support.StringResources.GetString(1286);
                                 // The saved HTML is read back as UTF-8 and rewritten as UTF-8 with
                                 // the header in front and resource 1291 after it. The whole file
@@ -299,8 +299,8 @@ namespace QuadeRio
                             catch { }
                             try { if (maMess.CC.Count > 0) strMInfo = strMInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
                             try { if (maMess.Bcc.Count > 0) strMInfo = strMInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            if (strAttchNames.Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchNames.ToString()) + Support.StringResources.GetString(1125);
+                            try { if (maMess.Subject.Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject) + Support.StringResources.GetString(1125); } catch { }
+                            if (strAttchNames.Length > 0) strMInfo = strMInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchNames) + Support.StringResources.GetString(1125);
                             strMInfo = strMInfo + Support.StringResources.GetString(1286);
                             strMInfo = strMInfo + Encoding.UTF8.GetString(bodyBuffer);
                             strMInfo = strMInfo + Support.StringResources.GetString(1291);
@@ -476,8 +476,8 @@ namespace QuadeRio
                             catch { }
                             try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
                             try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            try { if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttachedNames.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Subject.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (strAttachedNames.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttachedNames) + Support.StringResources.GetString(1125); } catch { }
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1286);
                             strMessInfo = strMessInfo + Encoding.UTF8.GetString(memsBufHTML);
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1291);
@@ -575,8 +575,8 @@ namespace QuadeRio
                             catch { }
                             try { if (maMess.CC.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
                             try { if (maMess.Bcc.Count > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            try { if (strAttchmNms.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchmNms.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Subject.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (strAttchmNms.Length > 0) strMessInfo = strMessInfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchmNms) + Support.StringResources.GetString(1125); } catch { }
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1286);
                             strMessInfo = strMessInfo + Encoding.UTF8.GetString(body_Bytes);
                             strMessInfo = strMessInfo + Support.StringResources.GetString(1291);
@@ -667,8 +667,8 @@ namespace QuadeRio
                             catch { }
                             try { if (maMess.CC.Count > 0) strHinfo = strHinfo + Support.StringResources.GetString(1190) + System.Net.WebUtility.HtmlEncode(maMess.CC.ToString()) + Support.StringResources.GetString(1125); } catch { }
                             try { if (maMess.Bcc.Count > 0) strHinfo = strHinfo + Support.StringResources.GetString(1207) + System.Net.WebUtility.HtmlEncode(maMess.Bcc.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            try { if (maMess.Subject.ToString().Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject.ToString()) + Support.StringResources.GetString(1125); } catch { }
-                            try { if (strAttchNames.Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchNames.ToString()) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (maMess.Subject.Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1226) + System.Net.WebUtility.HtmlEncode(maMess.Subject) + Support.StringResources.GetString(1125); } catch { }
+                            try { if (strAttchNames.Length > 0) strHinfo = strHinfo + Support.StringResources.GetString(1253) + System.Net.WebUtility.HtmlEncode(strAttchNames) + Support.StringResources.GetString(1125); } catch { }
                             strHinfo = strHinfo + Support.StringResources.GetString(1286);
                             strHinfo = strHinfo + Encoding.UTF8.GetString(bodyBuffer);
                             strHinfo = strHinfo + Support.StringResources.GetString(1291);

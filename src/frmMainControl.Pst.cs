@@ -56,10 +56,10 @@ namespace QuadeRio
                         FolderInfo root;
 
                         string subFolderName = string.Empty;
-                        int nn = strSourceDirectory.ToString().LastIndexOf('\\');
+                        int nn = strSourceDirectory.LastIndexOf('\\');
                         if (nn != -1)
                         {
-                            subFolderName = strSourceDirectory.ToString().Substring(nn + 1);
+                            subFolderName = strSourceDirectory.Substring(nn + 1);
                             if (subFolderName.Length > 5)
                             {
                                 string thisChar = subFolderName.Substring(subFolderName.Length - 5, 5);
@@ -92,7 +92,7 @@ namespace QuadeRio
 
                         // If the source directory has no backslash, the file path's own backslash
                         // decides whether the folder walk runs.
-                        nn = strSourceDirectory.ToString().LastIndexOf('\\');
+                        nn = strSourceDirectory.LastIndexOf('\\');
                         if (nn == -1)
                             nn = srcMboxFiles[i].ToString().LastIndexOf('\\');
 

@@ -283,9 +283,9 @@ namespace QuadeRio
             {
                 // A null subject makes ToString throw. The catch then leaves strSubject empty and
                 // the name is built without it.
-                if (msgMail.Subject.ToString().Length > 0)
+                if (msgMail.Subject.Length > 0)
                 {
-                    strSubject = msgMail.Subject.ToString();
+                    strSubject = msgMail.Subject;
                     strSubject = strSubject.Trim();
 
                     // Each character Windows forbids in file names, plus tab and newline, becomes
@@ -461,7 +461,7 @@ namespace QuadeRio
 
                         }
                         // Check if there is some folder structure exists for managing seq folders problem 
-                        int intCheckFolderStructure = strSourceDirectory.ToString().LastIndexOf('\\');
+                        int intCheckFolderStructure = strSourceDirectory.LastIndexOf('\\');
 
                         // If root choosen is folder than create the same structure 
                         // Otherwise create the folder from the files name to handle the seq problem 
@@ -516,7 +516,7 @@ namespace QuadeRio
                             }
                         }
                         // Create the folder 
-                        string strExportPath = outputPathBox.Text.ToString() + StringResources.GetString(265) + strFolderTree;
+                        string strExportPath = outputPathBox.Text + StringResources.GetString(265) + strFolderTree;
                         currentFolderPath = strExportPath;
                         // Client and mailboxInfo must be set before the export runs. If this call
                         // throws, the inner catch skips the file before any of it is read.
