@@ -37,7 +37,7 @@ namespace QuadeRio
                     {
                         string msg;
                         msg = StringResources.GetString(1520);
-                        DialogResult d = TopMostMessageBox.Show(msg, strMessageBoxCaption);
+                        TopMostMessageBox.Show(msg, strMessageBoxCaption);
                         return;
                     }
                 }
@@ -110,7 +110,7 @@ namespace QuadeRio
                                 strResultDir = outputPathBox.Text + '\\' + strResultDir;
                                 if (!Directory.Exists(strResultDir))
                                 {
-                                    DirectoryInfo dirInfo = Directory.CreateDirectory(strResultDir);
+                                    Directory.CreateDirectory(strResultDir);
                                 }
                             }
                             catch { }
@@ -149,7 +149,7 @@ namespace QuadeRio
                                 if (!Directory.Exists(strResultDir + '\\' + strMy))
                                 {
                                     strResultDir = strResultDir + '\\' + strMy;
-                                    DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                    Directory.CreateDirectory(strResultDir);
                                 }
                                 else
                                     strResultDir = strResultDir + '\\' + strMy;
@@ -163,7 +163,7 @@ namespace QuadeRio
                                     if (!Directory.Exists(strResultDir + '\\' + strMy))
                                     {
                                         strResultDir = strResultDir + '\\' + strMy;
-                                        DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                        Directory.CreateDirectory(strResultDir);
                                         break;
                                     }
                                     else
@@ -212,12 +212,12 @@ namespace QuadeRio
 
                 // The dialogs are modal, so the result folder opens only after the user dismisses
                 // them.
-                DialogResult dr = TopMostMessageBox.Show(strMessage , strMessageBoxCaption);
+                TopMostMessageBox.Show(strMessage , strMessageBoxCaption);
 
                 if (blDemo)
                 {
                     strMessage = StringResources.GetString(518);
-                    DialogResult drDemo = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                    TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                 }
 
                 // The path is quoted so folders with spaces reach the started process as one
@@ -227,7 +227,7 @@ namespace QuadeRio
             }
             catch (Exception outEx)
             {
-                DialogResult dr = MessageBox.Show(outEx.Message);
+                MessageBox.Show(outEx.Message);
             }
         }
 
@@ -255,7 +255,7 @@ namespace QuadeRio
                     {
                         string msg;
                         msg = StringResources.GetString(1520);
-                        DialogResult d = TopMostMessageBox.Show(msg, strMessageBoxCaption);
+                        TopMostMessageBox.Show(msg, strMessageBoxCaption);
                         return;
                     }
                 }
@@ -316,7 +316,7 @@ namespace QuadeRio
                                 strResultDir = outputPathBox.Text + '\\' + strResultDir;
                                 if (!Directory.Exists(strResultDir))
                                 {
-                                    DirectoryInfo dirInfo = Directory.CreateDirectory(strResultDir);
+                                    Directory.CreateDirectory(strResultDir);
                                 }
                             }
                             catch { }
@@ -351,7 +351,7 @@ namespace QuadeRio
                                 if (!Directory.Exists(strResultDir + '\\' + strMy))
                                 {
                                     strResultDir = strResultDir + '\\' + strMy;
-                                    DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                    Directory.CreateDirectory(strResultDir);
                                 }
                                 else
                                     strResultDir = strResultDir + '\\' + strMy;
@@ -365,7 +365,7 @@ namespace QuadeRio
                                     if (!Directory.Exists(strResultDir + '\\' + strMy))
                                     {
                                         strResultDir = strResultDir + '\\' + strMy;
-                                        DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                        Directory.CreateDirectory(strResultDir);
                                         break;
                                     }
                                     else
@@ -409,12 +409,12 @@ namespace QuadeRio
                 string strTest = outputPathBox.Text;
                 RestoreControls();
 
-                DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 
                 if (blDemo)
                 {
                     strMessage = StringResources.GetString(518);
-                    DialogResult drDemo = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                    TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                 }
 
                 if (Directory.Exists(strTest))
@@ -422,7 +422,7 @@ namespace QuadeRio
             }
             catch (Exception outEx)
             {
-                DialogResult dr = MessageBox.Show(outEx.Message);
+                MessageBox.Show(outEx.Message);
             }
         }
 
@@ -500,7 +500,7 @@ namespace QuadeRio
 
                 string strTest = outputPathBox.Text;
                 RestoreControls();
-                DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 
                 if (blDemo)
                 {
@@ -513,7 +513,7 @@ namespace QuadeRio
             }
             catch (Exception outEx)
             {
-                DialogResult dr = MessageBox.Show(outEx.Message);
+                MessageBox.Show(outEx.Message);
             }
         }
 
@@ -586,7 +586,7 @@ namespace QuadeRio
                                 strResultDir = outputPathBox.Text + '\\' + strResultDir;
                                 if (!Directory.Exists(strResultDir))
                                 {
-                                    DirectoryInfo dirInfo = Directory.CreateDirectory(strResultDir);
+                                    Directory.CreateDirectory(strResultDir);
                                 }
                             }
                             catch { }
@@ -621,7 +621,7 @@ namespace QuadeRio
                                 if (!Directory.Exists(strResultDir + '\\' + strMy))
                                 {
                                     strResultDir = strResultDir + '\\' + strMy;
-                                    DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                    Directory.CreateDirectory(strResultDir);
                                 }
                                 else
                                     strResultDir = strResultDir + '\\' + strMy;
@@ -635,7 +635,7 @@ namespace QuadeRio
                                     if (!Directory.Exists(strResultDir + '\\' + strMy))
                                     {
                                         strResultDir = strResultDir + '\\' + strMy;
-                                        DirectoryInfo dir = Directory.CreateDirectory(strResultDir);
+                                        Directory.CreateDirectory(strResultDir);
                                         break;
                                     }
                                     else
@@ -736,7 +736,7 @@ namespace QuadeRio
                 }
                 RestoreControls();
 
-                DialogResult dr = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
+                TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 
                 if (blDemo)
                 {

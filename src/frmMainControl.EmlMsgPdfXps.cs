@@ -114,7 +114,7 @@ namespace QuadeRio
                                 destPath = outputPathBox.Text + '\\' + destPath;
                                 if(!Directory.Exists(destPath)) 
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(destPath);
+                                    Directory.CreateDirectory(destPath);
                                 }
 
                             }
@@ -231,13 +231,13 @@ namespace QuadeRio
 
                 CloseForm();
 
-                DialogResult o = TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
+                TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                 // The demo notice follows the result message whenever blDemo is set, whether the
                 // run finished or was cancelled.
                 if (blDemo == true)
                 {
                     strConvResMessage = StringResources.GetString(518);
-                    DialogResult p = TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
+                    TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                 }
 
                 // Open directory of resulting files in explorer direct from this program:
@@ -299,7 +299,7 @@ namespace QuadeRio
                         // Failing to open the file marks the whole run as cancelled and shows the
                         // error here, so callers only have to react to -1.
                         cancelRequested = true;
-                        DialogResult rff = TopMostMessageBox.Show(fnfEx.Message, strMessageBoxCaption);
+                        TopMostMessageBox.Show(fnfEx.Message, strMessageBoxCaption);
                         return -1;
                     }
 
@@ -457,7 +457,7 @@ namespace QuadeRio
                                 destPath = outputPathBox.Text + '\\' + destPath;
                                 if (!Directory.Exists(destPath))
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(destPath);
+                                    Directory.CreateDirectory(destPath);
                                 }
 
                             }
@@ -503,7 +503,7 @@ namespace QuadeRio
                                     {
                                         // if there's no such dir - create it:
                                         destPath = destPath + '\\' + pDir;
-                                        DirectoryInfo di = Directory.CreateDirectory(destPath);
+                                        Directory.CreateDirectory(destPath);
                                     }
                                     else destPath = destPath + '\\' + pDir;
 
@@ -564,11 +564,11 @@ namespace QuadeRio
 
                 CloseForm();
 
-                DialogResult o = TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
+                TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                 if (blDemo == true)
                 {
                     strConvResMessage = StringResources.GetString(518);
-                    DialogResult p = TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
+                    TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                 }
 
                 // Open directory of resulting files in explorer direct from this program:
@@ -579,7 +579,7 @@ namespace QuadeRio
             }
             catch (System.Exception e)
             {
-                DialogResult o = MessageBox.Show(e.Message);
+                MessageBox.Show(e.Message);
             }
         }
 
@@ -709,7 +709,7 @@ namespace QuadeRio
                                     {
                                         // if there's no such dir - create it:
                                         destPath = destPath + '\\' + pDir;
-                                        DirectoryInfo di = Directory.CreateDirectory(destPath);
+                                        Directory.CreateDirectory(destPath);
                                     }
                                     else destPath = destPath + '\\' + pDir;
 
@@ -767,11 +767,11 @@ namespace QuadeRio
 
                 CloseForm();
 
-                DialogResult o = TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
+                TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                 if (blDemo == true)
                 {
                     strConvResMessage = StringResources.GetString(518);
-                    DialogResult p = TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
+                    TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                 }
 
                 // Open directory of resulting files in explorer direct from this program:
@@ -872,7 +872,7 @@ namespace QuadeRio
                                 destPath = outputPathBox.Text + '\\' + destPath;
                                 if(!Directory.Exists(destPath)) 
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(destPath);
+                                    Directory.CreateDirectory(destPath);
                                 }
 
                             }
@@ -912,7 +912,7 @@ namespace QuadeRio
                                     {
                                         // if there's no such dir - create it:
                                         destPath = destPath + '\\' + pDir;
-                                        DirectoryInfo di = Directory.CreateDirectory(destPath);
+                                        Directory.CreateDirectory(destPath);
                                     }
                                     else destPath = destPath + '\\' + pDir;
 
@@ -968,7 +968,7 @@ namespace QuadeRio
 
                 CloseForm();
 
-                DialogResult o = TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
+                TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                     // The demo notice follows the result message whether the run finished or was
                     // cancelled.
                     if(blDemo == true)

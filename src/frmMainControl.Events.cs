@@ -158,7 +158,7 @@ namespace QuadeRio
                     {
                         string clickMsg = "Please select Source";
                         System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                        DialogResult result1 = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                        System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
                         return;
                     }
 
@@ -187,7 +187,7 @@ namespace QuadeRio
                                 // path from ModeChanged has not been created yet.
                                 if (!Directory.Exists(outputPathBox.Text))
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(outputPathBox.Text);
+                                    Directory.CreateDirectory(outputPathBox.Text);
                                 }
                                 // Modes 2 and 3 share one method, as do modes 6 and 7; each other
                                 // mode has its own.
@@ -254,7 +254,7 @@ namespace QuadeRio
 
                             string clickMsg = "Please select Output";
                             System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                            DialogResult result1 = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                            System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
 
                             return;
                         }
@@ -265,7 +265,7 @@ namespace QuadeRio
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.DialogResult result1 = System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
                 
             }
         }
@@ -358,7 +358,7 @@ namespace QuadeRio
                         {
                             string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
                             System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                            DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
                             RestoreControls();
                             return;
                         }
@@ -371,7 +371,7 @@ namespace QuadeRio
                         {
                             string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
                             System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                            DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
                             RestoreControls();
                             return;
                         }
@@ -384,7 +384,7 @@ namespace QuadeRio
                 {
                     string clickMsg = "Please input connecting URL, User Id and User Password.";
                     System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                    DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
                     RestoreControls();
 
                 }
@@ -397,7 +397,7 @@ namespace QuadeRio
                 // the run.
                 string clickMsg = StringResources.GetString(7908);
                 System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                DialogResult result = System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
                 RestoreControls();
             }
 
@@ -441,7 +441,7 @@ namespace QuadeRio
                 else
                 {
                     InvokeDelegate d = new InvokeDelegate(RunMailboxExport);
-                    object returned = this.Invoke(d, new object[0]);
+                    this.Invoke(d, new object[0]);
                 }
             }
             catch 
@@ -612,7 +612,7 @@ namespace QuadeRio
             System.Drawing.Rectangle rect = SystemInformation.VirtualScreen;
             topmostForm.Location = new System.Drawing.Point(rect.Bottom + 10, rect.Right + 10);
             topmostForm.Show();
-            var focused = topmostForm.Focus();
+            topmostForm.Focus();
             topmostForm.BringToFront();
             topmostForm.TopMost = true;
             System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(topmostForm, message, title, buttons);

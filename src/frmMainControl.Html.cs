@@ -75,7 +75,7 @@ namespace QuadeRio
                                 strDestDirectory = outputPathBox.Text + "\\" + strDestDirectory;
                                 if (!System.IO.Directory.Exists(strDestDirectory))
                                 {
-                                    System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                    System.IO.Directory.CreateDirectory(strDestDirectory);
                                 }
                             }
                             catch
@@ -112,7 +112,7 @@ namespace QuadeRio
                                     if (!System.IO.Directory.Exists(strDestDirectory + '\\' + tmp_folderpath))
                                     {
                                         strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
-                                        System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                        System.IO.Directory.CreateDirectory(strDestDirectory);
                                     }
                                     else
                                         strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
@@ -129,7 +129,7 @@ namespace QuadeRio
                                         if (!System.IO.Directory.Exists(strDestDirectory + '\\' + tmp_folderpath))
                                         {
                                             strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
-                                            System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(strDestDirectory);
+                                            System.IO.Directory.CreateDirectory(strDestDirectory);
                                             break;
                                         }
                                     }
@@ -175,7 +175,7 @@ namespace QuadeRio
                 if (blDemo)
                 {
                     str = "This is demo version. it have limitation in converting messages";
-                    System.Windows.Forms.DialogResult dResult1 = TopMostMessageBox.Show(str, strMessageBoxCaption);
+                    TopMostMessageBox.Show(str, strMessageBoxCaption);
                 }
 
                 // Explorer is opened only when the output folder exists, even after an abort.
@@ -187,7 +187,7 @@ namespace QuadeRio
             }
             catch(Exception ex)
             {
-                System.Windows.Forms.DialogResult dResult1 = System.Windows.Forms.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 

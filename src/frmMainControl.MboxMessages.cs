@@ -652,7 +652,7 @@ namespace QuadeRio
                                     string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
                                     if (!Directory.Exists(strAttachmentFolder))
                                     {
-                                        DirectoryInfo di = Directory.CreateDirectory(strAttachmentFolder);
+                                        Directory.CreateDirectory(strAttachmentFolder);
                                     }
                                     fileName = Path.GetFileName(fileName);
                                     string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
@@ -969,7 +969,7 @@ namespace QuadeRio
                                 else
                                     strDocPath = folderPath + "\\" + messagecounter + ".doc";
 
-                                int t = officeConverter.ConvertFile(strTargetPath, strDocPath, eDirection.HTML_to_DOC);
+                                officeConverter.ConvertFile(strTargetPath, strDocPath, eDirection.HTML_to_DOC);
                                 
                                 if (System.IO.File.Exists(strTargetPath))
                                     System.IO.File.Delete(strTargetPath);
@@ -1023,7 +1023,7 @@ namespace QuadeRio
                                     string strAttachmentFolder = folderPath + "\\" + "___@@___EMAIL_ATTACHMENT";
                                     if (!Directory.Exists(strAttachmentFolder))
                                     {
-                                        DirectoryInfo di = Directory.CreateDirectory(strAttachmentFolder);
+                                        Directory.CreateDirectory(strAttachmentFolder);
                                     }
 
                                     fileName = Path.GetFileName(fileName);

@@ -53,7 +53,7 @@ namespace QuadeRio
                         // its file is flushed and closed and not left locked.
                         if (mboxWriter != null)
                         {
-                            ((MboxStorageWriter)mboxWriter).Dispose();
+                            mboxWriter.Dispose();
                             mboxWriter = null;
                         }
                         mboxWriter = new MboxrdStorageWriter(il, File.Exists(il));
@@ -65,20 +65,19 @@ namespace QuadeRio
                     // Progress advances before the load, so it still moves when this message fails
                     // to load or convert.
                     UpdateProgress(num);
-                    MailMessage maMess1 = MailMessage.Load(strTreePath);
+                    MailMessage maMess = MailMessage.Load(strTreePath);
                     // This MAPI copy supplies the personal-folder entry, DeliveryTime and the
-                    // file-name data. maMess is the same object as maMess1, not a copy.
-                    MapiMessage maMesReceive = MapiMessage.FromMailMessage(maMess1, MapiConversionOptions.UnicodeFormat);
-                    MailMessage maMess = maMess1;
+                    // file-name data.
+                    MapiMessage maMesReceive = MapiMessage.FromMailMessage(maMess, MapiConversionOptions.UnicodeFormat);
                     if (savingType == SavingType.PST)
                     {
-                        string strsType = folderInfo_Write.AddMessage(maMesReceive);
+                        folderInfo_Write.AddMessage(maMesReceive);
                     }
                     else if (savingType == SavingType.MSG)
                     {
                         string strNmFormat, fileNmNew;
                         FileStream fs;
-                        MsgSaveOptions so, mOpt;
+                        MsgSaveOptions mOpt;
                         strNmFormat = string.Empty;
                         fileNmNew = string.Empty;
                         // Output naming rule, repeated for every file type below. First try the
@@ -103,8 +102,7 @@ namespace QuadeRio
                         // Keeps the message's own dates on the saved file instead of the export
                         // time.
                         mOpt.PreserveOriginalDates = true;
-                        so = mOpt;
-                        maMess.Save(fileNmNew, so);
+                        maMess.Save(fileNmNew, mOpt);
                     }
                     else if (savingType == SavingType.MHTML)
                     {
@@ -242,7 +240,7 @@ namespace QuadeRio
                     }
                     else if (savingType == SavingType.MBOX)
                     {
-                        ((MboxStorageWriter)mboxWriter).WriteMessage(maMess);
+                        mboxWriter.WriteMessage(maMess);
                     }
                     else if (savingType == SavingType.PDF)
                     {
@@ -531,7 +529,7 @@ namespace QuadeRio
                                 string strNmFol = folderPath + Support.StringResources.GetString(1361);
                                 if (!Directory.Exists(strNmFol))
                                 {
-                                    DirectoryInfo di = Directory.CreateDirectory(strNmFol);
+                                    Directory.CreateDirectory(strNmFol);
                                 }
                                 string strAttn = strNmFol + Support.StringResources.GetString(220) + strAttachNm;
                                 if (File.Exists(strAttn))
@@ -599,7 +597,7 @@ namespace QuadeRio
                             else strDocFile = folderPath + Support.StringResources.GetString(220) + num + Support.StringResources.GetString(1393);
                             // Conversion runs from the working HTML file, which is then deleted.
                             // The HTML is removed whether or not the converter reports success.
-                            int convInd = officeConverter.ConvertFile(fileNm_Alile, strDocFile, eDirection.HTML_to_DOC);
+                            officeConverter.ConvertFile(fileNm_Alile, strDocFile, eDirection.HTML_to_DOC);
                             if (File.Exists(fileNm_Alile)) File.Delete(fileNm_Alile);
                         }
                         catch { }
@@ -689,7 +687,7 @@ namespace QuadeRio
                             else strAttchmnt = folderPath + Support.StringResources.GetString(220) + num + Support.StringResources.GetString(1402);
                             // RTF is converted the same way as DOC, from the working HTML file,
                             // which is then deleted.
-                            int convIndx = officeConverter.ConvertFile(strAch, strAttchmnt, eDirection.HTML_to_RTF);
+                            officeConverter.ConvertFile(strAch, strAttchmnt, eDirection.HTML_to_RTF);
                             if (File.Exists(strAch)) File.Delete(strAch);
                         }
                         catch { }

@@ -184,14 +184,12 @@ namespace QuadeRio
                 }
 
                 this.Cursor = Cursors.Default;
-                DialogResult result;
-                result = TopMostMessageBox.Show(strMsg, strMessageBoxCaption);
+                TopMostMessageBox.Show(strMsg, strMessageBoxCaption);
 
                 if (blDemo)
                 {
                     strMsg = "Buy MBOX To PST Converter to import all Mailboxes! \r\nSee it at http://www.converter-vendor.example/mbox-to-pst-converter/";
-                    DialogResult resultEx;
-                    resultEx = TopMostMessageBox.Show(strMsg, strMessageBoxCaption);
+                    TopMostMessageBox.Show(strMsg, strMessageBoxCaption);
                 }
 
                 if (System.IO.Directory.Exists(strFilePath))
@@ -199,8 +197,7 @@ namespace QuadeRio
             }
             catch (Exception exp)
             {
-                DialogResult result;
-                result = System.Windows.Forms.MessageBox.Show(exp.Message);
+                System.Windows.Forms.MessageBox.Show(exp.Message);
                 this.Cursor = Cursors.Default;
             }
         }

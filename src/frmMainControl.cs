@@ -182,7 +182,7 @@ namespace QuadeRio
 
         private void OnFormLoad(object sender, EventArgs e)
         {
-            bool blExport = PrepareForm();
+            PrepareForm();
             RestoreControls();
         }
 
@@ -567,8 +567,7 @@ namespace QuadeRio
                 // path.
                 RestoreControls();
 
-                DialogResult dlrTemp;
-                dlrTemp = TopMostMessageBox.Show(strMssg, strMessageBoxCaption);
+                TopMostMessageBox.Show(strMssg, strMessageBoxCaption);
 
                 if (blDemo == true)
                 {
@@ -584,8 +583,7 @@ namespace QuadeRio
             }
             catch (System.Exception x)
             {
-                DialogResult dlrTemp;
-                dlrTemp = MessageBox.Show(x.Message);
+                MessageBox.Show(x.Message);
 
                 RestoreControls();
             }
