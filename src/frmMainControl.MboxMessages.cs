@@ -45,21 +45,21 @@ namespace QuadeRio
 
     public partial class frmMainControl : Form
     {
-        public void ReadFolderStructure(SavingType savingType, MboxrdStorageReader objMStorageReader, FolderInfo folderInfo_Write, string folderPath, string strTreePath, string strCurrentFolder)
+        public void ReadFolderStructure(SavingType savingType, MboxrdStorageReader mboxReader, FolderInfo pstFolder, string folderPath, string strTreePath, string strCurrentFolder)
         {
             try
             {
-                ExchangeFolderInfo fdStorageInfo = new ExchangeFolderInfo();
-                MailMessage objMailMessage = objMStorageReader.ReadNextMessage();
+                ExchangeFolderInfo exchangeFolder = new ExchangeFolderInfo();
+                MailMessage objMailMessage = mboxReader.ReadNextMessage();
                 if (savingType == SavingType.MBOX)
                 {
                     #region convert
                     if (mboxWriter == null)
                     {
-                        string strTargetPatst = string.Empty;
-                        string strMboxPath = DateTime.Now.ToString(StringResources.GetString(174));
-                        strTargetPatst = "Export_" + strMboxPath + ".mbox";
-                        string strTargetFile = folderPath + "\\" + strTargetPatst;
+                        string strMboxFileName = string.Empty;
+                        string strTimestamp = DateTime.Now.ToString(StringResources.GetString(174));
+                        strMboxFileName = "Export_" + strTimestamp + ".mbox";
+                        string strTargetFile = folderPath + "\\" + strMboxFileName;
                         mboxWriter = new MboxrdStorageWriter(strTargetFile, false);
                     }
                     #endregion
@@ -68,7 +68,7 @@ namespace QuadeRio
                 {
                     #region EXCHANGE
 
-                    fdStorageInfo = targetFolder;
+                    exchangeFolder = targetFolder;
                     #endregion
                 }
                 int messagecounter = 0;
@@ -92,7 +92,7 @@ namespace QuadeRio
                         {
                             #region PST
 
-                            folderInfo_Write.AddMessage(objMapiMessage);
+                            pstFolder.AddMessage(objMapiMessage);
 
                             #endregion
                         }
@@ -100,14 +100,14 @@ namespace QuadeRio
                         {
                             #region MSG
 
-                            string strFromMail = string.Empty;
+                            string strOutputName = string.Empty;
                             string strTargetFile = string.Empty;
-                            strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                            strTargetFile = folderPath + "\\" + strFromMail + ".msg";
+                            strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                            strTargetFile = folderPath + "\\" + strOutputName + ".msg";
                             if (System.IO.File.Exists(strTargetFile)==true)
                             {
                                 strTargetFile = string.Empty;
-                                strTargetFile = folderPath + "\\" + strFromMail + "_" + messagecounter + ".msg"; 
+                                strTargetFile = folderPath + "\\" + strOutputName + "_" + messagecounter + ".msg"; 
                             }
                             try
                             {
@@ -135,13 +135,13 @@ namespace QuadeRio
                             if (exportMode == 7)
                             {
                                 string strTargetPath = string.Empty;
-                                string strFromMail = string.Empty;
-                                strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                                strTargetPath = folderPath + "\\" + strFromMail + ".mht";
+                                string strOutputName = string.Empty;
+                                strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                strTargetPath = folderPath + "\\" + strOutputName + ".mht";
                                 if (System.IO.File.Exists(strTargetPath) == true)
                                 {
                                     strTargetPath = string.Empty;
-                                    strTargetPath = folderPath + "\\" + strFromMail + "_" + messagecounter + ".mht"; 
+                                    strTargetPath = folderPath + "\\" + strOutputName + "_" + messagecounter + ".mht"; 
                                 }
                                 try
                                 {
@@ -177,13 +177,13 @@ namespace QuadeRio
                                 {
                                     string strTargetPath = string.Empty;
                                     string strTargetName = string.Empty;
-                                    string strFromMail = string.Empty;
-                                    strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                                    strTargetName = folderPath + "\\" + strFromMail + ".htm";
+                                    string strOutputName = string.Empty;
+                                    strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                    strTargetName = folderPath + "\\" + strOutputName + ".htm";
                                     if (System.IO.File.Exists(strTargetName) == true)
                                     {
                                         strTargetName = string.Empty;
-                                        strTargetName = folderPath + "\\" + strFromMail + "_" + messagecounter + ".htm"; 
+                                        strTargetName = folderPath + "\\" + strOutputName + "_" + messagecounter + ".htm"; 
                                     }
                                     try
                                     {
@@ -207,7 +207,7 @@ namespace QuadeRio
 
                                     MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
 
-                                    string strAtt = string.Empty;
+                                    string strAttachmentNames = string.Empty;
                                     foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
                                     {
                                         string fileName = string.Empty;
@@ -219,40 +219,40 @@ namespace QuadeRio
                                             fileName = attachment.FileName;
                                         if (fileName.Length > 0)
                                         {
-                                            strAtt = strAtt + fileName;
-                                            strAtt = strAtt + " | ";
+                                            strAttachmentNames = strAttachmentNames + fileName;
+                                            strAttachmentNames = strAttachmentNames + " | ";
                                         }
                                     }
 
-                                    string strAtts = string.Empty;
-                                    string strFnd = string.Empty;
+                                    string strContent = string.Empty;
+                                    string strTitle = string.Empty;
                                     try
                                     {
-                                        strFnd = "Original Message";
+                                        strTitle = "Original Message";
                                     }
                                     catch
                                     {
                                     }
-                                    strAtts = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+                                    strContent = "<div id='divAttachment' name='divAttachment'>" + strTitle + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
 
                                     try
                                     {
                                         if (objMapiMessage.DeliveryTime != DateTime.MinValue)
-                                            strAtts = strAtts + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
+                                            strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMapiMessage.DeliveryTime.ToString() + "<br/></b>";
                                         else
                                             if (objMailMessageTemp.Date.ToString().Length > 0)
-                                                strAtts = strAtts + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMailMessageTemp.Date.ToString() + "<br/></b>";
+                                                strContent = strContent + "<b>" + "Sent" + ": " + "<font color=\"#8B2323\">" + objMailMessageTemp.Date.ToString() + "<br/></b>";
                                     }
                                     catch
                                     {
                                     }
                                     try
                                     {
-                                        string strFrm = objMailMessageTemp.From.ToString();
-                                        strFrm = strFrm.Replace("<", "&lt;");
-                                        strFrm = strFrm.Replace(">", "&gt;");
+                                        string strFrom = objMailMessageTemp.From.ToString();
+                                        strFrom = strFrom.Replace("<", "&lt;");
+                                        strFrom = strFrom.Replace(">", "&gt;");
                                         if (objMailMessageTemp.From.ToString().Length > 0)
-                                            strAtts = strAtts + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                            strContent = strContent + "<b>" + "From" + ": " + strFrom + "<br/></b>";
                                     }
                                     catch
                                     {
@@ -263,7 +263,7 @@ namespace QuadeRio
                                         strTo = strTo.Replace("<", "&lt;");
                                         strTo = strTo.Replace(">", "&gt;");
                                         if (objMailMessageTemp.To.ToString().Length > 0)
-                                            strAtts = strAtts + "<b>" + "To" + ": " + strTo + "<br/></b>";
+                                            strContent = strContent + "<b>" + "To" + ": " + strTo + "<br/></b>";
                                     }
                                     catch
                                     {
@@ -271,7 +271,7 @@ namespace QuadeRio
                                     try
                                     {
                                         if (objMailMessageTemp.CC.Count > 0)
-                                            strAtts = strAtts + "<b>" + "Cc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.CC.ToString()) + "<br/></b>";
+                                            strContent = strContent + "<b>" + "Cc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.CC.ToString()) + "<br/></b>";
                                     }
                                     catch
                                     {
@@ -279,7 +279,7 @@ namespace QuadeRio
                                     try
                                     {
                                         if (objMailMessageTemp.Bcc.Count > 0)
-                                            strAtts = strAtts + "<b>" + "Bcc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Bcc.ToString()) + "<br/></b>";
+                                            strContent = strContent + "<b>" + "Bcc" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Bcc.ToString()) + "<br/></b>";
                                     }
                                     catch
                                     {
@@ -287,21 +287,21 @@ namespace QuadeRio
                                     try
                                     {
                                         if (objMailMessageTemp.Subject.Length > 0)
-                                            strAtts = strAtts + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject) + "<br/></b>";
+                                            strContent = strContent + "<b>" + "Subject" + ": " + System.Net.WebUtility.HtmlEncode(objMailMessageTemp.Subject) + "<br/></b>";
                                     }
                                     catch
                                     {
                                     }
 
-                                    if (strAtt.Length > 0)
-                                        strAtts = strAtts + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
+                                    if (strAttachmentNames.Length > 0)
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAttachmentNames) + "<br/></b>";
 
-                                    strAtts = strAtts + "</font></div></div>";
-                                    strAtts = strAtts + System.Text.Encoding.UTF8.GetString(bytes);
-                                    strAtts = strAtts + "</FONT></SPAN></DIV><br>";
+                                    strContent = strContent + "</font></div></div>";
+                                    strContent = strContent + System.Text.Encoding.UTF8.GetString(bytes);
+                                    strContent = strContent + "</FONT></SPAN></DIV><br>";
                                     
 
-                                    System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strAtts));
+                                    System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
                                 }
                                 catch
                                 {
@@ -314,14 +314,14 @@ namespace QuadeRio
                         {
                             #region EML
 
-                            string strFromMail = string.Empty;
+                            string strOutputName = string.Empty;
                             string strTargetPath = string.Empty;
-                            strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                            strTargetPath = folderPath + "\\" +  strFromMail + ".eml";
+                            strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                            strTargetPath = folderPath + "\\" +  strOutputName + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {
                                 strTargetPath = string.Empty;
-                                strTargetPath = folderPath + "\\" + strFromMail + "_" + messagecounter + ".eml"; 
+                                strTargetPath = folderPath + "\\" + strOutputName + "_" + messagecounter + ".eml"; 
                             }
                             try
                             {
@@ -379,7 +379,7 @@ namespace QuadeRio
 
                                 MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
 
-                                string strAtt = string.Empty;
+                                string strAttachmentNames = string.Empty;
                                 foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
                                 {
                                     string fileName = string.Empty;
@@ -391,22 +391,22 @@ namespace QuadeRio
                                         fileName = attachment.FileName;
                                     if (fileName.Length > 0)
                                     {
-                                        strAtt = strAtt + fileName;
-                                        strAtt = strAtt + " | ";
+                                        strAttachmentNames = strAttachmentNames + fileName;
+                                        strAttachmentNames = strAttachmentNames + " | ";
                                     }
                                 }
 
 
                                 string strContent = string.Empty;
-                                string strFnd = string.Empty;
+                                string strTitle = string.Empty;
                                 try
                                 {
-                                    strFnd = "Original Message";
+                                    strTitle = "Original Message";
                                 }
                                 catch
                                 {
                                 }
-                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strTitle + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
 
                                 try
                                 {
@@ -421,11 +421,11 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    string strFrm = objMailMessageTemp.From.ToString();
-                                    strFrm = strFrm.Replace("<", "&lt;");
-                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    string strFrom = objMailMessageTemp.From.ToString();
+                                    strFrom = strFrom.Replace("<", "&lt;");
+                                    strFrom = strFrom.Replace(">", "&gt;");
                                     if (objMailMessageTemp.From.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrom + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -466,8 +466,8 @@ namespace QuadeRio
                                 {
                                 }
 
-                                if (strAtt.Length > 0)
-                                    strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
+                                if (strAttachmentNames.Length > 0)
+                                    strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAttachmentNames) + "<br/></b>";
 
 
                                 strContent = strContent + "</font></div></div>";
@@ -500,45 +500,45 @@ namespace QuadeRio
                                     strPdfPath = folderPath + "\\" + messagecounter + ".pdf";
 
 
-                                string strCrateFile = strPdfPath;
+                                string strRenderedPdfPath = strPdfPath;
                                 if (mMessage.Attachments.Count > 0)
-                                    strCrateFile = folderPath + "\\" + StringResources.GetString(1341) + ".pdf";
+                                    strRenderedPdfPath = folderPath + "\\" + StringResources.GetString(1341) + ".pdf";
 
                                 HtmlToPdfConverter objHtmlToPdfConverter = new HtmlToPdfConverter();
                                 try
                                 {
-                                    objHtmlToPdfConverter.GeneratePdfFromFile(strTargetPath, null, strCrateFile);
+                                    objHtmlToPdfConverter.GeneratePdfFromFile(strTargetPath, null, strRenderedPdfPath);
                                 }
                                 catch
                                 {
                                 }
 
 
-                                if (!System.IO.File.Exists(strCrateFile))
+                                if (!System.IO.File.Exists(strRenderedPdfPath))
                                 {
-                                    string strTempPath_1 = Path.GetTempPath();
-                                    string strTempPath_2 = Path.GetTempPath();
+                                    string strTempHtmlPath = Path.GetTempPath();
+                                    string strTempPdfPath = Path.GetTempPath();
 
-                                    strTempPath_2 = strTempPath_2 + StringResources.GetString(1341) + ".pdf";
-                                    strTempPath_1 = strTempPath_1 + StringResources.GetString(1341) + ".htm";
+                                    strTempPdfPath = strTempPdfPath + StringResources.GetString(1341) + ".pdf";
+                                    strTempHtmlPath = strTempHtmlPath + StringResources.GetString(1341) + ".htm";
 
                                     if (System.IO.File.Exists(strTargetPath))
-                                        System.IO.File.Copy(strTargetPath, strTempPath_1, true);
+                                        System.IO.File.Copy(strTargetPath, strTempHtmlPath, true);
 
-                                    objHtmlToPdfConverter.GeneratePdfFromFile(strTempPath_1, null, strTempPath_2);
-                                    if (System.IO.File.Exists(strTempPath_2))
-                                        System.IO.File.Copy(strTempPath_2, strCrateFile, true);
+                                    objHtmlToPdfConverter.GeneratePdfFromFile(strTempHtmlPath, null, strTempPdfPath);
+                                    if (System.IO.File.Exists(strTempPdfPath))
+                                        System.IO.File.Copy(strTempPdfPath, strRenderedPdfPath, true);
 
-                                    System.IO.File.Delete(strTempPath_1);
-                                    System.IO.File.Delete(strTempPath_2);
+                                    System.IO.File.Delete(strTempHtmlPath);
+                                    System.IO.File.Delete(strTempPdfPath);
                                 }
 
 
 
-                                string strCrateFileEmbed = folderPath + "\\" + StringResources.GetString(1350) + ".pdf";
+                                string strStampedPdfPath = folderPath + "\\" + StringResources.GetString(1350) + ".pdf";
 
-                                PdfReader reader = new PdfReader(strCrateFile);
-                                FileStream fs = new FileStream(strCrateFileEmbed, FileMode.Create);
+                                PdfReader reader = new PdfReader(strRenderedPdfPath);
+                                FileStream fs = new FileStream(strStampedPdfPath, FileMode.Create);
                                 PdfStamper stamper = new PdfStamper(reader, fs);
                                 PdfWriter writer = stamper.Writer;
                                 foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
@@ -562,13 +562,13 @@ namespace QuadeRio
                                                 fileName = messagecounter + "_" + fileName;
                                             attachment.Save(folderPath + '\\' + fileName);
 
-                                            string strTempPath_Attachmnet = folderPath + '\\' + fileName;
+                                            string strAttachmentPath = folderPath + '\\' + fileName;
 
-                                            PdfFileSpecification specification = PdfFileSpecification.FileEmbedded(writer, strTempPath_Attachmnet, strTempPath_Attachmnet, null);
-                                            writer.AddFileAttachment(strTempPath_Attachmnet, specification);
+                                            PdfFileSpecification specification = PdfFileSpecification.FileEmbedded(writer, strAttachmentPath, strAttachmentPath, null);
+                                            writer.AddFileAttachment(strAttachmentPath, specification);
 
-                                            if (System.IO.File.Exists(strTempPath_Attachmnet))
-                                                System.IO.File.Delete(strTempPath_Attachmnet);
+                                            if (System.IO.File.Exists(strAttachmentPath))
+                                                System.IO.File.Delete(strAttachmentPath);
                                         }
                                     }
                                     catch
@@ -577,20 +577,20 @@ namespace QuadeRio
                                 stamper.Close();
 
 
-                                if (System.IO.File.Exists(strCrateFileEmbed))
+                                if (System.IO.File.Exists(strStampedPdfPath))
                                 {
                                     if (mMessage.Attachments.Count > 0)
                                     {
-                                        if (System.IO.File.Exists(strCrateFile))
-                                            System.IO.File.Delete(strCrateFile);
+                                        if (System.IO.File.Exists(strRenderedPdfPath))
+                                            System.IO.File.Delete(strRenderedPdfPath);
 
-                                        System.IO.File.Copy(strCrateFileEmbed, strPdfPath);
-                                        System.IO.File.Delete(strCrateFileEmbed);
+                                        System.IO.File.Copy(strStampedPdfPath, strPdfPath);
+                                        System.IO.File.Delete(strStampedPdfPath);
                                     }
                                     else
                                     {
-                                        if (System.IO.File.Exists(strCrateFileEmbed))
-                                            System.IO.File.Delete(strCrateFileEmbed);
+                                        if (System.IO.File.Exists(strStampedPdfPath))
+                                            System.IO.File.Delete(strStampedPdfPath);
                                     }
 
                                 }
@@ -639,7 +639,7 @@ namespace QuadeRio
 
                                 MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
 
-                                string strAtt = string.Empty;
+                                string strAttachmentNames = string.Empty;
                                 foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
                                 {
                                     string fileName = string.Empty;
@@ -658,30 +658,29 @@ namespace QuadeRio
                                     string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     if (System.IO.File.Exists(strEmailAttachmentPath) == true)
                                     {
-                                        string strFileName = messagecounter.ToString() + "_" + fileName;
-                                        fileName = strFileName;
+                                        fileName = messagecounter.ToString() + "_" + fileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
 
                                     if (fileName.Length > 0)
                                     {
                                         attachment.Save(strEmailAttachmentPath);
-                                        strAtt = strAtt + fileName;
-                                        strAtt = strAtt + " | ";
+                                        strAttachmentNames = strAttachmentNames + fileName;
+                                        strAttachmentNames = strAttachmentNames + " | ";
                                     }
                                 }
 
 
                                 string strContent = string.Empty;
-                                string strFnd = string.Empty;
+                                string strTitle = string.Empty;
                                 try
                                 {
-                                    strFnd = "Original Message";
+                                    strTitle = "Original Message";
                                 }
                                 catch
                                 {
                                 }
-                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strTitle + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
 
                                 try
                                 {
@@ -696,11 +695,11 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    string strFrm = objMailMessageTemp.From.ToString();
-                                    strFrm = strFrm.Replace("<", "&lt;");
-                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    string strFrom = objMailMessageTemp.From.ToString();
+                                    strFrom = strFrom.Replace("<", "&lt;");
+                                    strFrom = strFrom.Replace(">", "&gt;");
                                     if (objMailMessageTemp.From.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrom + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -743,8 +742,8 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
+                                    if (strAttachmentNames.Length > 0)
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAttachmentNames) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -760,32 +759,32 @@ namespace QuadeRio
                                 System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
 
 
-                                string strPdFileName = string.Empty;
-                                strPdFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                string strXpsFileName = string.Empty;
+                                strXpsFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
 
 
-                                string strPdfPath = string.Empty;
-                                strPdfPath = folderPath + "\\" + strPdFileName + StringResources.GetString(1384);
-                                if (System.IO.File.Exists(strPdfPath) == true)
+                                string strXpsPath = string.Empty;
+                                strXpsPath = folderPath + "\\" + strXpsFileName + StringResources.GetString(1384);
+                                if (System.IO.File.Exists(strXpsPath) == true)
                                 {
-                                    strPdfPath = string.Empty;
-                                    strPdfPath = folderPath + "\\" + strPdFileName + "_" + messagecounter + StringResources.GetString(1384); 
+                                    strXpsPath = string.Empty;
+                                    strXpsPath = folderPath + "\\" + strXpsFileName + "_" + messagecounter + StringResources.GetString(1384); 
                                 }
                                 try
                                 {
-                                    using (FileStream fileStream = File.Create(strPdfPath))
+                                    using (FileStream fileStream = File.Create(strXpsPath))
                                     {
-                                        File.Create(strPdfPath).Close();
+                                        File.Create(strXpsPath).Close();
                                     }
                                 }
                                 catch { }
-                                if (File.Exists(strPdfPath))
-                                    File.Delete(strPdfPath);
+                                if (File.Exists(strXpsPath))
+                                    File.Delete(strXpsPath);
                                 else
-                                    strPdfPath = folderPath + "\\" + messagecounter + StringResources.GetString(1384);
+                                    strXpsPath = folderPath + "\\" + messagecounter + StringResources.GetString(1384);
                                 MailPrinter objPrinter = new MailPrinter();
                                 objPrinter.FormattingFlags = MessageFormattingFlags.None;
-                                objPrinter.Print(objMailMessageTemp, strPdfPath, default(PrintFormat));
+                                objPrinter.Print(objMailMessageTemp, strXpsPath, default(PrintFormat));
 
                                 if (System.IO.File.Exists(strTargetPath))
                                     System.IO.File.Delete(strTargetPath);
@@ -826,7 +825,7 @@ namespace QuadeRio
 
                                 MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
 
-                                string strAtt = string.Empty;
+                                string strAttachmentNames = string.Empty;
                                 foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
                                 {
                                     string fileName = string.Empty;
@@ -844,8 +843,7 @@ namespace QuadeRio
                                     string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     if (System.IO.File.Exists(strEmailAttachmentPath) == true)
                                     {
-                                        string strFileName = messagecounter.ToString() + "_" + fileName;
-                                        fileName = strFileName;
+                                        fileName = messagecounter.ToString() + "_" + fileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
 
@@ -853,22 +851,22 @@ namespace QuadeRio
                                     if (fileName.Length > 0)
                                     {
                                         attachment.Save(strEmailAttachmentPath);
-                                        strAtt = strAtt + fileName;
-                                        strAtt = strAtt + " | ";
+                                        strAttachmentNames = strAttachmentNames + fileName;
+                                        strAttachmentNames = strAttachmentNames + " | ";
                                     }
                                 }
 
 
                                 string strContent = string.Empty;
-                                string strFnd = string.Empty;
+                                string strTitle = string.Empty;
                                 try
                                 {
-                                    strFnd = "Original Message";
+                                    strTitle = "Original Message";
                                 }
                                 catch
                                 {
                                 }
-                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strTitle + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
 
                                 try
                                 {
@@ -883,11 +881,11 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    string strFrm = objMailMessageTemp.From.ToString();
-                                    strFrm = strFrm.Replace("<", "&lt;");
-                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    string strFrom = objMailMessageTemp.From.ToString();
+                                    strFrom = strFrom.Replace("<", "&lt;");
+                                    strFrom = strFrom.Replace(">", "&gt;");
                                     if (objMailMessageTemp.From.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrom + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -930,8 +928,8 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
+                                    if (strAttachmentNames.Length > 0)
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAttachmentNames) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1010,7 +1008,7 @@ namespace QuadeRio
 
                                 MapiMessage mMessage = MapiMessage.FromMailMessage(objMailMessageTemp, MapiConversionOptions.UnicodeFormat);
 
-                                string strAtt = string.Empty;
+                                string strAttachmentNames = string.Empty;
                                 foreach (Aspose.Email.Mapi.MapiAttachment attachment in mMessage.Attachments)
                                 {
                                     string fileName = string.Empty;
@@ -1030,8 +1028,7 @@ namespace QuadeRio
                                     string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     if (System.IO.File.Exists(strEmailAttachmentPath) == true)
                                     {
-                                        string strFileName = messagecounter.ToString() + "_" + fileName;
-                                        fileName = strFileName;
+                                        fileName = messagecounter.ToString() + "_" + fileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
 
@@ -1039,22 +1036,22 @@ namespace QuadeRio
                                     if (fileName.Length > 0)
                                     {
                                         attachment.Save(strEmailAttachmentPath);
-                                        strAtt = strAtt + fileName;
-                                        strAtt = strAtt + " | ";
+                                        strAttachmentNames = strAttachmentNames + fileName;
+                                        strAttachmentNames = strAttachmentNames + " | ";
                                     }
                                 }
 
 
                                 string strContent = string.Empty;
-                                string strFnd = string.Empty;
+                                string strTitle = string.Empty;
                                 try
                                 {
-                                    strFnd = "Original Message";
+                                    strTitle = "Original Message";
                                 }
                                 catch
                                 {
                                 }
-                                strContent = "<div id='divAttachment' name='divAttachment'>" + strFnd + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
+                                strContent = "<div id='divAttachment' name='divAttachment'>" + strTitle + " : <span class=\"externalwarn\"><span></span></span><div style=\"font-size:90%; border:1px solid #dddddd;background-color:#fafafa;position:static;display:block;padding:1em 1.5em;\">";
 
                                 try
                                 {
@@ -1069,11 +1066,11 @@ namespace QuadeRio
                                 }
                                 try
                                 {
-                                    string strFrm = objMailMessageTemp.From.ToString();
-                                    strFrm = strFrm.Replace("<", "&lt;");
-                                    strFrm = strFrm.Replace(">", "&gt;");
+                                    string strFrom = objMailMessageTemp.From.ToString();
+                                    strFrom = strFrom.Replace("<", "&lt;");
+                                    strFrom = strFrom.Replace(">", "&gt;");
                                     if (objMailMessageTemp.From.ToString().Length > 0)
-                                        strContent = strContent + "<b>" + "From" + ": " + strFrm + "<br/></b>";
+                                        strContent = strContent + "<b>" + "From" + ": " + strFrom + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1113,8 +1110,8 @@ namespace QuadeRio
 
                                 try
                                 {
-                                    if (strAtt.Length > 0)
-                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAtt) + "<br/></b>";
+                                    if (strAttachmentNames.Length > 0)
+                                        strContent = strContent + "<b>" + "Attachment" + ": " + System.Net.WebUtility.HtmlEncode(strAttachmentNames) + "<br/></b>";
                                 }
                                 catch
                                 {
@@ -1168,14 +1165,14 @@ namespace QuadeRio
                         {
                             #region NSF
 
-                            string strFromMail = string.Empty;
+                            string strOutputName = string.Empty;
                             string strTargetPath = string.Empty;
-                            strFromMail = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                            strTargetPath = folderPath + "\\" + strFromMail + ".eml";
+                            strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                            strTargetPath = folderPath + "\\" + strOutputName + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {
                                 strTargetPath = string.Empty;
-                                strTargetPath = folderPath + "\\" + strFromMail + "_" + messagecounter + ".eml";
+                                strTargetPath = folderPath + "\\" + strOutputName + "_" + messagecounter + ".eml";
                             }
                             try
                             {
@@ -1213,7 +1210,7 @@ namespace QuadeRio
 
                             try
                             {
-                                string strMessageUri = Client.AppendMessage(fdStorageInfo.Uri, objMailMessageTemp);
+                                string strMessageUri = Client.AppendMessage(exchangeFolder.Uri, objMailMessageTemp);
                                 try
                                 {
                                     Client.SetReadFlag(strMessageUri, true);
@@ -1232,11 +1229,11 @@ namespace QuadeRio
                     catch { }
                     try
                     {
-                        objMailMessage = objMStorageReader.ReadNextMessage();
+                        objMailMessage = mboxReader.ReadNextMessage();
                     }
                     catch
                     {
-                        objMailMessage = objMStorageReader.ReadNextMessage();
+                        objMailMessage = mboxReader.ReadNextMessage();
                     }
                 }
             }
