@@ -32,8 +32,8 @@ namespace QuadeRio
                 {
                     // A return value of 4 ends the whole run before any file is read, so neither
                     // the summary dialog nor the folder opening happens.
-                    int ret = officeConverter.InitWord();
-                    if (ret == 4)
+                    int initResult = officeConverter.InitWord();
+                    if (initResult == 4)
                     {
                         string msg;
                         msg = StringResources.GetString(1520);
@@ -48,60 +48,60 @@ namespace QuadeRio
                 // "C:\Mail\Inbox\Work.mbox" give Substring(8) = "Inbox\Work.mbox". Every file path
                 // must start with strSourceDirectory. A shorter path throws and that file is
                 // skipped.
-                int laenge = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
                 int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
                     try
                     {
-                        bool bMail = false;
+                        bool bMboxFile = false;
                         // A result of 1 routes the file to the MboxrdStorageReader branch. A
                         // result of -1 restores the controls first. Any other value falls through to
-                        // the maildir reader.
-                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if (iReset == -1) RestoreControls();
-                        else if (iReset == 1)  bMail = true;
+                        // the single-message reader.
+                        int fileType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (fileType == -1) RestoreControls();
+                        else if (fileType == 1)  bMboxFile = true;
 
                         // Cancellation is checked before any output is made for this file. The
                         // break still leads to closing Word and showing the summary.
                         if (cancelRequested) break;
 
                         string strFolderName = string.Empty;
-                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (ind != -1)
+                        int slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
-                            string strCut = strFolderName;
+                            strFolderName = srcMboxFiles[i].ToString().Substring(slashPos + 1);
+                            string strShortName = strFolderName;
                             // Only the last 40 characters are kept for display, behind the prefix
                             // from resource 247. A 50-character name loses its first 10.
-                            if (strCut.Length > 40)
+                            if (strShortName.Length > 40)
                             {
-                                strCut = strCut.Remove(0, strCut.Length - 40);
-                                strCut = StringResources.GetString(247) + strCut;
+                                strShortName = strShortName.Remove(0, strShortName.Length - 40);
+                                strShortName = StringResources.GetString(247) + strShortName;
                             }
-                            shortFileName = strCut;
-                            ind = strFolderName.LastIndexOf('.');
-                            if (ind != -1)
-                                strFolderName = strFolderName.Substring(0, ind);
+                            shortFileName = strShortName;
+                            slashPos = strFolderName.LastIndexOf('.');
+                            if (slashPos != -1)
+                                strFolderName = strFolderName.Substring(0, slashPos);
                         }
 
                         string strResultDir = string.Empty;
-                        string templ = string.Empty;
-                        ind = strSourceDirectory.LastIndexOf('\\');
-                        if (ind != -1)
+                        string strSourceName = string.Empty;
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            templ = strSourceDirectory.Substring(ind + 1);
+                            strSourceName = strSourceDirectory.Substring(slashPos + 1);
                             // Only names longer than four characters are checked for the resource
                             // 238 suffix, so a name made of the suffix alone is kept.
-                            if (templ.Length > 4)
+                            if (strSourceName.Length > 4)
                             {
-                                string strt = templ.Substring(templ.Length - 4, 4);
+                                string strSuffix = strSourceName.Substring(strSourceName.Length - 4, 4);
 
-                                if (strt == StringResources.GetString(238)) templ = templ.Replace(StringResources.GetString(238), "");
+                                if (strSuffix == StringResources.GetString(238)) strSourceName = strSourceName.Replace(StringResources.GetString(238), "");
                             }
 
-                            strResultDir = templ;
+                            strResultDir = strSourceName;
 
                             // A failed create is ignored here. The loop below calls
                             // CreateDirectory on deeper paths, which also creates this level.
@@ -120,62 +120,62 @@ namespace QuadeRio
 
                         // The relative path drives the folder tree. Each backslash-separated
                         // segment becomes one output folder.
-                        string strTemp = srcMboxFiles[i].ToString().Substring(laenge + 1);
+                        string strTemp = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
 
                         if (strTemp.Length > 4)
                         {
-                            string strt = strTemp.Substring(strTemp.Length - 4, 4);
+                            string strSuffix = strTemp.Substring(strTemp.Length - 4, 4);
 
-                            if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
+                            if (strSuffix == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
                         }
 
-                        // Here ind only decides whether the loop below runs at all: it runs when
+                        // Here slashPos only decides whether the loop below runs at all: it runs when
                         // either path contains a backslash.
-                        ind = strSourceDirectory.LastIndexOf('\\');
-                        if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos == -1) slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
                         strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
 
                         // Each pass peels one leading segment off strTemp and appends it to
                         // strResultDir. For "Inbox\Sub\Work" this creates Inbox, then Inbox\Sub.
-                        // The last segment becomes a folder only for mbox files, while maildir
-                        // input keeps its parent folder.
-                        while (ind != -1) // there were folders
+                        // The last segment becomes a folder only for mbox files, while a single
+                        // message file keeps its parent folder.
+                        while (slashPos != -1) // there were folders
                         {
-                            ind = strTemp.IndexOf('\\');
-                            if (ind != -1)
+                            slashPos = strTemp.IndexOf('\\');
+                            if (slashPos != -1)
                             {
-                                string strMy = strTemp.Substring(0, ind);
-                                if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                string strSegment = strTemp.Substring(0, slashPos);
+                                if (!Directory.Exists(strResultDir + '\\' + strSegment))
                                 {
-                                    strResultDir = strResultDir + '\\' + strMy;
+                                    strResultDir = strResultDir + '\\' + strSegment;
                                     Directory.CreateDirectory(strResultDir);
                                 }
                                 else
-                                    strResultDir = strResultDir + '\\' + strMy;
-                                strTemp = strTemp.Remove(0, ind + 1);
+                                    strResultDir = strResultDir + '\\' + strSegment;
+                                strTemp = strTemp.Remove(0, slashPos + 1);
                             }
                             else
                             {
-                                string strMy = strTemp;
-                                if (bMail)
+                                string strSegment = strTemp;
+                                if (bMboxFile)
                                 {
-                                    if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                    if (!Directory.Exists(strResultDir + '\\' + strSegment))
                                     {
-                                        strResultDir = strResultDir + '\\' + strMy;
+                                        strResultDir = strResultDir + '\\' + strSegment;
                                         Directory.CreateDirectory(strResultDir);
                                         break;
                                     }
                                     else
-                                        strResultDir = strResultDir + '\\' + strMy;
+                                        strResultDir = strResultDir + '\\' + strSegment;
                                 }
                                 break;
                             }
                         }
                         
-                        // The number 7 is the output mode handed to both readers. The sibling
+                        // SavingType.DOC (7) is handed to both readers. The sibling
                         // methods differ mainly in this value (8, 4, 9).
-                        if (!bMail) ReadMessageFile(i, SavingType.DOC, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMboxFile) ReadMessageFile(i, SavingType.DOC, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             // The file is opened read-only, so the source mailbox is never
@@ -207,7 +207,7 @@ namespace QuadeRio
                 // untrimmed box text.
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
                 strMessage += SkippedFilesNote(nSkipped);
-                string strTest = outputPathBox.Text;
+                string strOutputFolder = outputPathBox.Text;
                 RestoreControls();
 
                 // The dialogs are modal, so the result folder opens only after the user dismisses
@@ -222,8 +222,8 @@ namespace QuadeRio
 
                 // The path is quoted so folders with spaces reach the started process as one
                 // argument.
-                if (Directory.Exists(strTest))
-                    Process.Start(StringResources.GetString(752), "\"" + strTest + "\"");
+                if (Directory.Exists(strOutputFolder))
+                    Process.Start(StringResources.GetString(752), "\"" + strOutputFolder + "\"");
             }
             catch (Exception outEx)
             {
@@ -250,8 +250,8 @@ namespace QuadeRio
                 {
                     // A return value of 4 ends the run before any file is read, with no summary
                     // and no folder opened.
-                    int ret = officeConverter.InitWord();
-                    if (ret == 4)
+                    int initResult = officeConverter.InitWord();
+                    if (initResult == 4)
                     {
                         string msg;
                         msg = StringResources.GetString(1520);
@@ -263,53 +263,53 @@ namespace QuadeRio
 
                 // Each file path must start with strSourceDirectory, because this length plus one
                 // separator is cut off below.
-                int laenge = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
                 int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
                     try
                     {
-                        bool bMail = false;
-                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if (iReset == -1) RestoreControls();
-                        else if (iReset == 1) bMail = true;
+                        bool bMboxFile = false;
+                        int fileType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (fileType == -1) RestoreControls();
+                        else if (fileType == 1) bMboxFile = true;
 
 
                         // The break still goes on to close Word and show the summary.
                         if (cancelRequested) break;
 
                         string strFolderName = string.Empty;
-                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (ind != -1)
+                        int slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
-                            string strCut = strFolderName;
-                            if (strCut.Length > 40)
+                            strFolderName = srcMboxFiles[i].ToString().Substring(slashPos + 1);
+                            string strShortName = strFolderName;
+                            if (strShortName.Length > 40)
                             {
-                                strCut = strCut.Remove(0, strCut.Length - 40);
-                                strCut = StringResources.GetString(247) + strCut;
+                                strShortName = strShortName.Remove(0, strShortName.Length - 40);
+                                strShortName = StringResources.GetString(247) + strShortName;
                             }
-                            shortFileName = strCut;
-                            ind = strFolderName.LastIndexOf('.');
-                            if (ind != -1)
-                                strFolderName = strFolderName.Substring(0, ind);
+                            shortFileName = strShortName;
+                            slashPos = strFolderName.LastIndexOf('.');
+                            if (slashPos != -1)
+                                strFolderName = strFolderName.Substring(0, slashPos);
                         }
 
                         string strResultDir = string.Empty;
-                        string templ = string.Empty;
-                        ind = strSourceDirectory.LastIndexOf('\\');
-                        if (ind != -1)
+                        string strSourceName = string.Empty;
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            templ = strSourceDirectory.Substring(ind + 1);
-                            if (templ.Length > 4)
+                            strSourceName = strSourceDirectory.Substring(slashPos + 1);
+                            if (strSourceName.Length > 4)
                             {
-                                string strt = templ.Substring(templ.Length - 4, 4);
+                                string strSuffix = strSourceName.Substring(strSourceName.Length - 4, 4);
 
-                                if (strt == StringResources.GetString(238)) templ = templ.Replace(StringResources.GetString(238), "");
+                                if (strSuffix == StringResources.GetString(238)) strSourceName = strSourceName.Replace(StringResources.GetString(238), "");
                             }
 
-                            strResultDir = templ;
+                            strResultDir = strSourceName;
 
                             try
                             {
@@ -326,57 +326,57 @@ namespace QuadeRio
 
                         // For example, source "C:\Mail" and file "C:\Mail\A\B.mbox" give
                         // "A\B.mbox".
-                        string strTemp = srcMboxFiles[i].ToString().Substring(laenge + 1);
+                        string strTemp = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
 
                         if (strTemp.Length > 4)
                         {
-                            string strt = strTemp.Substring(strTemp.Length - 4, 4);
+                            string strSuffix = strTemp.Substring(strTemp.Length - 4, 4);
 
-                            if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
+                            if (strSuffix == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
                         }
 
-                        ind = strSourceDirectory.LastIndexOf('\\');
-                        if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos == -1) slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
                         strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
 
                         // Each leading segment becomes a folder. The final segment becomes one
                         // only for mbox files.
-                        while (ind != -1) // there were folders
+                        while (slashPos != -1) // there were folders
                         {
-                            ind = strTemp.IndexOf('\\');
-                            if (ind != -1)
+                            slashPos = strTemp.IndexOf('\\');
+                            if (slashPos != -1)
                             {
-                                string strMy = strTemp.Substring(0, ind);
-                                if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                string strSegment = strTemp.Substring(0, slashPos);
+                                if (!Directory.Exists(strResultDir + '\\' + strSegment))
                                 {
-                                    strResultDir = strResultDir + '\\' + strMy;
+                                    strResultDir = strResultDir + '\\' + strSegment;
                                     Directory.CreateDirectory(strResultDir);
                                 }
                                 else
-                                    strResultDir = strResultDir + '\\' + strMy;
-                                strTemp = strTemp.Remove(0, ind + 1);
+                                    strResultDir = strResultDir + '\\' + strSegment;
+                                strTemp = strTemp.Remove(0, slashPos + 1);
                             }
                             else
                             {
-                                string strMy = strTemp;
-                                if (bMail)
+                                string strSegment = strTemp;
+                                if (bMboxFile)
                                 {
-                                    if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                    if (!Directory.Exists(strResultDir + '\\' + strSegment))
                                     {
-                                        strResultDir = strResultDir + '\\' + strMy;
+                                        strResultDir = strResultDir + '\\' + strSegment;
                                         Directory.CreateDirectory(strResultDir);
                                         break;
                                     }
                                     else
-                                        strResultDir = strResultDir + '\\' + strMy;
+                                        strResultDir = strResultDir + '\\' + strSegment;
                                 }
                                 break;
                             }
                         }
 
                         // Output mode 8 is passed to both readers.
-                        if (!bMail) ReadMessageFile(i, SavingType.DOCX, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMboxFile) ReadMessageFile(i, SavingType.DOCX, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
@@ -406,7 +406,7 @@ namespace QuadeRio
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
                 strMessage += SkippedFilesNote(nSkipped);
 
-                string strTest = outputPathBox.Text;
+                string strOutputFolder = outputPathBox.Text;
                 RestoreControls();
 
                 TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
@@ -417,8 +417,8 @@ namespace QuadeRio
                     TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                 }
 
-                if (Directory.Exists(strTest))
-                    Process.Start(StringResources.GetString(752), "\"" + strTest + "\"");
+                if (Directory.Exists(strOutputFolder))
+                    Process.Start(StringResources.GetString(752), "\"" + strOutputFolder + "\"");
             }
             catch (Exception outEx)
             {
@@ -434,44 +434,44 @@ namespace QuadeRio
         {
             try
             {
-                int laenge = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
                 int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
                     try
                     {
-                        bool bMail = false;
-                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if (iReset == -1)
+                        bool bMboxFile = false;
+                        int fileType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (fileType == -1)
                         { RestoreControls(); }
-                        else if (iReset == 1) bMail = true;
+                        else if (fileType == 1) bMboxFile = true;
 
                         // Cancellation is checked before any output is made for this file.
                         if (cancelRequested) break;
 
                         string strFolderName = string.Empty;
-                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (ind != -1)
+                        int slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
-                            string strCut = strFolderName;
-                            if (strCut.Length > 40)
+                            strFolderName = srcMboxFiles[i].ToString().Substring(slashPos + 1);
+                            string strShortName = strFolderName;
+                            if (strShortName.Length > 40)
                             {
-                                strCut = strCut.Remove(0, strCut.Length - 40);
-                                strCut = StringResources.GetString(247) + strCut;
+                                strShortName = strShortName.Remove(0, strShortName.Length - 40);
+                                strShortName = StringResources.GetString(247) + strShortName;
                             }
-                            shortFileName = strCut;
-                            ind = strFolderName.LastIndexOf('.');
-                            if (ind != -1)
-                                strFolderName = strFolderName.Substring(0, ind);
+                            shortFileName = strShortName;
+                            slashPos = strFolderName.LastIndexOf('.');
+                            if (slashPos != -1)
+                                strFolderName = strFolderName.Substring(0, slashPos);
                         }
 
                         // Every file writes into the same root folder. Any further layout is left
                         // to the readers.
                         string strResultDir = outputPathBox.Text;
 
-                        if (!bMail) ReadMessageFile(i, SavingType.MBOX, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMboxFile) ReadMessageFile(i, SavingType.MBOX, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             FileStream streamSrc = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
@@ -498,7 +498,7 @@ namespace QuadeRio
                 strMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
                 strMessage += SkippedFilesNote(nSkipped);
 
-                string strTest = outputPathBox.Text;
+                string strOutputFolder = outputPathBox.Text;
                 RestoreControls();
                 TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 
@@ -508,8 +508,8 @@ namespace QuadeRio
                     TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                 }    
 
-                if (Directory.Exists(strTest))
-                    Process.Start(StringResources.GetString(752), "\"" + strTest + "\"");
+                if (Directory.Exists(strOutputFolder))
+                    Process.Start(StringResources.GetString(752), "\"" + strOutputFolder + "\"");
             }
             catch (Exception outEx)
             {
@@ -529,57 +529,57 @@ namespace QuadeRio
                 // cleared first so entries from an earlier run are not re-stamped.
                 folderNames.Clear();
                 messageDates.Clear();
-                int laenge = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
                 int nSkipped = 0;
 
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
                     try
                     {
-                        bool bMail = false;
-                        int iReset = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if (iReset == -1)
+                        bool bMboxFile = false;
+                        int fileType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (fileType == -1)
                         {
                             RestoreControls();
                         }
-                        else if (iReset == 1)
-                            bMail = true;
+                        else if (fileType == 1)
+                            bMboxFile = true;
 
                         // A cancel still leads to timestamping, archiving and deletion of whatever
                         // was written so far.
                         if (cancelRequested) break;
 
                         string strFolderName = string.Empty;
-                        int ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (ind != -1)
+                        int slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            strFolderName = srcMboxFiles[i].ToString().Substring(ind + 1);
-                            string strCut = strFolderName;
-                            if (strCut.Length > 40)
+                            strFolderName = srcMboxFiles[i].ToString().Substring(slashPos + 1);
+                            string strShortName = strFolderName;
+                            if (strShortName.Length > 40)
                             {
-                                strCut = strCut.Remove(0, strCut.Length - 40);
-                                strCut = StringResources.GetString(247) + strCut;
+                                strShortName = strShortName.Remove(0, strShortName.Length - 40);
+                                strShortName = StringResources.GetString(247) + strShortName;
                             }
-                            shortFileName = strCut;
-                            ind = strFolderName.LastIndexOf('.');
-                            if (ind != -1)
-                                strFolderName = strFolderName.Substring(0, ind);
+                            shortFileName = strShortName;
+                            slashPos = strFolderName.LastIndexOf('.');
+                            if (slashPos != -1)
+                                strFolderName = strFolderName.Substring(0, slashPos);
                         }
 
                         string strResultDir = string.Empty;
-                        string templ = string.Empty;
-                        ind = strSourceDirectory.LastIndexOf('\\');
-                        if (ind != -1)
+                        string strSourceName = string.Empty;
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            templ = strSourceDirectory.Substring(ind + 1);
-                            if (templ.Length > 4)
+                            strSourceName = strSourceDirectory.Substring(slashPos + 1);
+                            if (strSourceName.Length > 4)
                             {
-                                string strt = templ.Substring(templ.Length - 4, 4);
+                                string strSuffix = strSourceName.Substring(strSourceName.Length - 4, 4);
 
-                                if (strt == StringResources.GetString(238)) templ = templ.Replace(StringResources.GetString(238), "");
+                                if (strSuffix == StringResources.GetString(238)) strSourceName = strSourceName.Replace(StringResources.GetString(238), "");
                             }
 
-                            strResultDir = templ;
+                            strResultDir = strSourceName;
 
                             try
                             {
@@ -596,57 +596,57 @@ namespace QuadeRio
 
                         // Each file path must start with strSourceDirectory. A shorter path throws
                         // and only that file is skipped.
-                        string strTemp = srcMboxFiles[i].ToString().Substring(laenge + 1);
+                        string strTemp = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
 
                         if (strTemp.Length > 4)
                         {
-                            string strt = strTemp.Substring(strTemp.Length - 4, 4);
+                            string strSuffix = strTemp.Substring(strTemp.Length - 4, 4);
 
-                            if (strt == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
+                            if (strSuffix == StringResources.GetString(238)) strTemp = strTemp.Replace(StringResources.GetString(238), "");
                         }
 
-                        ind = strSourceDirectory.LastIndexOf('\\');
-                        if (ind == -1) ind = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos == -1) slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
                         strTemp = strTemp.Replace(StringResources.GetString(254), StringResources.GetString(220));
 
                         // Each leading segment becomes a folder under the output root. The last
                         // becomes one only for mbox files.
-                        while (ind != -1) // there were folders
+                        while (slashPos != -1) // there were folders
                         {
-                            ind = strTemp.IndexOf('\\');
-                            if (ind != -1)
+                            slashPos = strTemp.IndexOf('\\');
+                            if (slashPos != -1)
                             {
-                                string strMy = strTemp.Substring(0, ind);
-                                if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                string strSegment = strTemp.Substring(0, slashPos);
+                                if (!Directory.Exists(strResultDir + '\\' + strSegment))
                                 {
-                                    strResultDir = strResultDir + '\\' + strMy;
+                                    strResultDir = strResultDir + '\\' + strSegment;
                                     Directory.CreateDirectory(strResultDir);
                                 }
                                 else
-                                    strResultDir = strResultDir + '\\' + strMy;
-                                strTemp = strTemp.Remove(0, ind + 1);
+                                    strResultDir = strResultDir + '\\' + strSegment;
+                                strTemp = strTemp.Remove(0, slashPos + 1);
                             }
                             else
                             {
-                                string strMy = strTemp;
-                                if (bMail)
+                                string strSegment = strTemp;
+                                if (bMboxFile)
                                 {
-                                    if (!Directory.Exists(strResultDir + '\\' + strMy))
+                                    if (!Directory.Exists(strResultDir + '\\' + strSegment))
                                     {
-                                        strResultDir = strResultDir + '\\' + strMy;
+                                        strResultDir = strResultDir + '\\' + strSegment;
                                         Directory.CreateDirectory(strResultDir);
                                         break;
                                     }
                                     else
-                                        strResultDir = strResultDir + '\\' + strMy;
+                                        strResultDir = strResultDir + '\\' + strSegment;
                                 }
                                 break;
                             }
                         }
                         
                         // Output mode 9 is passed to both readers.
-                        if (!bMail) ReadMessageFile(i, SavingType.NSF, null, strResultDir, srcMboxFiles[i].ToString(), "");
+                        if (!bMboxFile) ReadMessageFile(i, SavingType.NSF, null, strResultDir, srcMboxFiles[i].ToString(), "");
                         else
                         {
                             FileStream stream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);

@@ -21,7 +21,7 @@ namespace QuadeRio
             try
             {
                 // Path to the source directory:
-                int strSourceLength = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
 
                 int slashPos;
 
@@ -87,7 +87,7 @@ namespace QuadeRio
                         string destPath = string.Empty;
 
                         // Pointer to dest directory:
-                        string pDir;
+                        string strSegment;
                         string strTmp = string.Empty;
                         // The output root gets a folder named after the last segment of the source
                         // directory, with the resource 238 text removed when the name ends with
@@ -126,7 +126,7 @@ namespace QuadeRio
                         else
                             destPath =  outputPathBox.Text;
                         // Path of the mailbox relative to the source directory:
-                        strTmp = srcMboxFiles[i].ToString().Substring(strSourceLength + 1);
+                        strTmp = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
                         // strTmp above assumes each file path starts with strSourceDirectory plus
                         // one separator. For example, source "C:\Data" (7 characters) and file
                         // "C:\Data\A\B\Inbox" give Substring(8) = "A\B\Inbox". A path shorter than
@@ -162,14 +162,14 @@ namespace QuadeRio
                                 // leaving "Inbox" in strTmp.
                                 if(slashPos != -1)
                                 {
-                                    pDir = strTmp.Substring(0, slashPos);
-                                    if (!Directory.Exists(destPath + '\\' + pDir))
+                                    strSegment = strTmp.Substring(0, slashPos);
+                                    if (!Directory.Exists(destPath + '\\' + strSegment))
                                     {
                                         // if there's no such dir - create it:
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         Directory.CreateDirectory(destPath);
                                     }
-                                    else destPath = destPath + '\\' + pDir;
+                                    else destPath = destPath + '\\' + strSegment;
 
                                     // cut this dir:
                                     strTmp = strTmp.Remove(0, slashPos + 1);
@@ -181,11 +181,11 @@ namespace QuadeRio
                                     // dest\A\B\Inbox. Anything else is handed to
                                     // ReadMessageFile with its parent folder as
                                     // destPath.
-                                    pDir = strTmp;
+                                    strSegment = strTmp;
                                     // a mailbox file gets its own directory:
                                     if (blIsMbox)
                                     {
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         if (!Directory.Exists(destPath))
                                             Directory.CreateDirectory(destPath);
                                     }
@@ -199,10 +199,10 @@ namespace QuadeRio
                         else
                         {
                             //load file into stream
-                            FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
-                            MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(SavingType.EML, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
-                            mboxr.Dispose();
+                            FileStream mboxStream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader mboxReader = new MboxrdStorageReader(mboxStream, false);
+                            ReadFolderStructure(SavingType.EML, mboxReader, null, destPath, srcMboxFiles[i].ToString(), "");
+                            mboxReader.Dispose();
                         }
                          
                     }
@@ -227,7 +227,7 @@ namespace QuadeRio
                 // Both the message and the folder to open are read from outputPathBox before
                 // CloseForm. The message uses the trimmed text, while the existence test and the
                 // launch use it untrimmed.
-                string tmpStr = outputPathBox.Text;
+                string strOutputFolder = outputPathBox.Text;
 
                 CloseForm();
 
@@ -241,11 +241,11 @@ namespace QuadeRio
                 }
 
                 // Open directory of resulting files in explorer direct from this program:
-                if (Directory.Exists(tmpStr) == true)
+                if (Directory.Exists(strOutputFolder) == true)
                 {
                     // The folder is opened only if it exists, by starting resource 752 with the
                     // path as its argument.
-                    Process m_processExplore = Process.Start(StringResources.GetString(752), tmpStr);
+                    Process.Start(StringResources.GetString(752), strOutputFolder);
                 }
             }
             catch (System.Exception e)
@@ -379,7 +379,7 @@ namespace QuadeRio
             try
             {
                 // Path to the source directory:
-                int strSourceLength = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
 
                 int slashPos;
 
@@ -437,7 +437,7 @@ namespace QuadeRio
                         string destPath = string.Empty;
 
                         // Pointer to dest directory:
-                        string pDir;
+                        string strSegment;
                         string strTmp = string.Empty;
 
                         slashPos = strSourceDirectory.LastIndexOf('\\');
@@ -469,7 +469,7 @@ namespace QuadeRio
                         else
                             destPath = outputPathBox.Text;
                         // Path of the mailbox relative to the source directory:
-                        strTmp = srcMboxFiles[i].ToString().Substring(strSourceLength + 1);
+                        strTmp = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
                         // The relative path above needs each file path to start with
                         // strSourceDirectory plus one separator, otherwise Substring throws and
                         // the file is skipped.
@@ -480,7 +480,7 @@ namespace QuadeRio
                                 strTmp = strTmp.Replace(StringResources.GetString(238), "");
                         }
                         // Decides only whether the folder loop runs; inside it slashPos is taken
-                        // from tmpStr.
+                        // from strOutputFolder.
                         slashPos = strSourceDirectory.LastIndexOf('\\');
 
                         if (slashPos == -1)
@@ -498,14 +498,14 @@ namespace QuadeRio
                                 // folder already existed.
                                 if (slashPos != -1)
                                 {
-                                    pDir = strTmp.Substring(0, slashPos);
-                                    if (!Directory.Exists(destPath + '\\' + pDir))
+                                    strSegment = strTmp.Substring(0, slashPos);
+                                    if (!Directory.Exists(destPath + '\\' + strSegment))
                                     {
                                         // if there's no such dir - create it:
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         Directory.CreateDirectory(destPath);
                                     }
-                                    else destPath = destPath + '\\' + pDir;
+                                    else destPath = destPath + '\\' + strSegment;
 
                                     // cut this dir:
                                     strTmp = strTmp.Remove(0, slashPos + 1);
@@ -515,11 +515,11 @@ namespace QuadeRio
                                 {
                                     // Only a mailbox gets a folder of its own name; anything else
                                     // is extracted into its parent folder.
-                                    pDir = strTmp;
+                                    strSegment = strTmp;
                                     // a mailbox file gets its own directory:
                                     if (blIsMbox == true)
                                     {
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         if (!Directory.Exists(destPath))
                                             Directory.CreateDirectory(destPath);
                                     }
@@ -533,10 +533,10 @@ namespace QuadeRio
                         else
                         {
                             //load file into stream
-                            FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
-                            MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(SavingType.MSG, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
-                            mboxr.Dispose();
+                            FileStream mboxStream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader mboxReader = new MboxrdStorageReader(mboxStream, false);
+                            ReadFolderStructure(SavingType.MSG, mboxReader, null, destPath, srcMboxFiles[i].ToString(), "");
+                            mboxReader.Dispose();
                         }
 
                     }
@@ -560,7 +560,7 @@ namespace QuadeRio
                 strConvResMessage += SkippedFilesNote(nSkipped);
                 // Read before CloseForm; the message uses the trimmed text and the launch uses it
                 // as entered.
-                string tmpStr = outputPathBox.Text;
+                string strOutputFolder = outputPathBox.Text;
 
                 CloseForm();
 
@@ -572,9 +572,9 @@ namespace QuadeRio
                 }
 
                 // Open directory of resulting files in explorer direct from this program:
-                if (Directory.Exists(tmpStr) == true)
+                if (Directory.Exists(strOutputFolder) == true)
                 {
-                    Process m_processExplore = Process.Start(StringResources.GetString(752), tmpStr);
+                    Process.Start(StringResources.GetString(752), strOutputFolder);
                 }
             }
             catch (System.Exception e)
@@ -592,7 +592,7 @@ namespace QuadeRio
             try
             {
                 // Path to the source directory:
-                int srcLength = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
 
                 int slashPos;
 
@@ -650,7 +650,7 @@ namespace QuadeRio
                         string destPath = string.Empty;
 
                         // Pointer to dest directory:
-                        string pDir;
+                        string strSegment;
                         string tmpStr = string.Empty;
                         slashPos = strSourceDirectory.LastIndexOf('\\');
                         if(slashPos != -1)
@@ -678,7 +678,7 @@ namespace QuadeRio
                         else
                             destPath =  outputPathBox.Text;
                         // Path of the mailbox relative to the source directory:
-                        tmpStr = srcMboxFiles[i].ToString().Substring(srcLength + 1);
+                        tmpStr = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
                         // tmpStr above assumes each file path starts with strSourceDirectory and
                         // one separator; a shorter path throws and the file is skipped.
                         if (tmpStr.Length > 4)
@@ -704,14 +704,14 @@ namespace QuadeRio
                                 // folder already existed.
                                 if(slashPos != -1)
                                 {
-                                    pDir = tmpStr.Substring(0, slashPos);
-                                    if (!Directory.Exists(destPath + '\\' + pDir))
+                                    strSegment = tmpStr.Substring(0, slashPos);
+                                    if (!Directory.Exists(destPath + '\\' + strSegment))
                                     {
                                         // if there's no such dir - create it:
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         Directory.CreateDirectory(destPath);
                                     }
-                                    else destPath = destPath + '\\' + pDir;
+                                    else destPath = destPath + '\\' + strSegment;
 
                                     // cut this dir:
                                     tmpStr = tmpStr.Remove(0, slashPos + 1);
@@ -720,11 +720,11 @@ namespace QuadeRio
                                 else
                                 {
                                     // Only a mailbox gets a folder of its own name.
-                                    pDir = tmpStr;
+                                    strSegment = tmpStr;
                                     // a mailbox file gets its own directory:
                                     if (blIsMbox)
                                     {
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         if (!Directory.Exists(destPath))
                                             Directory.CreateDirectory(destPath);
                                     }
@@ -738,10 +738,10 @@ namespace QuadeRio
                         else
                         {
                             //load file into stream
-                            FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
-                            MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(SavingType.PDF, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
-                            mboxr.Dispose();
+                            FileStream mboxStream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader mboxReader = new MboxrdStorageReader(mboxStream, false);
+                            ReadFolderStructure(SavingType.PDF, mboxReader, null, destPath, srcMboxFiles[i].ToString(), "");
+                            mboxReader.Dispose();
                         }
                          
                     }
@@ -763,7 +763,7 @@ namespace QuadeRio
                 strConvResMessage += SkippedFilesNote(nSkipped);
                 // Read before CloseForm, so the message and the folder to open share the path
                 // shown when the run ended.
-                string tmpStr2 = outputPathBox.Text;
+                string strOutputFolder = outputPathBox.Text;
 
                 CloseForm();
 
@@ -775,9 +775,9 @@ namespace QuadeRio
                 }
 
                 // Open directory of resulting files in explorer direct from this program:
-                if (Directory.Exists(tmpStr2) == true)
+                if (Directory.Exists(strOutputFolder) == true)
                 {
-                    Process m_processExplore = Process.Start(StringResources.GetString(752), tmpStr2);
+                    Process.Start(StringResources.GetString(752), strOutputFolder);
                 }
             }
             catch (System.Exception e)
@@ -795,7 +795,7 @@ namespace QuadeRio
             try
             {
                 // Path to the source directory:
-                int srcLength = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
 
                 int slashPos;
 
@@ -853,7 +853,7 @@ namespace QuadeRio
                         string destPath = string.Empty;
 
                         // Pointer to dest directory:
-                        string pDir;
+                        string strSegment;
                         string tmpStr = string.Empty;
                         slashPos = strSourceDirectory.LastIndexOf('\\');
                         if(slashPos != -1)
@@ -883,7 +883,7 @@ namespace QuadeRio
                         else
                             destPath =  outputPathBox.Text;
                         // Path of the mailbox relative to the source directory:
-                        tmpStr = srcMboxFiles[i].ToString().Substring(srcLength + 1);
+                        tmpStr = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
                         // tmpStr above assumes each file path starts with strSourceDirectory and
                         // one separator; a shorter path throws and the file is skipped.
                         if (tmpStr.Length > 4)
@@ -907,14 +907,14 @@ namespace QuadeRio
                                 slashPos = tmpStr.IndexOf('\\');
                                 if(slashPos != -1)
                                 {
-                                    pDir = tmpStr.Substring(0, slashPos);
-                                    if (!Directory.Exists(destPath + '\\' + pDir))
+                                    strSegment = tmpStr.Substring(0, slashPos);
+                                    if (!Directory.Exists(destPath + '\\' + strSegment))
                                     {
                                         // if there's no such dir - create it:
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         Directory.CreateDirectory(destPath);
                                     }
-                                    else destPath = destPath + '\\' + pDir;
+                                    else destPath = destPath + '\\' + strSegment;
 
                                     // cut this dir:
                                     tmpStr = tmpStr.Remove(0, slashPos + 1);
@@ -923,11 +923,11 @@ namespace QuadeRio
                                 else
                                 {
                                     // Only a mailbox gets a folder of its own name.
-                                    pDir = tmpStr;
+                                    strSegment = tmpStr;
                                     // a mailbox file gets its own directory:
                                     if (blIsMbox)
                                     {
-                                        destPath = destPath + '\\' + pDir;
+                                        destPath = destPath + '\\' + strSegment;
                                         if (!Directory.Exists(destPath))
                                             Directory.CreateDirectory(destPath);
                                     }
@@ -941,10 +941,10 @@ namespace QuadeRio
                         else
                         {
                             //load file into stream
-                            FileStream m_fstrmMBOX = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
-                            MboxrdStorageReader mboxr = new MboxrdStorageReader(m_fstrmMBOX, false);
-                            ReadFolderStructure(SavingType.TXT, mboxr, null, destPath, srcMboxFiles[i].ToString(), "");
-                            mboxr.Dispose();
+                            FileStream mboxStream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
+                            MboxrdStorageReader mboxReader = new MboxrdStorageReader(mboxStream, false);
+                            ReadFolderStructure(SavingType.TXT, mboxReader, null, destPath, srcMboxFiles[i].ToString(), "");
+                            mboxReader.Dispose();
                         }
                          
                     }
@@ -964,7 +964,7 @@ namespace QuadeRio
 
                     strConvResMessage += StringResources.GetString(786) + outputPathBox.Text.Trim();
                     strConvResMessage += SkippedFilesNote(nSkipped);
-                string tmpStr2 = outputPathBox.Text;
+                string strOutputFolder = outputPathBox.Text;
 
                 CloseForm();
 
@@ -977,9 +977,9 @@ namespace QuadeRio
                         TopMostMessageBox.Show(strConvResMessage, strMessageBoxCaption);
                     }
                 // Open directory of resulting files in explorer direct from this program:
-                if (Directory.Exists(tmpStr2) == true)
+                if (Directory.Exists(strOutputFolder) == true)
                 {
-                    Process m_processExplore = Process.Start(StringResources.GetString(752), tmpStr2);
+                    Process.Start(StringResources.GetString(752), strOutputFolder);
                 }
             }
             catch (System.Exception e)

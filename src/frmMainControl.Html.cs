@@ -14,7 +14,7 @@ namespace QuadeRio
         {
             try
             {
-                int len = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
                 int i = 0;
                 int nSkipped = 0;
                 while (i < srcMboxFiles.Count)
@@ -23,13 +23,13 @@ namespace QuadeRio
                     // outside this try, so the loop always advances.
                     try
                     {
-                        bool blMaildir = false;
-                        var blType = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if (blType == -1)
+                        bool blMboxFile = false;
+                        var fileType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if (fileType == -1)
                         {
                             RestoreControls();
                         }
-                        else if (blType == 1) blMaildir = true;
+                        else if (fileType == 1) blMboxFile = true;
                         // Checked before any output folder is made for this file, so a cancelled
                         // file leaves no empty folders; the final message then reads "Process
                         // aborted".
@@ -42,15 +42,15 @@ namespace QuadeRio
                         if (pos != -1) 
                         {
                             foldername = srcMboxFiles[i].ToString().Substring(pos + 1);
-                            string tmp_folderName = foldername;
+                            string strShortName = foldername;
                             // Long names keep their last 40 characters behind "...", e.g. 50
                             // characters become 43.
-                            if (tmp_folderName.Length > 40)
+                            if (strShortName.Length > 40)
                             {
-                                tmp_folderName = tmp_folderName.Remove(0, tmp_folderName.Length - 40);
-                                tmp_folderName = "..." + tmp_folderName;
+                                strShortName = strShortName.Remove(0, strShortName.Length - 40);
+                                strShortName = "..." + strShortName;
                             }
-                            shortFileName = tmp_folderName;
+                            shortFileName = strShortName;
                             pos = foldername.LastIndexOf('.');
                             if (pos != -1) foldername = foldername.Substring(0, pos);
                         }
@@ -88,11 +88,11 @@ namespace QuadeRio
                         // Assumes every listed file path begins with the source directory plus one
                         // separator; a path that doesn't throws here, and the inner catch skips
                         // that file.
-                        string folderpath = srcMboxFiles[i].ToString().Substring(len + 1);
+                        string folderpath = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
                         if (folderpath.Length > 4)
                         {
-                            string tmp_folderpath = folderpath.Substring(folderpath.Length - 4, 4);
-                            if (tmp_folderpath == ".sbd")   folderpath = folderpath.Replace(".sbd", "");
+                            string strSegment = folderpath.Substring(folderpath.Length - 4, 4);
+                            if (strSegment == ".sbd")   folderpath = folderpath.Replace(".sbd", "");
                         }
                         pos = strSourceDirectory.LastIndexOf('\\');
                         if (pos == -1) pos = srcMboxFiles[i].ToString().LastIndexOf('\\');
@@ -108,42 +108,42 @@ namespace QuadeRio
                                 pos = folderpath.IndexOf('\\');
                                 if (pos != -1)
                                 {
-                                    string tmp_folderpath = folderpath.Substring(0, pos);
-                                    if (!System.IO.Directory.Exists(strDestDirectory + '\\' + tmp_folderpath))
+                                    string strSegment = folderpath.Substring(0, pos);
+                                    if (!System.IO.Directory.Exists(strDestDirectory + '\\' + strSegment))
                                     {
-                                        strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+                                        strDestDirectory = strDestDirectory + '\\' + strSegment;
                                         System.IO.Directory.CreateDirectory(strDestDirectory);
                                     }
                                     else
-                                        strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+                                        strDestDirectory = strDestDirectory + '\\' + strSegment;
                                     folderpath = folderpath.Remove(0, pos + 1);
                                 }
                                 else
                                 {
                                     // The last segment becomes a folder of its own only when
-                                    // blMaildir is set; otherwise the file is written into its
+                                    // blMboxFile is set; otherwise the file is written into its
                                     // parent folder.
-                                    string tmp_folderpath = folderpath;
-                                    if (blMaildir)
+                                    string strSegment = folderpath;
+                                    if (blMboxFile)
                                     {
-                                        if (!System.IO.Directory.Exists(strDestDirectory + '\\' + tmp_folderpath))
+                                        if (!System.IO.Directory.Exists(strDestDirectory + '\\' + strSegment))
                                         {
-                                            strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+                                            strDestDirectory = strDestDirectory + '\\' + strSegment;
                                             System.IO.Directory.CreateDirectory(strDestDirectory);
                                             break;
                                         }
                                     }
-                                    if (!blMaildir)
+                                    if (!blMboxFile)
                                     {
                                         break;
                                     }
                                     else
-                                        strDestDirectory = strDestDirectory + '\\' + tmp_folderpath;
+                                        strDestDirectory = strDestDirectory + '\\' + strSegment;
 
                                     break;
                                 }
                             }
-                        if (!blMaildir)
+                        if (!blMboxFile)
                             ReadMessageFile(i, SavingType.MHTML, null, strDestDirectory, srcMboxFiles[i].ToString(),"");
                         else
                         {
@@ -169,7 +169,7 @@ namespace QuadeRio
                 str+= "Export Folder : " + outputPathBox.Text.Trim();
                 str += SkippedFilesNote(nSkipped);
 
-                string ExportFolder = outputPathBox.Text;
+                string exportFolder = outputPathBox.Text;
                 RestoreControls();
                 TopMostMessageBox.Show(str, strMessageBoxCaption);
                 if (blDemo)
@@ -179,10 +179,10 @@ namespace QuadeRio
                 }
 
                 // Explorer is opened only when the output folder exists, even after an abort.
-                if (System.IO.Directory.Exists(ExportFolder))
+                if (System.IO.Directory.Exists(exportFolder))
                 {
                     // Quoted so a path containing spaces reaches explorer as one argument.
-                    System.Diagnostics.Process.Start("explorer.exe", "\"" + ExportFolder + "\"");
+                    System.Diagnostics.Process.Start("explorer.exe", "\"" + exportFolder + "\"");
                 }
             }
             catch(Exception ex)

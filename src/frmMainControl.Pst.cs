@@ -25,7 +25,7 @@ namespace QuadeRio
 
                 // Used to cut the source directory and its separator off each file path. Example:
                 // "C:\Mail" (7 chars) and "C:\Mail\Work\inbox" give "Work\inbox".
-                int num = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
                 int nSkipped = 0;
                 for (int i = 0; i < srcMboxFiles.Count; i++)
                 {
@@ -36,13 +36,13 @@ namespace QuadeRio
                         bool bMBoxFile = false;
 
                         // Any result other than 1 leaves bMBoxFile false, so the entry is read as
-                        // a maildir folder. A result of -1 only restores the cursor.
-                        int nType = CheckMboxFile(srcMboxFiles[i].ToString());
-                        if(nType == -1)
+                        // a single message file. A result of -1 only restores the cursor.
+                        int fileType = CheckMboxFile(srcMboxFiles[i].ToString());
+                        if(fileType == -1)
                         {
                             this.Cursor = Cursors.Default;
                         }
-                        else if (nType == 1)
+                        else if (fileType == 1)
                             bMBoxFile = true;
 
                         // Checked before any folder is made for this file, so a cancelled run adds
@@ -56,14 +56,14 @@ namespace QuadeRio
                         FolderInfo root;
 
                         string subFolderName = string.Empty;
-                        int nn = strSourceDirectory.LastIndexOf('\\');
-                        if (nn != -1)
+                        int slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos != -1)
                         {
-                            subFolderName = strSourceDirectory.Substring(nn + 1);
+                            subFolderName = strSourceDirectory.Substring(slashPos + 1);
                             if (subFolderName.Length > 5)
                             {
-                                string thisChar = subFolderName.Substring(subFolderName.Length - 5, 5);
-                                if (thisChar == ".mbox")
+                                string strSuffix = subFolderName.Substring(subFolderName.Length - 5, 5);
+                                if (strSuffix == ".mbox")
                                     subFolderName = subFolderName.Remove(subFolderName.Length - 5);
                             }
                             // If this fails, the file's folders go directly under the IPM subtree
@@ -82,56 +82,56 @@ namespace QuadeRio
                         }
 
                         string strMboxFileName = string.Empty;
-                        strMboxFileName = srcMboxFiles[i].ToString().Substring(num + 1);
+                        strMboxFileName = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
                         if (strMboxFileName.Length > 5)
                         {
-                            string thisChar = strMboxFileName.Substring(strMboxFileName.Length - 5, 5);
-                            if (thisChar == ".mbox")
+                            string strSuffix = strMboxFileName.Substring(strMboxFileName.Length - 5, 5);
+                            if (strSuffix == ".mbox")
                                 strMboxFileName = strMboxFileName.Remove(strMboxFileName.Length - 5);
                         }
 
                         // If the source directory has no backslash, the file path's own backslash
                         // decides whether the folder walk runs.
-                        nn = strSourceDirectory.LastIndexOf('\\');
-                        if (nn == -1)
-                            nn = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        slashPos = strSourceDirectory.LastIndexOf('\\');
+                        if (slashPos == -1)
+                            slashPos = srcMboxFiles[i].ToString().LastIndexOf('\\');
 
-                        if (nn != -1)
+                        if (slashPos != -1)
                         {
                             int nEnd = srcMboxFiles[i].ToString().LastIndexOf('\\');
                             if (nEnd != -1)
                             {
                                 string strTemp = srcMboxFiles[i].ToString().Substring(nEnd + 1);
 
-                                string strForm = strTemp;
+                                string strShortName = strTemp;
                                 // Long names keep their last 40 characters plus "...". Example: a
                                 // 50-character name becomes "..." followed by its final 40.
-                                if (strForm.Length > 40)
+                                if (strShortName.Length > 40)
                                 {
-                                    strForm = strForm.Remove(0, strForm.Length - 40);
-                                    strForm = "..." + strForm;
+                                    strShortName = strShortName.Remove(0, strShortName.Length - 40);
+                                    strShortName = "..." + strShortName;
                                 }
 
-                                shortFileName = strForm;
+                                shortFileName = strShortName;
                             }
 
                             strMboxFileName = strMboxFileName.Replace(StringResources.GetString(254), StringResources.GetString(220));
                             // Each backslash segment of the relative path becomes a subfolder. An
                             // existing one is reused, so files in the same directory share
                             // folders. The last segment becomes a folder only for mbox files.
-                            while (nn != -1)
+                            while (slashPos != -1)
                             {
-                                nn = strMboxFileName.IndexOf('\\');
-                                if (nn != -1)
+                                slashPos = strMboxFileName.IndexOf('\\');
+                                if (slashPos != -1)
                                 {
-                                    string strText = strMboxFileName.Substring(0, nn);
-                                    FolderInfo info = root.GetSubFolder(strText);
+                                    string strSegment = strMboxFileName.Substring(0, slashPos);
+                                    FolderInfo info = root.GetSubFolder(strSegment);
                                     if (info == null)
-                                        root = root.AddSubFolder(strText);
+                                        root = root.AddSubFolder(strSegment);
                                     else
                                         root = info;
 
-                                    strMboxFileName = strMboxFileName.Remove(0, nn + 1);
+                                    strMboxFileName = strMboxFileName.Remove(0, slashPos + 1);
                                 }
                                 else
                                 {

@@ -145,9 +145,9 @@ namespace QuadeRio
             Graphics grpText = CreateGraphics();
 
             // Integer division happens first, so a form 601 wide gives 300.
-            float widthOfForm = this.Width / 2;
+            float halfWidthOfForm = this.Width / 2;
             SizeF widthOfMessage = grpText.MeasureString(this.Text.Trim(), this.Font);
-            double initialXPosition = widthOfForm - (widthOfMessage.Width / 2);
+            double initialXPosition = halfWidthOfForm - (widthOfMessage.Width / 2);
             // Write the title 
 
             widthOfMessage = grpText.MeasureString(StringResources.GetString(158), this.Font);
@@ -155,10 +155,10 @@ namespace QuadeRio
             grpText.Dispose();
 
             String strLine = StringResources.GetString(158);
-            // With widthOfForm 300 and a title 200 wide, initialXPosition is 200. With a 10-wide
+            // With halfWidthOfForm 300 and a title 200 wide, initialXPosition is 200. With a 10-wide
             // piece the loop runs 19 times (cumulative 0 to 180), so with the first copy 20 pieces
             // fill exactly 200. A title wider than the form gets only the first copy.
-            for (double cummulativelinelength = 0; cummulativelinelength + widthOfDash < initialXPosition; cummulativelinelength = cummulativelinelength + widthOfDash)
+            for (double cumulativeWidth = 0; cumulativeWidth + widthOfDash < initialXPosition; cumulativeWidth = cumulativeWidth + widthOfDash)
             {
                 strLine = strLine + StringResources.GetString(158);
             }
@@ -220,8 +220,8 @@ namespace QuadeRio
             string strDefaultName;
             string strDefaultDate;
 
-            DateTime dt1 = DateTime.Now;
-            strDefaultDate = dt1.ToString(StringResources.GetString(174));
+            DateTime now = DateTime.Now;
+            strDefaultDate = now.ToString(StringResources.GetString(174));
 
             strDefaultName = StringResources.GetString(207) + strDefaultDate;
 
@@ -413,7 +413,7 @@ namespace QuadeRio
             try
             {
                 // skip the files path 
-                int strSkipLength = strSourceDirectory.Length;
+                int sourceLength = strSourceDirectory.Length;
                 int fCntr = 0;
                 int nSkipped = 0;
 
@@ -421,15 +421,15 @@ namespace QuadeRio
                 {
                     try
                     {
-                        bool blSubfolderExitsts = false;
-                        int blCheck = CheckMboxFile(srcMboxFiles[fCntr].ToString());
-                        if (blCheck == -1)
+                        bool blMboxFile = false;
+                        int fileType = CheckMboxFile(srcMboxFiles[fCntr].ToString());
+                        if (fileType == -1)
                         {
                             RestoreControls();
                         }
-                        else if (blCheck == 1)
+                        else if (fileType == 1)
                         {
-                            blSubfolderExitsts = true;
+                            blMboxFile = true;
                         }
 
                         // if stop flag is true return back 
@@ -449,7 +449,7 @@ namespace QuadeRio
                         // Inbox. An entry that does not start with strSourceDirectory, or is not
                         // longer than it, makes Substring throw. The inner catch then skips that
                         // file, which the summary counts.
-                        string strFolderPath = srcMboxFiles[fCntr].ToString().Substring(strSkipLength + 1);
+                        string strFolderPath = srcMboxFiles[fCntr].ToString().Substring(sourceLength + 1);
 
                         // Remove the extension from the root folder name if it exists
                         if (strFolderPath.Length > 4)
@@ -475,16 +475,16 @@ namespace QuadeRio
                             if (intLastFileSeparatorPos != -1)
                             {
                                 string strSelectedFile = srcMboxFiles[fCntr].ToString().Substring(intLastFileSeparatorPos + 1);
-                                string strTempMbox = strSelectedFile;
+                                string strShortName = strSelectedFile;
 
                                 // check the length is grater  
-                                if (strTempMbox.Length > 40)
+                                if (strShortName.Length > 40)
                                 {
-                                    strTempMbox = strTempMbox.Remove(0, strTempMbox.Length - 40);
+                                    strShortName = strShortName.Remove(0, strShortName.Length - 40);
 
-                                    strTempMbox = StringResources.GetString(247) + strTempMbox;
+                                    strShortName = StringResources.GetString(247) + strShortName;
                                 }
-                                shortFileName = strTempMbox;
+                                shortFileName = strShortName;
                             }
 
                             // Swaps resource 254 for resource 220 before the backslash split
@@ -503,7 +503,7 @@ namespace QuadeRio
                                 else
                                 {
                                     // Check if the file list selection is from one level 
-                                    if (blSubfolderExitsts == false)
+                                    if (blMboxFile == false)
                                     {
                                         // No need to copy the last name 
                                         // Since that same has been selected to export and its the root folder 
@@ -525,7 +525,7 @@ namespace QuadeRio
                         // A CheckMboxFile result of 1 sends the file through MboxrdStorageReader
                         // and ReadFolderStructure. Any other result goes to
                         // ReadMessageFile.
-                        if (blSubfolderExitsts == false)
+                        if (blMboxFile == false)
                             ReadMessageFile(fCntr, SavingType.EXCHANGE, null, "", srcMboxFiles[fCntr].ToString(), "");
                         else
                         {
@@ -542,14 +542,14 @@ namespace QuadeRio
                     fCntr++;
                 }
 
-                String strMssg;
+                String strMessage;
                 if (cancelRequested == true)
-                    strMssg = StringResources.GetString(268);
+                    strMessage = StringResources.GetString(268);
                 else
-                    strMssg = StringResources.GetString(307);
+                    strMessage = StringResources.GetString(307);
 
-                strMssg = strMssg + StringResources.GetString(376) + outputPathBox.Text.Trim();
-                strMssg += SkippedFilesNote(nSkipped);
+                strMessage = strMessage + StringResources.GetString(376) + outputPathBox.Text.Trim();
+                strMessage += SkippedFilesNote(nSkipped);
 
                 // Get the folder of the output file
                 string strDestFolder = string.Empty;
@@ -567,13 +567,13 @@ namespace QuadeRio
                 // path.
                 RestoreControls();
 
-                TopMostMessageBox.Show(strMssg, strMessageBoxCaption);
+                TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 
                 if (blDemo == true)
                 {
-                    strMssg = StringResources.GetString(518);
+                    strMessage = StringResources.GetString(518);
 
-                    TopMostMessageBox.Show(strMssg, strMessageBoxCaption);
+                    TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                 }
 
                 // Opens the destination with the program named by resource 752, passing the folder
