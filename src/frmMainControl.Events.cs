@@ -53,8 +53,8 @@ namespace QuadeRio
                 // the folder branch.
                 defaultExtension = StringResources.GetString(161);
 
-                    var now = DateTime.Now.ToString(StringResources.GetString(174));
-                    var strNewFileName = StringResources.GetString(207) + now;
+                    var timestamp = DateTime.Now.ToString(StringResources.GetString(174));
+                    var strNewFileName = StringResources.GetString(207) + timestamp;
                     outputSaveDialog.FileName = strNewFileName;
 
                     // The dialog holds only the file name, but the text box holds the full desktop
@@ -87,11 +87,11 @@ namespace QuadeRio
                 else
                     namingComboBox.Enabled = true;
 
-                var now = DateTime.Now.ToString(StringResources.GetString(174));
+                var timestamp = DateTime.Now.ToString(StringResources.GetString(174));
                 string strDefaultDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 // The resource suffix plus a timestamp gives each run its own output folder name,
                 // so an earlier run is not overwritten.
-                strDefaultDir += StringResources.GetString(7339) + now;
+                strDefaultDir += StringResources.GetString(7339) + timestamp;
                 outputPathBox.Text = strDefaultDir;
 
                 defaultExtension = StringResources.GetString(7206);
@@ -107,7 +107,7 @@ namespace QuadeRio
         }
         #endregion
 
-        #region StartPicking()
+        #region StartExport
 
         #region - Main Section ...
         /// <summary>
@@ -156,9 +156,7 @@ namespace QuadeRio
 
                     if (srcMboxFiles.Count == 0)
                     {
-                        string clickMsg = "Please select Source";
-                        System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                        System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                        System.Windows.Forms.MessageBox.Show("Please select Source", strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
                     }
 
@@ -166,8 +164,7 @@ namespace QuadeRio
                     // output box shows a timestamp instead of a path.
                     if (exportMode == 12)
                     {
-                        var now = DateTime.Now.ToString(StringResources.GetString(7557));
-                        outputPathBox.Text = now;
+                        outputPathBox.Text = DateTime.Now.ToString(StringResources.GetString(7557));
 
                         // Credentials are locked so they cannot change while the sign-in runs.
                         runButton.Enabled = false;
@@ -217,9 +214,9 @@ namespace QuadeRio
                                     // and a timestamp T, archivePath becomes
                                     // "C:\Out\T_Emails_to_PDF_Output", while the output box is
                                     // extended by a resource suffix and that folder is created.
-                                    var now = DateTime.Now.ToString(StringResources.GetString(7602));
+                                    var timestamp = DateTime.Now.ToString(StringResources.GetString(7602));
                                     archivePath = outputPathBox.Text;
-                                    archivePath = archivePath + "\\" + now + "_Emails_to_PDF_Output";
+                                    archivePath = archivePath + "\\" + timestamp + "_Emails_to_PDF_Output";
                                     outputPathBox.Text = outputPathBox.Text + StringResources.GetString(7632);
                                     Directory.CreateDirectory(outputPathBox.Text);
                                     workerThread = new Thread(new ThreadStart(ExtractMboxFoldersToArchive));
@@ -252,9 +249,7 @@ namespace QuadeRio
                         else
                         {
 
-                            string clickMsg = "Please select Output";
-                            System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                            System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                            System.Windows.Forms.MessageBox.Show("Please select Output", strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                             return;
                         }
@@ -356,9 +351,7 @@ namespace QuadeRio
 
                         if (Client == null)
                         {
-                            string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
-                            System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                            System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            System.Windows.Forms.MessageBox.Show("The specified user ID is wrong, Please input the correct User Id.", strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             RestoreControls();
                             return;
                         }
@@ -369,9 +362,7 @@ namespace QuadeRio
                         // the export does not start.
                         if (mailboxInfo == null)
                         {
-                            string clickMsg = "The specified user ID is wrong, Please input the correct User Id.";
-                            System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                            System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                            System.Windows.Forms.MessageBox.Show("The specified user ID is wrong, Please input the correct User Id.", strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             RestoreControls();
                             return;
                         }
@@ -382,9 +373,7 @@ namespace QuadeRio
                 }
                 else
                 {
-                    string clickMsg = "Please input connecting URL, User Id and User Password.";
-                    System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                    System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    System.Windows.Forms.MessageBox.Show("Please input connecting URL, User Id and User Password.", strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     RestoreControls();
 
                 }
@@ -395,9 +384,7 @@ namespace QuadeRio
             {
                 // Any failure outside the inner block shows a generic resource message and ends
                 // the run.
-                string clickMsg = StringResources.GetString(7908);
-                System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
-                System.Windows.Forms.MessageBox.Show(clickMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                System.Windows.Forms.MessageBox.Show(StringResources.GetString(7908), strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 RestoreControls();
             }
 
@@ -417,11 +404,7 @@ namespace QuadeRio
                 {
                     this.runButton.Enabled = true;
 
-                    var now = DateTime.Now;
-                    string strNewFileName;
-
-                    strNewFileName = now.ToString(StringResources.GetString(7557));
-                    outputPathBox.Text = strNewFileName;
+                    outputPathBox.Text = DateTime.Now.ToString(StringResources.GetString(7557));
                     
                     // The export runs on its own thread, so the BackgroundWorker can finish while
                     // the export goes on.

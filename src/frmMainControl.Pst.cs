@@ -33,9 +33,9 @@ namespace QuadeRio
                     // summary, and the loop goes on.
                     try
                     {
-                        bool bMBoxFile = false;
+                        bool bMboxFile = false;
 
-                        // Any result other than 1 leaves bMBoxFile false, so the entry is read as
+                        // Any result other than 1 leaves bMboxFile false, so the entry is read as
                         // a single message file. A result of -1 only restores the cursor.
                         int fileType = CheckMboxFile(srcMboxFiles[i].ToString());
                         if(fileType == -1)
@@ -43,7 +43,7 @@ namespace QuadeRio
                             this.Cursor = Cursors.Default;
                         }
                         else if (fileType == 1)
-                            bMBoxFile = true;
+                            bMboxFile = true;
 
                         // Checked before any folder is made for this file, so a cancelled run adds
                         // no empty folder for it. The store is still closed and the result is
@@ -135,7 +135,7 @@ namespace QuadeRio
                                 }
                                 else
                                 {
-                                    if (bMBoxFile == true)
+                                    if (bMboxFile == true)
                                     {
                                         root = root.AddSubFolder(strMboxFileName);
                                         break;
@@ -144,7 +144,7 @@ namespace QuadeRio
                             }
                         }
 
-                        if (bMBoxFile)
+                        if (bMboxFile)
                         {
                             FileStream mailboxStream = new FileStream(srcMboxFiles[i].ToString(), FileMode.Open, FileAccess.Read);
                             MboxrdStorageReader storageReader = new MboxrdStorageReader(mailboxStream, false);

@@ -109,7 +109,7 @@ namespace QuadeRio
         int nestingLevel = 1;
         ArrayList processedFiles = new ArrayList();
 
-        #region Client Propert
+        #region Client Property
         public IEWSClient Client
         {
             get { return exchangeClient; }
