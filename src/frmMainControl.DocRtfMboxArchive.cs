@@ -35,8 +35,7 @@ namespace QuadeRio
                     int initResult = officeConverter.InitWord();
                     if (initResult == 4)
                     {
-                        string msg;
-                        msg = StringResources.GetString(1520);
+                        string msg = StringResources.GetString(1520);
                         TopMostMessageBox.Show(msg, strMessageBoxCaption);
                         return;
                     }
@@ -253,8 +252,7 @@ namespace QuadeRio
                     int initResult = officeConverter.InitWord();
                     if (initResult == 4)
                     {
-                        string msg;
-                        msg = StringResources.GetString(1520);
+                        string msg = StringResources.GetString(1520);
                         TopMostMessageBox.Show(msg, strMessageBoxCaption);
                         return;
                     }

@@ -106,7 +106,6 @@ namespace QuadeRio
                             strTargetFile = folderPath + "\\" + strOutputName + ".msg";
                             if (System.IO.File.Exists(strTargetFile)==true)
                             {
-                                strTargetFile = string.Empty;
                                 strTargetFile = folderPath + "\\" + strOutputName + "_" + messagecounter + ".msg"; 
                             }
                             try
@@ -135,12 +134,10 @@ namespace QuadeRio
                             if (exportMode == 7)
                             {
                                 string strTargetPath = string.Empty;
-                                string strOutputName = string.Empty;
-                                strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                string strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                 strTargetPath = folderPath + "\\" + strOutputName + ".mht";
                                 if (System.IO.File.Exists(strTargetPath) == true)
                                 {
-                                    strTargetPath = string.Empty;
                                     strTargetPath = folderPath + "\\" + strOutputName + "_" + messagecounter + ".mht"; 
                                 }
                                 try
@@ -177,12 +174,10 @@ namespace QuadeRio
                                 {
                                     string strTargetPath = string.Empty;
                                     string strTargetName = string.Empty;
-                                    string strOutputName = string.Empty;
-                                    strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                    string strOutputName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
                                     strTargetName = folderPath + "\\" + strOutputName + ".htm";
                                     if (System.IO.File.Exists(strTargetName) == true)
                                     {
-                                        strTargetName = string.Empty;
                                         strTargetName = folderPath + "\\" + strOutputName + "_" + messagecounter + ".htm"; 
                                     }
                                     try
@@ -320,7 +315,6 @@ namespace QuadeRio
                             strTargetPath = folderPath + "\\" +  strOutputName + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {
-                                strTargetPath = string.Empty;
                                 strTargetPath = folderPath + "\\" + strOutputName + "_" + messagecounter + ".eml"; 
                             }
                             try
@@ -477,13 +471,10 @@ namespace QuadeRio
                                 System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
 
 
-                                string strPdfFileName = string.Empty;
-                                strPdfFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                                string strPdfPath = string.Empty;
-                                strPdfPath = folderPath + "\\" + strPdfFileName + ".pdf";
+                                string strPdfFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                string strPdfPath = folderPath + "\\" + strPdfFileName + ".pdf";
                                 if (System.IO.File.Exists(strPdfPath) == true)
                                 {
-                                    strPdfPath = string.Empty;
                                     strPdfPath = folderPath + "\\" + strPdfFileName + "_" + messagecounter + ".pdf"; 
                                 }
                                 try
@@ -759,15 +750,12 @@ namespace QuadeRio
                                 System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
 
 
-                                string strXpsFileName = string.Empty;
-                                strXpsFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                string strXpsFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
 
 
-                                string strXpsPath = string.Empty;
-                                strXpsPath = folderPath + "\\" + strXpsFileName + StringResources.GetString(1384);
+                                string strXpsPath = folderPath + "\\" + strXpsFileName + StringResources.GetString(1384);
                                 if (System.IO.File.Exists(strXpsPath) == true)
                                 {
-                                    strXpsPath = string.Empty;
                                     strXpsPath = folderPath + "\\" + strXpsFileName + "_" + messagecounter + StringResources.GetString(1384); 
                                 }
                                 try
@@ -945,13 +933,10 @@ namespace QuadeRio
                                 System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
 
 
-                                string strDocFileName = string.Empty;
-                                strDocFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                                string strDocPath = string.Empty;
-                                strDocPath = folderPath + "\\" + strDocFileName + ".doc";
+                                string strDocFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                string strDocPath = folderPath + "\\" + strDocFileName + ".doc";
                                 if (System.IO.File.Exists(strDocPath) == true)
                                 {
-                                    strDocPath = string.Empty;
                                     strDocPath = folderPath + "\\" + strDocFileName + "_" + messagecounter + ".doc"; 
                                 }
                                 try
@@ -1128,13 +1113,10 @@ namespace QuadeRio
                                 System.IO.File.WriteAllBytes(strTargetPath, System.Text.Encoding.UTF8.GetBytes(strContent));
 
 
-                                string strDocxFileName = string.Empty;
-                                strDocxFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
-                                string strDocxPath = string.Empty;
-                                strDocxPath = folderPath + "\\" + strDocxFileName + ".docx";
+                                string strDocxFileName = BuildMessageFileName(objMapiMessage, objMailMessageTemp, messagecounter, strTreePath);
+                                string strDocxPath = folderPath + "\\" + strDocxFileName + ".docx";
                                 if (System.IO.File.Exists(strDocxPath) == true)
                                 {
-                                    strDocxPath = string.Empty;
                                     strDocxPath = folderPath + "\\" + strDocxFileName + "_" + messagecounter + ".docx"; 
                                 }
                                 try
@@ -1171,7 +1153,6 @@ namespace QuadeRio
                             strTargetPath = folderPath + "\\" + strOutputName + ".eml";
                             if (System.IO.File.Exists(strTargetPath) == true)
                             {
-                                strTargetPath = string.Empty;
                                 strTargetPath = folderPath + "\\" + strOutputName + "_" + messagecounter + ".eml";
                             }
                             try

@@ -90,7 +90,6 @@ namespace QuadeRio
                         outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(877);
                         if (File.Exists(outputPath))
                         {
-                            outputPath = string.Empty;
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(877);
                         }
                         // The empty test file is closed at once so the delete below and the later
@@ -115,7 +114,6 @@ namespace QuadeRio
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(886);
                             if (File.Exists(outputPath))
                             {
-                                outputPath = string.Empty;
                                 outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(886);
                             }
                             try { probe = File.Create(outputPath); probe.Close(); } catch { }
@@ -143,7 +141,6 @@ namespace QuadeRio
                                 outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(904);
                                 if (File.Exists(outputPath))
                                 {
-                                    outputPath = string.Empty;
                                     outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(904);
                                 }
                                 try { probe = File.Create(outputPath); probe.Close(); } catch { }
@@ -226,7 +223,6 @@ namespace QuadeRio
                         outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(1320);
                         if (File.Exists(outputPath))
                         {
-                            outputPath = string.Empty;
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(1320);
                         }
                         try { probe = File.Create(outputPath); probe.Close(); } catch { }
@@ -309,7 +305,6 @@ namespace QuadeRio
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(1332);
                             if (File.Exists(outputPath))
                             {
-                                outputPath = string.Empty;
                                 outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(1332);
                             }
                             try { probe = File.Create(outputPath); probe.Close(); } catch { }
@@ -488,7 +483,6 @@ namespace QuadeRio
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(1384);
                             if (File.Exists(outputPath))
                             {
-                                outputPath = string.Empty;
                                 outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(1384);
                             }
                             try { probe = File.Create(outputPath); probe.Close(); } catch { }
@@ -586,7 +580,6 @@ namespace QuadeRio
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(1393);
                             if (File.Exists(outputPath))
                             {
-                                outputPath = string.Empty;
                                 outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(1393);
                             }
                             try { probe = File.Create(outputPath); probe.Close(); } catch { }
@@ -675,7 +668,6 @@ namespace QuadeRio
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(1402);
                             if (File.Exists(outputPath))
                             {
-                                outputPath = string.Empty;
                                 outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(1402);
                             }
                             try { probe = File.Create(outputPath); probe.Close(); } catch { }
@@ -697,7 +689,6 @@ namespace QuadeRio
                         outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(1320);
                         if (File.Exists(outputPath))
                         {
-                            outputPath = string.Empty;
                             outputPath = folderPath + Support.StringResources.GetString(220) + outputName + Support.StringResources.GetString(232) + num + Support.StringResources.GetString(1320);
                         }
                         try { probe = File.Create(outputPath); probe.Close(); } catch { }

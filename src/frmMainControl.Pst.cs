@@ -81,8 +81,7 @@ namespace QuadeRio
                             catch { root = store.GetPredefinedFolder(StandardIpmFolder.IpmSubtree); }
                         }
 
-                        string strMboxFileName = string.Empty;
-                        strMboxFileName = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
+                        string strMboxFileName = srcMboxFiles[i].ToString().Substring(sourceLength + 1);
                         if (strMboxFileName.Length > 5)
                         {
                             string strSuffix = strMboxFileName.Substring(strMboxFileName.Length - 5, 5);

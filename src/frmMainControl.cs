@@ -254,8 +254,7 @@ namespace QuadeRio
             int intLastFileSeparatorPos = srcMboxFiles[0].ToString().LastIndexOf('\\');
             if (intLastFileSeparatorPos != -1)
             {
-                string strSelectedFile;
-                strSelectedFile = srcMboxFiles[0].ToString().Substring(intLastFileSeparatorPos + 1);
+                string strSelectedFile = srcMboxFiles[0].ToString().Substring(intLastFileSeparatorPos + 1);
                 fileNameLabel.Text = strSelectedFile;
             }
 
