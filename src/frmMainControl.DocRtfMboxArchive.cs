@@ -523,9 +523,9 @@ namespace QuadeRio
         {
             try
             {
-                // folderNames and messageDates are parallel lists, matched by index. They are
+                // messageFiles and messageDates are parallel lists, matched by index. They are
                 // cleared first so entries from an earlier run are not re-stamped.
-                folderNames.Clear();
+                messageFiles.Clear();
                 messageDates.Clear();
                 int sourceLength = strSourceDirectory.Length;
                 int nSkipped = 0;
@@ -667,10 +667,10 @@ namespace QuadeRio
                     // The times are set before the archive is written, so the archived entries can
                     // carry them. One failure skips all remaining entries, because a single try
                     // wraps the loop.
-                    for (int i = 0; i < folderNames.Count; i++)                    
-                        File.SetLastWriteTime(folderNames[i], messageDates[i]);
+                    for (int i = 0; i < messageFiles.Count; i++)                    
+                        File.SetLastWriteTime(messageFiles[i], messageDates[i]);
 
-                    folderNames.Clear();
+                    messageFiles.Clear();
                     messageDates.Clear();
                 }
                 catch

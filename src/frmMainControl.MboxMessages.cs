@@ -649,7 +649,7 @@ namespace QuadeRio
                                     string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     if (System.IO.File.Exists(strEmailAttachmentPath) == true)
                                     {
-                                        fileName = messagecounter.ToString() + "_" + fileName;
+                                        fileName = messagecounter + "_" + fileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
 
@@ -831,7 +831,7 @@ namespace QuadeRio
                                     string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     if (System.IO.File.Exists(strEmailAttachmentPath) == true)
                                     {
-                                        fileName = messagecounter.ToString() + "_" + fileName;
+                                        fileName = messagecounter + "_" + fileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
 
@@ -1013,7 +1013,7 @@ namespace QuadeRio
                                     string strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     if (System.IO.File.Exists(strEmailAttachmentPath) == true)
                                     {
-                                        fileName = messagecounter.ToString() + "_" + fileName;
+                                        fileName = messagecounter + "_" + fileName;
                                         strEmailAttachmentPath = strAttachmentFolder + "\\" + fileName;
                                     }
 
@@ -1175,7 +1175,7 @@ namespace QuadeRio
                                 try
                                 {
                                     DateTime oMessageDate = objMailMessageTemp.Date;
-                                    folderNames.Add(strTargetPath);
+                                    messageFiles.Add(strTargetPath);
                                     messageDates.Add(oMessageDate);
                                 }
                                 catch

@@ -702,10 +702,10 @@ namespace QuadeRio
                             try
                             {
                                 // The date is read before either Add. A date that fails to read
-                                // therefore records neither entry, and folderNames and
+                                // therefore records neither entry, and messageFiles and
                                 // messageDates stay aligned by index.
                                 DateTime messageDate = mailMessage.Date;
-                                folderNames.Add(outputPath);
+                                messageFiles.Add(outputPath);
                                 messageDates.Add(messageDate);
                             }
                             catch { }

@@ -92,7 +92,7 @@ namespace QuadeRio
         #endregion
 
         IEWSClient exchangeClient;
-        List<string> folderNames = new List<string>();
+        List<string> messageFiles = new List<string>();
         List<System.DateTime> messageDates = new List<System.DateTime>();
         string archivePath = string.Empty;
         string exportPrefix = string.Empty;

@@ -109,7 +109,7 @@ namespace QuadeRio.Tests
 
                 mail.ReadMbox(SavingType.NSF, mail.Mbox(2));
 
-                List<string> names = (List<string>)mail.Get("folderNames");
+                List<string> names = (List<string>)mail.Get("messageFiles");
                 Assert.Equal(new[] { "1.eml", "2.eml" }, names.Select(n => Path.GetFileName(n.Replace('\\', '/'))));
                 Assert.All(names, n => Assert.True(File.Exists(n)));
                 List<DateTime> dates = (List<DateTime>)mail.Get("messageDates");
